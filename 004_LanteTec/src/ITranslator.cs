@@ -1,0 +1,11 @@
+namespace LanteTec
+{
+    /// <summary>
+    /// Turns a row-major pixel grid into bytes for one printer language.
+    /// </summary>
+    public interface ITranslator
+    {
+        byte[] TranslateImage(byte[,] source, int dpi);
+    }
+
+}
