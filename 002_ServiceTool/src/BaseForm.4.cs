@@ -1,20 +1,10 @@
-using DigitalPlatform.Text;
-using EMP_ApplicationLayer;
-using EMP_ApplicationLayer.Messages;
-using LabelManager2;
 using Newtonsoft.Json;
-using ProdTestLibrary;
-using Ports;
-using proxy_mobile_test_failures;
 using ServiceTool.ATControl;
-using ServiceTool.EmpBrcService;
 using ServiceTool.Ralrarex_Communication;
 using ServiceTool.ModemLog;
-using ServiceTool.ProdTestSticker;
 using ServiceTool.ProductionTest;
 using ServiceTool.ProductionTestNS;
 using ServiceTool.stickerPrint;
-using ServiceTool.storageInterface;
 using ServiceTool.Support;
 using ServiceTool.xmlSettings;
 using System;
@@ -455,7 +445,7 @@ namespace ServiceTool
                 at.getSignalStrength(Properties.Settings.Default.ProductionTestNetworkRegisterTimeout);
             }
         }
-        public void checkFieldStrengthMessages(AT_Control.signalstrength_messages msg, AT_Control.network_registration_messages submessage, string message_string)
+        public void checkFieldStrengthMessages(AT_Control.signalstrength_messages msg, AT_Control.network_registration_messages submessage = AT_Control.network_registration_messages.NONE, string message_string = "")
         {
             if (ptest != null)
             {
@@ -592,7 +582,7 @@ namespace ServiceTool
             {
                 // open the file with the modemstatus class
                 List<LogMessagesTableRow> rows =
-                    new ModemStatusLog(this, "").getModemLog(fileSelected);
+                    new ModemStatusLog(this, "").getModemLog(fileSelected).ToList();
 
                 if (dspDisplays[4].InvokeRequired)
                 {

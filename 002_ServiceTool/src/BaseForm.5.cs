@@ -11,21 +11,14 @@ using System.Threading;
 using System.Windows.Forms;
 using ServiceTool.ATControl;
 using ServiceTool.MIVOTO;
-using ServiceTool.Extension_board;
 using ServiceTool.FileHandling;
-using ServiceTool.GPS;
 using ServiceTool.GUI_interactions;
-using ServiceTool.IridiumNS;
-using ServiceTool.MobileNetwork;
-using ServiceTool.MobileControlNS;
-using ServiceTool.Security;
 using ServiceTool.ModemLog;
 using ServiceTool.Ralrarex_Communication;
 using ServiceTool.LoggerTestNS;
 using ServiceTool.ProductionTestNS;
 using ServiceTool.ProductionTest;
 using ServiceTool.Logging;
-using ServiceTool.Commands;
 using System.Linq.Expressions;
 
 namespace ServiceTool
@@ -501,9 +494,9 @@ namespace ServiceTool
                             {
                                 SendParameterByID(MessageToBeSend.ParameterID, MessageToBeSend.Data);
                             }
-                            // Leaves this loop when the transport moves out of ReadyToSend, either
-                            // acknowledged or TIMEOUT.
-                            while (EMP_ApplicationLayer.EMP_SecureLayer.EMP_TransportLayer.txReady == TxReady.ReadyToSend && !worker.CancellationPending)
+                            // Waits while the transport is FALSE (an ack is awaited) and leaves once it
+                            // is acknowledged or TIMEOUT.
+                            while (EMP_ApplicationLayer.EMP_SecureLayer.EMP_TransportLayer.txReady == TxReady.FALSE && !worker.CancellationPending)
                             {
                                 Thread.Sleep(25);
                             }
@@ -618,7 +611,7 @@ namespace ServiceTool
                             GetParameterByID((uint)ModemStatusIndex);
                             last = DateTime.Now;
 
-                            while (EMP_ApplicationLayer.EMP_SecureLayer.EMP_TransportLayer.txReady == TxReady.ReadyToSend && !worker.CancellationPending)
+                            while (EMP_ApplicationLayer.EMP_SecureLayer.EMP_TransportLayer.txReady == TxReady.FALSE && !worker.CancellationPending)
                             {
                                 Thread.Sleep(10);
                             }
@@ -741,8 +734,8 @@ namespace ServiceTool
             
             switch (_modemInfo.Type)
             {
-                // Canon has six logger ports; every other type shows and offers port 1 only.
-                case ModemTypes.Canon:
+                // GDTM has six logger ports; every other type shows and offers port 1 only.
+                case ModemTypes.GDTM:
                     gui.setVisible(Logger_info[0], true);
                     gui.setVisible(Logger_info[1], true);
                     gui.setVisible(Logger_info[2], true);
@@ -751,7 +744,7 @@ namespace ServiceTool
                     gui.setVisible(Logger_info[5], true);
                     gui.setNewRange(cbLoggerTestLoggerPort, new string[] { "1", "2", "3", "4", "5", "6" });
                     break;
-                case ModemTypes.Eco:
+                case ModemTypes.GDTS:
                 case ModemTypes.Prime:
                     gui.setVisible(Logger_info[0], true);
                     gui.setVisible(Logger_info[1], false);

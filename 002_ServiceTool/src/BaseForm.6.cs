@@ -3,12 +3,10 @@ using System.Data;
 using System.Diagnostics;
 using System.Linq;
 using System.Windows.Forms;
-using EMP_Device;
 using System.Linq.Expressions;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Net.Sockets;
-using Logger;
 using System.Text;
 using ServiceTool.Ralrarex_Communication;
 using System.IO;
@@ -47,7 +45,7 @@ namespace ServiceTool
                     // handled the same as one without it.
                     switch (frameType & 0x7F)
                     {
-                        case (uint)EMP.FRAMETYPES.SIGNIN:
+                        case (uint)MIVOTO.FRAMETYPES.SIGNIN:
                         {
                             // Byte 5 of the sign-in frame selects the modem type. A sign-in frame
                             // shorter than six bytes throws here.
@@ -74,8 +72,8 @@ namespace ServiceTool
                             // Reset serial number
                             gui.setText(txtSerialNumber, "");
                             // Serial, subtype and extension board are reset to defaults here. They
-                            // are filled again only when the Serial, Subtype and
-                            // SubtypeExtensionBoard replies arrive through this same method.
+                            // are filled again only when the SerialNumber, ModemSubtype and
+                            // ExtBoardType replies arrive through this same method.
                             _modemInfo.SerialNumber = "";
 
                             _modemInfo.Subtype = ModemSubTypes.Quametec;
@@ -100,10 +98,10 @@ namespace ServiceTool
                             gui.setValue(ProgressBar,0);
                             break;
                         }
-                        case (uint)EMP.FRAMETYPES.ACK:  //only process data with payload; ack is processed by EMP protocol
-                        case (uint)EMP.FRAMETYPES.NACK: //only process data with payload; ack is processed by EMP protocol
+                        case (uint)MIVOTO.FRAMETYPES.ACK:  //only process data with payload; ack is processed by EMP protocol
+                        case (uint)MIVOTO.FRAMETYPES.NACK: //only process data with payload; ack is processed by EMP protocol
                             break;
-                        case (uint)EMP.FRAMETYPES.INFO:
+                        case (uint)MIVOTO.FRAMETYPES.INFO:
                         {
                             // Frames of three bytes or fewer carry no parameter ID. They only set
                             // DataReceivedAfterAck.
@@ -131,9 +129,9 @@ namespace ServiceTool
                                     {
                                         // Only blocks strictly between the two bounds are logged
                                         // by address. The bound IDs themselves are logged by name.
-                                        if ((paramID > (uint)Parameters.BaroLogBlock01) && (paramID < (uint)Parameters.BaroLogBlock30))
+                                        if ((paramID > (uint)Parameters.MainStatuslogStart) && (paramID < (uint)Parameters.MainStatuslogStartAddr))
                                             addCommunicationLog("Param: main status log received (start address: " + paramID.ToString() + ")");
-                                        else if ((paramID > (uint)Parameters.ExtensionBoardStatusLogBlock00) && (paramID < (uint)Parameters.ExtensionBoardStatusLogBlock07))
+                                        else if ((paramID > (uint)Parameters.ExtStatuslogStart) && (paramID < (uint)Parameters.ExtStatusLogStartAddr))
                                         {
                                             addCommunicationLog("Param: extensionboard status log received (start address: " + paramID.ToString() + ")");
                                         }
@@ -154,7 +152,7 @@ namespace ServiceTool
 
                                     switch (paramID)
                                     {
-                                        case (uint)Parameters.SubtypeExtensionBoard:
+                                        case (uint)Parameters.ExtBoardType:
                                             // The check counts as done whatever the answer is. A
                                             // non-zero data[3] means a board is present, which
                                             // shows the second logger panel and offers port 2 in
@@ -171,39 +169,39 @@ namespace ServiceTool
                                                 _modemInfo.ExtensionBoardPresent = false;
                                             }
                                             break;
-                                        case uint alarmParam when alarmParam >= (uint)Parameters.ExtensionBoardAlarmConfig && alarmParam <= (uint)Parameters.ExtensionBoardAlarmConfig + 32: //  cbExtensionBoardAlarmConfig:
+                                        case uint alarmParam when alarmParam >= (uint)Parameters.AlarmConfigBase && alarmParam <= (uint)Parameters.AlarmConfigBase + 32: //  cbExtensionBoardAlarmConfig:
                                             {
                                                 // The offset from the base ID picks the table entry
                                                 // at offset minus one. Base+1 fills entry 0, and
                                                 // base+32 fills entry 31.
-                                                uint paramNum2 = paramID - (uint)Parameters.ExtensionBoardAlarmConfig;
-                                                dspDisplays[(uint)DisplayIDs.ExtensionInterface].AlarmConfigTable[(int)paramNum2 - 1].LoggerPoort = data[3];
-                                                dspDisplays[(uint)DisplayIDs.ExtensionInterface].AlarmConfigTable[(int)paramNum2 - 1].Channel = data[4];
+                                                uint paramNum2 = paramID - (uint)Parameters.AlarmConfigBase;
+                                                dspDisplays[(uint)DisplayIndexes.AlarmConfig].AlarmConfigTable[(int)paramNum2 - 1].LoggerPoort = data[3];
+                                                dspDisplays[(uint)DisplayIndexes.AlarmConfig].AlarmConfigTable[(int)paramNum2 - 1].Channel = data[4];
                                                 // data[5] packs four one-bit flags: bit 0 is Type,
                                                 // bit 1 Richting, bit 2 Signalering and bit 3
                                                 // BaroCompensatie. For example, 0x0B gives 1, 1, 0,
                                                 // 1.
-                                                dspDisplays[(uint)DisplayIDs.ExtensionInterface].AlarmConfigTable[(int)paramNum2 - 1].Type = Convert.ToByte(data[5] & (1 << 0));
-                                                dspDisplays[(uint)DisplayIDs.ExtensionInterface].AlarmConfigTable[(int)paramNum2 - 1].Richting = Convert.ToByte((data[5] >> 1) & (1 << 0));
-                                                dspDisplays[(uint)DisplayIDs.ExtensionInterface].AlarmConfigTable[(int)paramNum2 - 1].Signalering = Convert.ToByte((data[5] >> 2) & (1 << 0));
-                                                dspDisplays[(uint)DisplayIDs.ExtensionInterface].AlarmConfigTable[(int)paramNum2 - 1].BaroCompensatie = Convert.ToByte((data[5] >> 3) & (1 << 0));
-                                                dspDisplays[(uint)DisplayIDs.ExtensionInterface].AlarmConfigTable[(int)paramNum2 - 1].LeesType = data[6];
-                                                dspDisplays[(uint)DisplayIDs.ExtensionInterface].AlarmConfigTable[(int)paramNum2 - 1].LeesChar = (char)data[7];
-                                                dspDisplays[(uint)DisplayIDs.ExtensionInterface].AlarmConfigTable[(int)paramNum2 - 1].LeesLengte = data[8];
+                                                dspDisplays[(uint)DisplayIndexes.AlarmConfig].AlarmConfigTable[(int)paramNum2 - 1].Type = Convert.ToByte(data[5] & (1 << 0));
+                                                dspDisplays[(uint)DisplayIndexes.AlarmConfig].AlarmConfigTable[(int)paramNum2 - 1].Richting = Convert.ToByte((data[5] >> 1) & (1 << 0));
+                                                dspDisplays[(uint)DisplayIndexes.AlarmConfig].AlarmConfigTable[(int)paramNum2 - 1].Signalering = Convert.ToByte((data[5] >> 2) & (1 << 0));
+                                                dspDisplays[(uint)DisplayIndexes.AlarmConfig].AlarmConfigTable[(int)paramNum2 - 1].BaroCompensatie = Convert.ToByte((data[5] >> 3) & (1 << 0));
+                                                dspDisplays[(uint)DisplayIndexes.AlarmConfig].AlarmConfigTable[(int)paramNum2 - 1].LeesType = data[6];
+                                                dspDisplays[(uint)DisplayIndexes.AlarmConfig].AlarmConfigTable[(int)paramNum2 - 1].LeesChar = (char)data[7];
+                                                dspDisplays[(uint)DisplayIndexes.AlarmConfig].AlarmConfigTable[(int)paramNum2 - 1].LeesLengte = data[8];
                                                 // Multi-byte fields arrive big-endian. Reverse()
                                                 // puts them into the little-endian order
                                                 // BitConverter expects on Windows, so bytes 00 00 01
                                                 // 2C read as 300. This entry needs a frame of at
                                                 // least 25 bytes, because the last float ends at
                                                 // data[24].
-                                                dspDisplays[(uint)DisplayIDs.ExtensionInterface].AlarmConfigTable[(int)paramNum2 - 1].Start = BitConverter.ToUInt32(data.Skip(9).Take(4).Reverse().ToArray(), 0);
-                                                dspDisplays[(uint)DisplayIDs.ExtensionInterface].AlarmConfigTable[(int)paramNum2 - 1].Interval = BitConverter.ToUInt32(data.Skip(13).Take(4).Reverse().ToArray(), 0);
-                                                dspDisplays[(uint)DisplayIDs.ExtensionInterface].AlarmConfigTable[(int)paramNum2 - 1].Limiet = BitConverter.ToSingle(data.Skip(17).Take(4).Reverse().ToArray(), 0);
-                                                dspDisplays[(uint)DisplayIDs.ExtensionInterface].AlarmConfigTable[(int)paramNum2 - 1].Hysterese = BitConverter.ToSingle(data.Skip(21).Take(4).Reverse().ToArray(), 0);
+                                                dspDisplays[(uint)DisplayIndexes.AlarmConfig].AlarmConfigTable[(int)paramNum2 - 1].Start = BitConverter.ToUInt32(data.Skip(9).Take(4).Reverse().ToArray(), 0);
+                                                dspDisplays[(uint)DisplayIndexes.AlarmConfig].AlarmConfigTable[(int)paramNum2 - 1].Interval = BitConverter.ToUInt32(data.Skip(13).Take(4).Reverse().ToArray(), 0);
+                                                dspDisplays[(uint)DisplayIndexes.AlarmConfig].AlarmConfigTable[(int)paramNum2 - 1].Limiet = BitConverter.ToSingle(data.Skip(17).Take(4).Reverse().ToArray(), 0);
+                                                dspDisplays[(uint)DisplayIndexes.AlarmConfig].AlarmConfigTable[(int)paramNum2 - 1].Hysterese = BitConverter.ToSingle(data.Skip(21).Take(4).Reverse().ToArray(), 0);
 
                                                 break;
                                             }
-                                        case (uint)Parameters.ExtInterfaceVoltage:
+                                        case (uint)Parameters.ExtPowerSupply:
                                             if (data.Length > 3)
                                             {
                                                 gui.setText(cmbExtInterfaceVoltage, Convert.ToInt32(data[3]).ToString());
@@ -225,7 +223,7 @@ namespace ServiceTool
                                                 gui.setSelectedIndex(cmbExtInterfaceType, 0);
                                             break;
 
-                                        case (uint)Parameters.Modem_ATResponse:
+                                        case (uint)Parameters.WirelessModuleRx:
                                             // The payload is decoded as ASCII. The console copy
                                             // collapses double line breaks, and the window
                                             // receives one append per "\r\n" line. The at handler
@@ -240,7 +238,7 @@ namespace ServiceTool
                                             if (at != null)
                                                 at.processInput(response);
                                             break;
-                                        case (uint)Parameters.LocalTime:
+                                        case (uint)Parameters.DateTime:
                                             // The modem time is a signed big-endian count of
                                             // seconds since 1970 in UTC. The DateTime built here
                                             // has Kind Unspecified, which ToLocalTime treats as
@@ -252,7 +250,7 @@ namespace ServiceTool
                                             gui.setText(lblModemTime, dtUTC.ToLocalTime().ToString());
 
                                             break;
-                                        case (uint)Parameters.PressureTemperature:
+                                        case (uint)Parameters.AirPressure:
                                             // The first four payload bytes are a big-endian signed
                                             // count of hundredths shown in °C, so 2150 becomes
                                             // "21.50". Despite its name, `result` holds this °C
@@ -276,20 +274,20 @@ namespace ServiceTool
                                             // text, and the Temperature row receives the °C text.
                                             // Single() throws if either row is missing or appears
                                             // twice in the Sensors table.
-                                            SettingsTableRow temperatureSettingsRow = dspDisplays[(int)DisplayIDs.Sensors].SettingsTable
+                                            SettingsTableRow temperatureSettingsRow = dspDisplays[(int)DisplayIndexes.ModemStatus].SettingsTable
                                            .Where(t => t.ID == Parameters.AirPressure).Single();
 
-                                            SettingsTableRow airPressureSettingsRow = dspDisplays[(int)DisplayIDs.Sensors].SettingsTable
+                                            SettingsTableRow airPressureSettingsRow = dspDisplays[(int)DisplayIndexes.ModemStatus].SettingsTable
                                             .Where(t => t.ID == Parameters.Temperature).Single();
                                             airPressureSettingsRow.Value = result;
                                             temperatureSettingsRow.Value = temperature;
                                             gui.setText(txtTemperature, result + "°C");
                                             gui.setText(txtPressure, temperature + " cmH2O");
 
-                                            refreshDisplay((uint)DisplayIDs.Sensors);
+                                            refreshDisplay((int)DisplayIndexes.ModemStatus);
                                             break;
 
-                                        case (uint)Parameters.Modem_Status:
+                                        case (uint)Parameters.ModemStatus:
                                             // Bits 0 to 16 each drive one checkbox, and higher
                                             // bits are ignored. Every box is set or cleared, so no
                                             // flag from an earlier status survives. For example,
@@ -314,7 +312,7 @@ namespace ServiceTool
                                             if (((uint)modem_status >> 16 & (uint)(1 << 0)) == (uint)(1 << 0)) gui.setChecked(cbAlarmError, true); else gui.setChecked(cbAlarmError, false);
                                             break;
 
-                                        case (uint)Parameters.Subtype:
+                                        case (uint)Parameters.ModemSubtype:
                                             if (data.Length > 3)
                                             {
                                                 byte result_index = 0;
@@ -336,19 +334,19 @@ namespace ServiceTool
                                                 _modemInfo.Subtype = ModemSubTypes.Quametec;
                                             }
                                             break;
-                                        case (uint)Parameters.GpsSetting:
+                                        case (uint)Parameters.GPS_Type:
                                             if (data.Length > 3)
                                             {
                                                 gui.setText(txtGpsType, Encoding.Default.GetString(data.Skip(3).ToArray()));
                                             }
                                             break;
-                                        case (uint)Parameters.GpsControl:
+                                        case (uint)Parameters.GPS_Control:
                                             if (data.Length > 3)
                                             {
                                                 gui.setSelectedIndex(cbGpsControl, data[3]);
                                             }
                                             break;
-                                        case (uint)Parameters.GpsState:
+                                        case (uint)Parameters.GPS_Status:
                                             if (data.Length > 3)
                                             {
                                                 // Bit 0 of data[3] means GPS on, and bit 1 means a
@@ -364,7 +362,7 @@ namespace ServiceTool
                                                     gui.setChecked(cbGpsFix, true);
                                             }
                                             break;
-                                        case (uint)Parameters.GpsTimeout:
+                                        case (uint)Parameters.GPS_FixTimeout:
                                             if (data.Length > 3)
                                             {
                                                 // The timeout is a signed big-endian 16-bit value
@@ -375,7 +373,7 @@ namespace ServiceTool
                                                 gui.setText(txtGpsTimeout, timeoutS);
                                             }
                                             break;
-                                        case (uint)Parameters.GpsValue:
+                                        case (uint)Parameters.GPS_Value:
                                             if (data.Length > 3)
                                             {
                                                 // The GPS text is decoded with the system ANSI code
@@ -385,7 +383,7 @@ namespace ServiceTool
                                                 gps.ParseLocation(Encoding.Default.GetString(data.Skip(3).ToArray()));
                                             }
                                             break;
-                                        case (uint)Parameters.RxGain:
+                                        case (uint)Parameters.RalrarexRxGain:
                                             try
                                             {
                                                 // The gain is a big-endian 16-bit value,
@@ -400,27 +398,27 @@ namespace ServiceTool
                                                 LOG.Error(string.Format("Exception: {0}\r\nStack: {1}", e.Message, e.StackTrace));
                                             }
                                             break;
-                                        case (uint)Parameters.Cert:
+                                        case (uint)Parameters.ExtSoftwareVersion:
                                             if(firmwareUpdater != null)
                                                 firmwareUpdater.addMessageReceived(paramID);
                                             break;
-                                        case (uint)Parameters.Serial:
+                                        case (uint)Parameters.SerialNumber:
                                             _modemInfo.SerialNumber = Encoding.ASCII.GetString(data, 3, rawDataLnght);
                                             gui.setText(txtSerialNumber, "SERIAL: " + _modemInfo.SerialNumber);
                                             new Thread(() => reset_serial()).Start();
                                             break;
 
-                                        case (uint)Parameters.Battery:
+                                        case (uint)Parameters.BatteryCapacity:
                                             gui.setText(txtBattery, data[3] + "%");
                                             break;
 
-                                        case (uint)Parameters.LoggerTimeout:
+                                        case (uint)Parameters.LoggerResponseTimeout:
                                             LoggerResponseTimeout = data[3];
                                             break;
-                                        case (uint)Parameters.LoggerRetries:
+                                        case (uint)Parameters.NofLoggerRetries:
                                             LoggerRetries = data[3];
                                             break;
-                                        case (uint)Parameters.ExtensionBoardNmbrPorts:
+                                        case (uint)Parameters.ExtNoLoggerPorts:
                                             int nmbrPorts = 0;
                                             // A byte always parses as decimal text, so NmbrPorts
                                             // becomes the byte value 0–255.
@@ -436,38 +434,38 @@ namespace ServiceTool
                                     {
                                         switch (paramID)
                                         {
-                                            case (uint)Parameters.Modem_Status:
+                                            case (uint)Parameters.ModemStatus:
                                                 ptest.ProductionTestMessage(data.Skip(3).Take(4).Reverse().ToArray(), paramID);
                                                 break;
                                             case 37:
                                             case 65:
                                                 ptest.ProductionTestMessage(data.Skip(3).Take(2).Reverse().ToArray(), paramID);
                                                 break;
-                                            case (uint)Parameters.PressureTemperature:
+                                            case (uint)Parameters.AirPressure:
                                                 
                                                 // The array order is display text, then the cmH2O
                                                 // value, then the °C value. Receivers index into it
                                                 // by position.
                                                 ptest.ProductionTestMessage(new object[] { result + " °C; " + temperature + " cmH2O", resultT, resulta }, paramID);
                                                 break;
-                                            case (uint)Parameters.Serial:
+                                            case (uint)Parameters.SerialNumber:
                                             case 4:
                                             case 52:
                                             case 53:
                                             case 54:
                                             case 55:
                                             case 64:
-                                            case (uint)Parameters.Cert:
+                                            case (uint)Parameters.ExtSoftwareVersion:
                                                 String serial = Encoding.ASCII.GetString(data, 3, rawDataLnght);
                                                 if (ptest != null)
                                                     ptest.ProductionTestMessage(serial, paramID);
                                                 break;
-                                            case (uint)Parameters.Subtype:
-                                            case (uint)Parameters.GpsState:
+                                            case (uint)Parameters.ModemSubtype:
+                                            case (uint)Parameters.GPS_Status:
                                                 if (ptest != null)
                                                     ptest.ProductionTestMessage((object)data[3], paramID);
                                                 break;
-                                            case (uint)Parameters.GpsValue:
+                                            case (uint)Parameters.GPS_Value:
                                                 if (ptest != null)
                                                     ptest.ProductionTestMessage(data, paramID);
                                                 break;
@@ -482,33 +480,33 @@ namespace ServiceTool
                                         {
                                             switch (paramID)
                                             {
-                                                case (uint)Parameters.Modem_Status:
+                                                case (uint)Parameters.ModemStatus:
                                                     this.frmTestConnection.ptest.ProductionTestMessage(data.Skip(3).Take(4).Reverse().ToArray(), paramID);
                                                     break;
                                                 case 37:
                                                 case 65:
                                                     this.frmTestConnection.ptest.ProductionTestMessage(data.Skip(3).Take(2).Reverse().ToArray(), paramID);
                                                     break;
-                                                case (uint)Parameters.PressureTemperature:
+                                                case (uint)Parameters.AirPressure:
 
                                                     this.frmTestConnection.ptest.ProductionTestMessage(new object[] { result + " °C; " + temperature + " cmH2O", resultT, resulta }, paramID);
                                                     break;
-                                                case (uint)Parameters.Serial:
+                                                case (uint)Parameters.SerialNumber:
                                                 case 4:
                                                 case 52:
                                                 case 53:
                                                 case 54:
                                                 case 55:
                                                 case 64:
-                                                case (uint)Parameters.Cert:
+                                                case (uint)Parameters.ExtSoftwareVersion:
                                                     String serial = Encoding.ASCII.GetString(data, 3, rawDataLnght);
                                                     this.frmTestConnection.ptest.ProductionTestMessage(serial, paramID);
                                                     break;
-                                                case (uint)Parameters.Subtype:
-                                                case (uint)Parameters.GpsState:
+                                                case (uint)Parameters.ModemSubtype:
+                                                case (uint)Parameters.GPS_Status:
                                                     this.frmTestConnection.ptest.ProductionTestMessage((object)data[3], paramID);
                                                     break;
-                                                case (uint)Parameters.GpsValue:
+                                                case (uint)Parameters.GPS_Value:
                                                     this.frmTestConnection.ptest.ProductionTestMessage(data, paramID);
                                                     break;
                                             }
@@ -526,7 +524,7 @@ namespace ServiceTool
 
                                     // The IMEI row is refreshed from the AT handler after every
                                     // successful INFO reply.
-                                    if (at != null) dspDisplays[(uint)DisplayIDs.ModemInfo].SettingsTable[(int)ModeminfoParameters.Imei].Value = at.imei;
+                                    if (at != null) dspDisplays[(uint)DisplayIndexes.ModemStatus].SettingsTable[(int)ModeminfoParameters.Imei].Value = at.imei;
                                     updateTables(data, length);
 
                                     // The transmit queue flag is cleared only after every consumer
@@ -541,11 +539,11 @@ namespace ServiceTool
                                         // ToString throws. The catch below then logs the numeric
                                         // ID instead.
                                         addCommunicationLog("Param: " + Enum.GetName(typeof(Parameters), paramID).ToString() + " NOT received (" + data[0].ToString("X2") + ")");
-                                        // A failed Subtype or SubtypeExtensionBoard read still
+                                        // A failed ModemSubtype or ExtBoardType read still
                                         // counts as a finished check with no extension board. Only
                                         // these two IDs clear IsTxMessageQueueSending on an error
                                         // reply.
-                                        if ((paramID == (uint)Parameters.SubtypeExtensionBoard) || (paramID == (uint)Parameters.Subtype))
+                                        if ((paramID == (uint)Parameters.ExtBoardType) || (paramID == (uint)Parameters.ModemSubtype))
                                         {
                                             ExtensionBoardCheckDone = true;
                                             _modemInfo.ExtensionBoardPresent = false;
@@ -578,7 +576,7 @@ namespace ServiceTool
                         }
                             break;
 
-                        case (uint)EMP.FRAMETYPES.WRITE_SETTINGS:
+                        case (uint)MIVOTO.FRAMETYPES.WRITE_SETTINGS:
                             {
                                 if (length > 2)
                                 {
@@ -599,15 +597,15 @@ namespace ServiceTool
                                         }
 
                                         // IDs below 5 are acknowledged without any follow-up.
-                                        // Other writes below AO_1, except Modem_Reset, are read
+                                        // Other writes below AO_1, except ExtUpdateCommand, are read
                                         // back by queuing the same ID. IDs 34 and 35 also re-read
                                         // Battery.
                                         if (paramID < 5) { }
-                                        else if ((paramID < (uint)Parameters.AO_1) && (paramID != (uint)Parameters.Modem_Reset)) // skip error counter message and reset
+                                        else if ((paramID < (uint)Parameters.AO_1) && (paramID != (uint)Parameters.ExtUpdateCommand)) // skip error counter message and reset
                                         {
                                             AddMessageToQueue(paramID);
 
-                                            if (paramID == 34 || paramID == 35) AddMessageToQueue((uint)Parameters.Battery);
+                                            if (paramID == 34 || paramID == 35) AddMessageToQueue((uint)Parameters.BatteryCapacity);
                                         }
                                         else if ((paramID >= (uint)Parameters.CertificateUpload)
                                             && (paramID <= (uint)Parameters.CertificateUploadFail)) //Certificate
@@ -615,7 +613,7 @@ namespace ServiceTool
                                             if (firmwareUpdater != null)
                                                 firmwareUpdater.addMessageReceived(paramID);
                                         }
-                                        else if((paramID >= (uint)Parameters.FirmwareUpdate) && (paramID <= (uint)Parameters.FirmwareUpgradeResult)) //Bootloader
+                                        else if((paramID >= (uint)Parameters.FirmwareUpdateEXTSegment0) && (paramID <= (uint)Parameters.FirmwareUpdateImageCRC)) //Bootloader
                                         {
                                             if (firmwareUpdater != null)
                                                 firmwareUpdater.addMessageReceived(paramID);
@@ -673,10 +671,10 @@ namespace ServiceTool
                                 DataReceivedAfterAck = true;
                                 break;
                             }
-                        case (uint)EMP.FRAMETYPES.WRITE_INTERFACE:
+                        case (uint)MIVOTO.FRAMETYPES.WRITE_INTERFACE:
                             break;
 
-                        case (uint)EMP.FRAMETYPES.DATA:
+                        case (uint)MIVOTO.FRAMETYPES.DATA:
                             // Data received
                             bool ackSend = false;
 

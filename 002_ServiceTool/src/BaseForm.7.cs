@@ -11,7 +11,7 @@ namespace ServiceTool
     {
         private void reset_serial()
         {
-            ProductionTest pt = new ProductionTest(this);
+            ProductionTestNS.ProductionTest pt = new ProductionTestNS.ProductionTest(this);
             if (pt.checkSerialExist(_modemInfo.SerialNumber))
             {
                 // Runs only when the serial already exists and the user confirms; otherwise

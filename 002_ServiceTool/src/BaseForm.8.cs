@@ -6,7 +6,6 @@ using System.IO;
 using System.Windows.Forms;
 
 using ServiceTool.Properties;
-using static ServiceTool.QLogs;
 
 namespace ServiceTool
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using ZintNetLib;
 using System.Drawing.Printing;
 
 using System.Net.Sockets;
@@ -21,7 +20,7 @@ namespace ServiceTool
             private string Name;
             private int Value;
 
-            public Item(string name, int value)
+            public Item(string name, int value = 0)
             {
                 Name = name;
                 Value = value;
@@ -41,6 +40,14 @@ namespace ServiceTool
             GDTS,
             Prime,
             Unknown
+        }
+
+        /// <summary>
+        /// Row indexes of the Modem status table (ModemStatusSettings); row 1 is labelled IMEI.
+        /// </summary>
+        public enum ModeminfoParameters
+        {
+            Imei = 1
         }
 
         public enum ModemSubTypes : int

@@ -216,7 +216,7 @@ namespace ServiceTool
         private Display[] dspDisplays = new Display[13];
         public int ActiveDisplay = 0;
 
-        private EMP.EMP_AL EMP_ApplicationLayer = new EMP.EMP_AL();
+        private MIVOTO.EMP_AL EMP_ApplicationLayer = new MIVOTO.EMP_AL();
 
         //Message queue
         public List<ModemMessage> TxMessageQueue = new List<ModemMessage>();
@@ -342,15 +342,15 @@ namespace ServiceTool
 
                 for (int i = 0; i < dspDisplays.Length; i++)
                 {
-                    if (i == (int)DisplayIndex.ModemStatus)
+                    if (i == (int)DisplayIndexes.ModemStatus)
                         dspDisplays[i] = new Display(i, ModemStatusSettings);
-                    else if (i == (int)DisplayIndex.ConnectionSettings)
+                    else if (i == (int)DisplayIndexes.ConnectionSettings)
                         dspDisplays[i] = new Display(i, ConnectionSettings);
-                    else if (i == (int)DisplayIndex.AlarmSettings)
+                    else if (i == (int)DisplayIndexes.AlarmConfig)
                         dspDisplays[i] = new Display(i, AlarmSettings, null, null, AlarmConfigTable);
-                    else if (i == (int)DisplayIndex.MessageLog)
+                    else if (i == (int)DisplayIndexes.LogMessages)
                         dspDisplays[i] = new Display(i, null, LogMessages);
-                    else if (i == (int)DisplayIndex.BaroLog)
+                    else if (i == (int)DisplayIndexes.BaroLogging)
                         dspDisplays[i] = new Display(i, null, null, BaroLog);
                     else
                         dspDisplays[i] = new Display(i);
@@ -366,7 +366,7 @@ namespace ServiceTool
                     #region "Dashboard"
 
                     // if dashboard
-                    if (i == (int)DisplayIndex.Dashboard)
+                    if (i == (int)DisplayIndexes.Dashboard)
                     {
                         dspDisplays[i].Text = "Dashboard";
 
@@ -567,7 +567,7 @@ namespace ServiceTool
                         cmbExtInterfaceType.Left = 5;
                         foreach (ExtInterfaceTypes item in Enum.GetValues(typeof(ExtInterfaceTypes)))
                             cmbExtInterfaceType.Items.Add(new Item(item.ToString().Replace('_', '-')));
-                        cmbExtInterfaceType.SelectedIndex = (int)ExtInterfaceTypes.None;
+                        cmbExtInterfaceType.SelectedIndex = (int)ExtInterfaceTypes.none;
                         cmbExtInterfaceType.DropDownStyle = ComboBoxStyle.DropDownList;
 
                         // external interface voltage
@@ -624,7 +624,7 @@ namespace ServiceTool
 
                     #region "Modem status"
                     // if modem status
-                    else if (i == (int)DisplayIndex.ModemStatus)
+                    else if (i == (int)DisplayIndexes.ModemStatus)
                     {
                         int ButtonTop = 560;
 
@@ -697,7 +697,7 @@ namespace ServiceTool
 
                     #region "Logegers"
                     // if logger info
-                    else if (i == (int)DisplayIndex.LoggerInfo)
+                    else if (i == (int)DisplayIndexes.LoggerStatus)
                     {
                         dspDisplays[i].Text = "Logger status";
                         int Panel_height = 170;
@@ -851,7 +851,7 @@ namespace ServiceTool
 
                     #region "Communication settings"
                     // if connection settings
-                    else if (i == (int)DisplayIndex.ConnectionSettings)
+                    else if (i == (int)DisplayIndexes.ConnectionSettings)
                     {
                         dspDisplays[i].Text = "Connection settings";
 
@@ -899,7 +899,7 @@ namespace ServiceTool
 
                     #region "Alarm config"
                     // if alarm configuration
-                    else if (i == (int)DisplayIndex.AlarmSettings)
+                    else if (i == (int)DisplayIndexes.AlarmConfig)
                     {
                         dspDisplays[i].Text = "Alarm configuration";
 
@@ -928,7 +928,7 @@ namespace ServiceTool
 
                     #region "Log messages"
                     // if log messages
-                    else if (i == (int)DisplayIndex.MessageLog)
+                    else if (i == (int)DisplayIndexes.LogMessages)
                     {
                         dspDisplays[i].Text = "Log messages";
 
@@ -1009,8 +1009,8 @@ namespace ServiceTool
                         this.cmbLogBoardSelection.Width = 310;
                         this.cmbLogBoardSelection.Top = this.btnReadLogMessages.Top - 30;
                         this.cmbLogBoardSelection.Left = this.btnEraseLogMessages.Left;
-                        this.cmbLogBoardSelection.Items.Add(new Item("Main Log", (int)LogSelection.Main));
-                        this.cmbLogBoardSelection.Items.Add(new Item("Extension Log", (int)LogSelection.Extension));
+                        this.cmbLogBoardSelection.Items.Add(new Item("Main Log", (int)ServiceTool.ModemLog.ModemStatusLog.STATUSLOG_BOARD.MAINBOARD));
+                        this.cmbLogBoardSelection.Items.Add(new Item("Extension Log", (int)ServiceTool.ModemLog.ModemStatusLog.STATUSLOG_BOARD.EXTENSIONBOARD));
                         this.cmbLogBoardSelection.SelectedIndex = 0;
                         this.cmbLogBoardSelection.DropDownStyle = ComboBoxStyle.DropDownList;
 
@@ -1034,7 +1034,7 @@ namespace ServiceTool
 
                     #region "Baro log"
                     // if baro log
-                    else if (i == (int)DisplayIndex.BaroLog)
+                    else if (i == (int)DisplayIndexes.BaroLogging)
                     {
                         dspDisplays[i].Text = "Baro log";
 
@@ -1074,7 +1074,7 @@ namespace ServiceTool
 
                     #region "AT commands"
                     // if AT commands
-                    else if (i == (int)DisplayIndex.At)
+                    else if (i == (int)DisplayIndexes.DirectATcommands)
                     {
                         dspDisplays[i].Text = "Direct AT-Commands";
 
@@ -1156,7 +1156,7 @@ namespace ServiceTool
                     #region "Custom commands"
                     // if custom commands
 
-                    else if (i == (int)DisplayIndex.Custom)
+                    else if (i == (int)DisplayIndexes.CustomSettings)
                     {
                         dspDisplays[i].Text = "Custom settings";
                         // titel
@@ -1278,7 +1278,7 @@ namespace ServiceTool
 
                     #region "Logger test"
                     // Logger test
-                    else if (i == (int)DisplayIndex.LoggerTest)
+                    else if (i == (int)DisplayIndexes.LoggerTest)
                     {
                         dspDisplays[i].Text = "Logger test";
                         int ControlSpace = 24;
@@ -1422,7 +1422,7 @@ namespace ServiceTool
 
                     #region "Production test"
 
-                    else if (i == (int)DisplayIndex.Production)
+                    else if (i == (int)DisplayIndexes.ProductionTest)
                     {
                         dspDisplays[i].Text = "Production test";
 
@@ -1820,7 +1820,7 @@ namespace ServiceTool
                     #endregion
 
                     #region "label printser"
-                    else if (i == (int)DisplayIndex.Printing)
+                    else if (i == (int)DisplayIndexes.Print)
                     {
                         dspDisplays[i].Text = "sticker printing";
                         Label Sicker_serial = new Label();
@@ -1971,7 +1971,7 @@ namespace ServiceTool
 
                     #region "LTE Test"
 
-                    else if (i == (int)DisplayIndex.LTE)
+                    else if (i == (int)DisplayIndexes.ModemConfigInfo)
                     {
                         dspDisplays[i].Text = "LTE Test";
 
@@ -2097,11 +2097,11 @@ namespace ServiceTool
 
 
                 // remove unnecessary tabpages
-                tabControlDisplay.TabPages.Remove(dspDisplays[(int)DisplayIndex.Printing]);
-                tabControlDisplay.TabPages.Remove(dspDisplays[(int)DisplayIndex.Production]);
-                tabControlDisplay.TabPages.Remove(dspDisplays[(int)DisplayIndex.Custom]);
-                tabControlDisplay.TabPages.Remove(dspDisplays[(int)DisplayIndex.At]);
-                tabControlDisplay.TabPages.Remove(dspDisplays[(int)DisplayIndex.LTE]);
+                tabControlDisplay.TabPages.Remove(dspDisplays[(int)DisplayIndexes.Print]);
+                tabControlDisplay.TabPages.Remove(dspDisplays[(int)DisplayIndexes.ProductionTest]);
+                tabControlDisplay.TabPages.Remove(dspDisplays[(int)DisplayIndexes.CustomSettings]);
+                tabControlDisplay.TabPages.Remove(dspDisplays[(int)DisplayIndexes.DirectATcommands]);
+                tabControlDisplay.TabPages.Remove(dspDisplays[(int)DisplayIndexes.ModemConfigInfo]);
             }
             catch (Exception ex)
             {

@@ -5,7 +5,6 @@ using ServiceTool.GUI_interactions;
 
 using System.Drawing.Printing;
 
-using ATLibrary.model.chart;
 using ServiceTool.ATControl;
 
 namespace ServiceTool

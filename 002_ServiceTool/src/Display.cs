@@ -30,7 +30,7 @@ namespace ServiceTool
         /// If table is non-null, logMessages is ignored; both grids use the SettingsView field, so
         /// at most one of them is built.
         /// </summary>
-        public Display(int displayNumber, List<SettingsTableRow> table, List<LogMessagesTableRow> logMessages, List<BaroLogTableRow> baroLog, List<AlarmTableRow> alarmTable)
+        public Display(int displayNumber, List<SettingsTableRow> table = null, List<LogMessagesTableRow> logMessages = null, List<BaroLogTableRow> baroLog = null, List<AlarmTableRow> alarmTable = null)
         {
             // Vertical offset for the baro log grid. It is 100 when the settings grid is built and
             // 0 otherwise. For example, with settings the baro grid gets Top 110 and Height 400;

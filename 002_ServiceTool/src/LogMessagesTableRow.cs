@@ -8,6 +8,10 @@ namespace ServiceTool
         public int Type { get; set; }
         public string RecordType { get; set; }
         public string Message { get; set; }
+        /// <summary>
+        /// Record number in the log file, from 1; the log tab's filter boxes select a range of it.
+        /// </summary>
+        public int Index { get; set; }
         public LogMessagesTableRow(DateTime timestamp, int type, int recordType, string message)
         {
             Timestamp = timestamp;

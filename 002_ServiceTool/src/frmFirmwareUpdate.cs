@@ -185,7 +185,7 @@ namespace ServiceTool
 
             // The CRC covers the whole file in one pass, starting from zero. It is sent after the
             // last block.
-            EMP.CRC_CITT crc_citt = new EMP.CRC_CITT(EMP.InitialCrcValue.Zeros);
+            MIVOTO.CRC_CITT crc_citt = new MIVOTO.CRC_CITT(MIVOTO.InitialCrcValue.Zeros);
 
             FirmwareCRC = crc_citt.ComputeChecksum(Buffer, 0, (int)FileSize);
 

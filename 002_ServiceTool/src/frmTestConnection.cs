@@ -22,7 +22,7 @@ namespace ServiceTool
 
         BaseForm _BaseForm;
         public bool testRun = false;
-        public ProductionTest ptest;
+        public ProductionTestNS.ProductionTest ptest;
         private IContainer components = null;
         private Label label1;
         private PictureBox pbNetworkCheck;
@@ -58,7 +58,7 @@ namespace ServiceTool
             // Set before the test starts so the flag is already true when the first callback
             // arrives.
             testRun = true;
-            ptest = new ProductionTest(_BaseForm);
+            ptest = new ProductionTestNS.ProductionTest(_BaseForm);
             ptest.startSimTest(SerialNumber, Type, ExtensionboardPresent, ModemSubtype, WriteResultGUI);
 
 
@@ -71,7 +71,7 @@ namespace ServiceTool
         /// stops the test, marks the failing stage and closes the dialog. The end of the whole test
         /// is recognised only by the exact log text, not by a result value.
         /// </summary>
-        private void WriteResultGUI(int panel, ProductionTest.ProductionTestResult succeed, string message, string message_log, int progress_value)
+        private void WriteResultGUI(int panel, ProductionTestNS.ProductionTest.ProductionTestResult succeed, string message, string message_log, int progress_value)
         {
             // The callback may arrive on a worker thread, so control access is marshalled to the
             // UI thread.
@@ -79,7 +79,7 @@ namespace ServiceTool
             {
                 this.Invoke(new MethodInvoker(() =>
                 {
-                    if (succeed == ProductionTest.ProductionTestResult.success)
+                    if (succeed == ProductionTestNS.ProductionTest.ProductionTestResult.success)
                     {
                         if (panel == PanelNetworkCheck)
                         {
@@ -98,7 +98,7 @@ namespace ServiceTool
                             pbBOcheck.Image = ServiceTool.Properties.Resources.ic_pass;
                         }
                     }
-                    else if (succeed == ProductionTest.ProductionTestResult.fail)
+                    else if (succeed == ProductionTestNS.ProductionTest.ProductionTestResult.fail)
                     {
                         ptest.abort();
 
@@ -133,7 +133,7 @@ namespace ServiceTool
             }
             else
             {
-                if (succeed == ProductionTest.ProductionTestResult.success)
+                if (succeed == ProductionTestNS.ProductionTest.ProductionTestResult.success)
                 {
                     if (panel == PanelNetworkCheck)
                     {
@@ -150,7 +150,7 @@ namespace ServiceTool
                         pbBOcheck.Image = ServiceTool.Properties.Resources.ic_pass;
                     }
                 }
-                else if (succeed == ProductionTest.ProductionTestResult.fail)
+                else if (succeed == ProductionTestNS.ProductionTest.ProductionTestResult.fail)
                 {
                     ptest.abort();
                     if (panel == PanelNetworkCheck)

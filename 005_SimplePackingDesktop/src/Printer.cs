@@ -394,7 +394,7 @@ namespace SimplePackingDesktop
 			else if (barcodeLabelItem.Type == "EAN128")
 			{
 				barcodeSymbology = ZintNet.Symbology.BARCODE_CODE128;
-				barcodeData = Utils.MakeValueForZintNetLib(barcodeLabelItem.Value);
+				barcodeData = BarcodeUtils.MakeValueForZintNetLib(barcodeLabelItem.Value);
 
 				barcode.EncodingMode = ZintNet.EncodingMode.GS1_MODE_ENCODING;
 				barcode.CompositeMode = ZintNet.CompositeMode.CC_NONE;
@@ -403,7 +403,7 @@ namespace SimplePackingDesktop
 			else if (barcodeLabelItem.Type == "RSS14E")
 			{
 				barcodeSymbology = ZintNet.Symbology.BARCODE_RSS14;
-				barcodeData = Utils.MakeValueForZintNetLib(barcodeLabelItem.Value);
+				barcodeData = BarcodeUtils.MakeValueForZintNetLib(barcodeLabelItem.Value);
 
 				barcode.CompositeMode = ZintNet.CompositeMode.CC_NONE;
 				barcode.CompositeMessage = string.Empty;
@@ -411,7 +411,7 @@ namespace SimplePackingDesktop
 			else if (barcodeLabelItem.Type == "RSS14ES")
 			{
 				barcodeSymbology = ZintNet.Symbology.BARCODE_RSS_EXP;
-				barcodeData = Utils.MakeValueForZintNetLib(barcodeLabelItem.Value);
+				barcodeData = BarcodeUtils.MakeValueForZintNetLib(barcodeLabelItem.Value);
 
 				barcode.DatabarExpandedSegments = barcodeLabelItem.BarcodeAdvanced.SegmentsPerRow.Value;
 				barcode.CompositeMode = ZintNet.CompositeMode.CC_NONE;

@@ -281,7 +281,7 @@ namespace SimplePackingDesktop
             if(Settings.Instance.CheckUpdates)
             {
                 // получить адрес заголовка
-                var updateUriStr = $"https://updates.example/check_spd_version.php?from={System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString(3)}&channel={Settings.Instance.UpdateChannel}";
+                var updateUriStr = $"{Settings.Instance.UpdateCheckUri}?from={System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString(3)}&channel={Settings.Instance.UpdateChannel}";
 
                 // выполняем асинхронно задачу
                 Task.Factory.StartNew(() => CheckForUpdates(updateUriStr))
@@ -495,6 +495,13 @@ namespace SimplePackingDesktop
 
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
+            // An exception left in a screen's handler shows the error dialog and the program goes
+            // on (Quit ends it), as .NET does by itself. Mono would end the program there.
+            Application.ThreadException += (sender, e) =>
+            {
+                if (new ThreadExceptionDialog(e.Exception).ShowDialog() == DialogResult.Abort)
+                    Application.Exit();
+            };
             Application.Run(new MainForm());
         }
     }
@@ -518,6 +525,7 @@ namespace SimplePackingDesktop
         public const string FastBoxClosingName = "FastBoxClosing";
         public const string FastPalletClosingName = "FastPalletClosing";
         public const string AskNumberOfCopiesName = "AskNumberOfCopies";
+        public const string UpdateCheckUriName = "UpdateCheckUri";
 
         public bool SaveCounters
         {
@@ -651,6 +659,22 @@ namespace SimplePackingDesktop
             get { int res;  int.TryParse(Instance["UpdateChannel"] ?? "0", out res); return res; }
             set { Instance["UpdateChannel"] = value.ToString(System.Globalization.CultureInfo.CurrentCulture); OnPropertyChanged("UpdateChannel", value); }
         } // канал обновления
+
+        public string UpdateCheckUri
+        {
+            get
+            {
+                var res = Instance[UpdateCheckUriName];
+                if (string.IsNullOrWhiteSpace(res))
+                {
+                    res = "https://updates.example/check_spd_version.php";
+                    Instance[UpdateCheckUriName] = res;
+                    OnPropertyChanged(UpdateCheckUriName, res);
+                }
+                return res;
+            }
+            set { Instance[UpdateCheckUriName] = value; OnPropertyChanged(UpdateCheckUriName, value); }
+        } // адрес проверки обновлений
 
         public bool IsUseScanner
         {

@@ -113,6 +113,14 @@ namespace ServiceTool.MIVOTO
         }
 
 
+        /// <summary>
+        /// Frame type of the sign-out control frame, whose one byte is a SignOutTypes value.
+        /// </summary>
+        public enum Payloadtype : uint
+        {
+            CONTROL = 2
+        }
+
         public delegate void DataReadyEventHandler(byte[] data, uint length, bool status,uint frameType, uint port, string modemSerial);
         public event DataReadyEventHandler DataReady;
    

@@ -17,14 +17,14 @@ namespace ServiceTool.MIVOTO
         //Constructor
         public EMP_SL()
         {
-            EMP_TransportLayer.DataReady += new EMP_TL.DataReadyEventHandler(SDUReady);
+            EMP_TransportLayer.DataReady += new MIVOTO_TL.DataReadyEventHandler(SDUReady);
         }
 
         public uint txSequenceNumber = 0;
 
         List<byte> rxBuffer = new List<byte>();
 
-        public EMP_TL EMP_TransportLayer = new EMP_TL();
+        public MIVOTO_TL EMP_TransportLayer = new MIVOTO_TL();
 
 
         void SDUReady(byte[] data, uint length)
@@ -212,7 +212,7 @@ namespace ServiceTool.MIVOTO
 
         public void EMP_StartConnection(object sender, System.ComponentModel.DoWorkEventArgs e)
         {
-            EMP_TransportLayer.EMP_StartConnection(sender, e);
+            EMP_TransportLayer.MIVOTO_StartConnection(sender, e);
         }
 
 

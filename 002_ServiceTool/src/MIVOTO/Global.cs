@@ -16,6 +16,21 @@ namespace ServiceTool.MIVOTO
         TRUE,
         TIMEOUT
     }
+
+    /// <summary>
+    /// Application-layer frame types (byte 2). A reply carries the type of its request: 3 read,
+    /// 4 write, 7 logger message. The modem starts a session with SIGNIN.
+    /// </summary>
+    public enum FRAMETYPES : uint
+    {
+        SIGNIN = 1,
+        INFO = 3,
+        WRITE_SETTINGS = 4,
+        ACK = 5,
+        NACK = 6,
+        DATA = 7,
+        WRITE_INTERFACE = 8
+    }
 }
 
 namespace ServiceTool
@@ -185,8 +200,69 @@ namespace ServiceTool
         /// <summary>
         /// Other takes 0xff01, one past FirmwareUpdateImageCRC.
         /// </summary>
-        Other
+        Other,
 
+        /// <summary>
+        /// A write reply for an ID below AO_1 (analog output 1) makes the tool read the ID back.
+        /// The command IDs that follow lie above it, so their write replies go to their own
+        /// handlers.
+        /// </summary>
+        AO_1 = 0xb500,
+        ExtensionBoardSearchMasterLocal = 0xb600,
+        ExtensionBoardSearchMasterPeer,
+        CertificateUpload = 0xfd00,
+        CertificateUploadFail,
+        Fwv2_FwUpdate = 0xff02
+    }
+
+    /// <summary>
+    /// Wireless-module IDs of the AT tunnel: module power (1 on, 0 off), the AT text written to
+    /// the module, and the module's reply read back. The same IDs as Settings.NavAddr.WaveColumn,
+    /// WaveCommand and WaveResult.
+    /// </summary>
+    public static class CYRF_MESSAGE_TYPE
+    {
+        public const uint MSG_MODEMPOWER = (uint)Parameters.WirelessModuleDirectAccess;
+        public const uint MSG_CYRW = (uint)Parameters.WirelessModuleTx;
+        public const uint MSG_FORCERX = (uint)Parameters.WirelessModuleRx;
+    }
+
+    /// <summary>
+    /// Message IDs the production test sends and waits for. Modem requests use the parameter IDs,
+    /// so a reply comes back under the same ID. Logger replies are known by their first byte
+    /// (the Ralrarex reply letter), and the network state by the AT stage that reports it.
+    /// </summary>
+    public static class base_sdk
+    {
+        public enum SDK_Message_id : uint
+        {
+            SDK_MESSAGE_ID_SERIAL_NUMBER = (uint)Parameters.SerialNumber,
+            SDK_MESSAGE_ID_GET_APP_PROG_VER = (uint)Parameters.SoftwareVersion,
+            SDK_MESSAGE_ID_GET_IO_STATUS = (uint)Parameters.ModemStatus,
+            SDK_MESSAGE_ID_AIR_PRESS_GET = (uint)Parameters.AirPressure,
+            SDK_MESSAGE_ID_MODEM_SUBTYPE = (uint)Parameters.ModemSubtype,
+            SDK_MESSAGE_ID_GET_POWER_ADC = (uint)Parameters.CurrentMeasuring,
+            SDK_MESSAGE_ID_WRITE_APNADDR = (uint)Parameters.APNaddress,
+            SDK_MESSAGE_ID_WRITE_APNUSER = (uint)Parameters.APNuser,
+            SDK_MESSAGE_ID_WRITE_APNPASS = (uint)Parameters.APNpassword,
+            SDK_MESSAGE_ID_WRITE_PINCODE = (uint)Parameters.Pincode,
+            SDK_MESSAGE_ID_WRITE_BACKOFFICE_ADDRESS = (uint)Parameters.BackofficeAddress,
+            SDK_MESSAGE_ID_WRITE_BACKOFFICE_PORT = (uint)Parameters.TcpPortNumber,
+            SDK_MESSAGE_ID_GET_ALERT = (uint)Parameters.AlarmEnable,
+            SDK_MESSAGE_ID_GPS_EXT_BOARD_FW = (uint)Parameters.ExtSoftwareVersion,
+            SDK_MESSAGE_ID_GPS_LOGGER_TYPE = (uint)Parameters.ExtInterfaceType,
+            SDK_MESSAGE_ID_GPS_INTERFACE_MODE = (uint)Parameters.ExtPowerSupply,
+            SDK_MESSAGE_ID_ENABLE_GPS = (uint)Parameters.GPS_Control,
+            SDK_MESSAGE_ID_GPS_EASYFIX_STATUS = (uint)Parameters.GPS_Status,
+            SDK_MESSAGE_ID_GET_GPS_EASYFIX_DATA = (uint)Parameters.GPS_FixTimeout,
+            SDK_MESSAGE_ID_GPS_EASYFIX_LOCATION = (uint)Parameters.GPS_Value,
+            SDK_MESSAGE_ID_SERVICETOOL_GSM_NET_STATUS_UPDATE = (uint)ATControl.AT_Control.signalstrength_messages.NETWORK_REGISTRATION,
+            SDK_MESSAGE_ID_POWER_IDENTIFICATION = 'F',  // serial reply "F24"
+            SDK_MESSAGE_ID_LOGGER = 0x83,               // SDI-12 (RALRAREX) reply
+            SDK_MESSAGE_ID_GPS_ANALOG = 'S',            // sample rate reply
+            SDK_MESSAGE_ID_GPS_POWER_MODE = 'E',        // stop reply
+            SDK_MESSAGE_ID_SDI12_TEST = 'B'             // start reply
+        }
     }
 
     public enum ParameterTypes

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 
-using ServiceTool.Configuration;
-using ServiceTool.CSV;
 
 namespace ServiceTool.ModemLog
 {

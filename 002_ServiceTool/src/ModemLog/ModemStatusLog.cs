@@ -319,7 +319,7 @@ namespace ServiceTool.ModemLog
                 try
                 {
                     string[] s = log[i].Split(';');
-                    r[i - 1] = new LogMessagesTableRow(DateTime.Parse(s[0]), int.Parse(s[1]), int.Parse(s[2]), s[3].Replace("[newline]", Environment.NewLine));
+                    r[i - 1] = new LogMessagesTableRow(DateTime.Parse(s[0]), int.Parse(s[1]), int.Parse(s[2]), s[3].Replace("[newline]", Environment.NewLine)) { Index = i };
                 }
                 catch { }
             }

@@ -301,7 +301,7 @@ namespace ServiceTool.ProductionTestNS
         /// the new message is dropped, even if the slot frees during the fifth sleep, because count
         /// has then reached 5.
         /// </summary>
-        public void ProductionTestMessage(object data, uint type, int port)
+        public void ProductionTestMessage(object data, uint type, int port = 0)
         {
             if (!test_settings.running)
                 return;

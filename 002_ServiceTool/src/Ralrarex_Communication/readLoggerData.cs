@@ -4,7 +4,7 @@ using System.Text;
 using System.Windows.Forms;
 
 
-using Ralrarex;
+using static ServiceTool.Ralrarex_Communication.Ralrarex;
 using ServiceTool;
 using ServiceTool.FileHandling;
 

@@ -156,7 +156,7 @@ namespace SimplePackingDesktop.Controls
                     , "Маркировка", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.No) return;
 
                 // Demo mode is decided before the project loads because NextInit passes it to the
-                // Printer as useMock.
+                // Printer as isDemoMode.
                 m_isDemoMode = true;
                 tbProjectName.ForeColor = (m_isDemoMode ? Color.Red : Color.Green);
                 lblDemo.Visible = m_isDemoMode;
@@ -168,7 +168,7 @@ namespace SimplePackingDesktop.Controls
                 m_journal = new Journal(m_project);
                 m_journalWriter = new JournalWriter(Settings.Instance.MagazinFileName, m_journal);
 
-                string stateFileName = Path.Combine(Common.Utils.SPDDir, "state.xml");
+                string stateFileName = Path.Combine(Utils.SPDDir, "state.xml");
                 // Counters are persisted only when SaveCounters is on. Every later SaveState call
                 // is null-conditional for that reason.
                 m_stateSaver = (Settings.Instance.SaveCounters ? new StateSaver(m_project, stateFileName) : null);
@@ -613,8 +613,8 @@ namespace SimplePackingDesktop.Controls
                 cbOperators.DataSource = m_operators;
             }
 
-            // Demo mode prints through a mock printer.
-            m_printer = new Printer(m_project, useMock: m_isDemoMode);
+            // Demo mode prints barcodes as text.
+            m_printer = new Printer(m_project, isDemoMode: m_isDemoMode);
 
             #region Init Scanner
 

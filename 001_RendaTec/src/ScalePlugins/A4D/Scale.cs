@@ -53,14 +53,9 @@ namespace RendaTec.ScalePlugins.A4D
                     {
                         nRead += m_source.Read(bufRes, nRead, 2 - nRead);
                     }
-                    // The two bytes are read little-endian as a signed 16-bit count, and bit 15 is
-                    // the top bit of the second byte. When that bit is set the value is already
-                    // negative, so flipping the sign gives a positive result.
+                    // The two bytes are read little-endian as a signed 16-bit count, so the top bit of
+                    // the second byte already gives the sign.
                     weight = BitConverter.ToInt16(bufRes, 0);
-                    if (GetBiteValue(bufRes, 15))
-                    {
-                        weight *= -1;
-                    }
                 }
                 catch (TimeoutException)
                 {

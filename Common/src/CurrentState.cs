@@ -1,0 +1,13 @@
+namespace Common
+{
+    /// <summary>
+    /// State of a batch print run.
+    /// </summary>
+    public enum CurrentState
+    {
+        Stopped,
+        Printing,
+        Stopping,
+        Aborting,
+    }
+}
