@@ -135,7 +135,7 @@ namespace Tests
                 }
                 finally
                 {
-                    scale.SetStream(null);
+                    Stop(scale, device);
                 }
             }
         }
@@ -164,9 +164,22 @@ namespace Tests
                 }
                 finally
                 {
-                    scale.SetStream(null);
+                    Stop(scale, line);
                 }
             }
+        }
+
+        /// <summary>
+        /// Closes the line first, so that the driver's thread ends on it and SetStream(null) finds no
+        /// thread to abort (Mono 6.8 now and then dies raising the ThreadAbortException).
+        /// </summary>
+        private static void Stop(IScale scale, Stream line)
+        {
+            line.Dispose();
+            var thread = scale.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .Where(f => f.FieldType == typeof(Thread)).Select(f => (Thread)f.GetValue(scale)).FirstOrDefault();
+            WaitUntil(() => thread == null || !thread.IsAlive, 2000);
+            scale.SetStream(null);
         }
 
         /// <summary>

@@ -81,12 +81,14 @@ namespace SimplePackingDesktop
 
 					byte[] array = this.ImageToByteArray(bitmap);
 					byte[,] bytes = new byte[bitmap.Height, bitmap.Width];
+					// The pixels begin where the file header says (bfOffBits, bytes 10-13).
+					int pixelOffset = BitConverter.ToInt32(array, 10);
 
 					for (int i = 0; i < bitmap.Height; ++i)
 					{
 						for (int j = 0, k = 0; j < bitmap.Width; ++j, k += 4)
 						{
-							int index = i * paddedWidth + k;
+							int index = pixelOffset + i * paddedWidth + k;
 
 							bytes[i, j] = (byte)~array[index];
 						}

@@ -18,6 +18,20 @@ static class SpdApp
     public static string SpdDir => Path.Combine(DataHome, "SimplePackingDesktop");
     static readonly Assembly App = typeof(MainForm).Assembly;
 
+    /// <summary>
+    /// Mono's file-backed registry (HKEY_CURRENT_USER, which holds the scanner port) as under a
+    /// temporary HOME. Mono reads HOME once at start, so the registry's own folder is set, before
+    /// the first registry use of the process.
+    /// </summary>
+    public static readonly string RegistryDir = SetRegistryDir(Path.Combine(DataHome, "home", ".mono", "registry"));
+
+    static string SetRegistryDir(string dir)
+    {
+        typeof(Microsoft.Win32.Registry).Assembly.GetType("Microsoft.Win32.KeyHandler")
+            ?.GetField("user_store", BindingFlags.Static | BindingFlags.NonPublic)?.SetValue(null, dir);
+        return dir;
+    }
+
     static SpdApp()
     {
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataHome);

@@ -978,7 +978,9 @@ namespace ServiceTool.ATControl
                             throw new Exception("Failed to get " + resp);
                         }
                     }
-                } while (((!AT_response.Contains(resp) & should_resp) || (!AT_response.Contains("OK") & should_resp_OK)) && !AT_response.Contains("+CME ERROR:") && seq != null);
+                    // abort_test (also called when the modem disconnects and the queue drops every
+                    // message) ends the repeats.
+                } while (((!AT_response.Contains(resp) & should_resp) || (!AT_response.Contains("OK") & should_resp_OK)) && !AT_response.Contains("+CME ERROR:") && seq != null && !abort);
 
                 if (AT_response.Contains("+CME ERROR:"))
                 {

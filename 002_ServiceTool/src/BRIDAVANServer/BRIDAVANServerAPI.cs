@@ -32,7 +32,7 @@ namespace ServiceTool.BRIDAVANServer
                 // ServicePointManager callbacks are process-wide, so this affects every HTTPS
                 // request in the application.
                 ServicePointManager.ServerCertificateValidationCallback = new System.Net.Security.RemoteCertificateValidationCallback(AcceptAllCertifications);
-                System.Net.WebRequest tokenRequest = System.Net.WebRequest.Create("https://login.example/auth/realms/servicerealm/protocol/openid-connect/token");
+                System.Net.WebRequest tokenRequest = System.Net.WebRequest.Create(Properties.Settings.Default.TokenServerAddress);
                 tokenRequest.Method = "POST";
                 tokenRequest.Timeout = 10000;
                 // OAuth password-grant form body. Both values are URL-encoded so that '&' or '='
@@ -72,7 +72,7 @@ namespace ServiceTool.BRIDAVANServer
             {
                 LOG.Info("GetToken: username = " + username + " - password = ******");
                 ServicePointManager.ServerCertificateValidationCallback = new System.Net.Security.RemoteCertificateValidationCallback(AcceptAllCertifications);
-                System.Net.WebRequest tokenRequest = System.Net.WebRequest.Create("https://login.example/auth/realms/servicerealm/protocol/openid-connect/token");
+                System.Net.WebRequest tokenRequest = System.Net.WebRequest.Create(Properties.Settings.Default.TokenServerAddress);
                 tokenRequest.Method = "POST";
                 tokenRequest.Timeout = 10000;
                 string post_data = "username=" + WebUtility.UrlEncode(username) + "&password=" + WebUtility.UrlEncode(password) + "&grant_type=password&client_id=YOUR_CLIENT_ID";

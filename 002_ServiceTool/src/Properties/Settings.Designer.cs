@@ -634,5 +634,17 @@ namespace ServiceTool.Properties {
                 this["SDI12Timeout"] = value;
             }
         }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://login.example/auth/realms/servicerealm/protocol/openid-connect/token")]
+        public string TokenServerAddress {
+            get {
+                return ((string)(this["TokenServerAddress"]));
+            }
+            set {
+                this["TokenServerAddress"] = value;
+            }
+        }
     }
 }

@@ -83,6 +83,17 @@ namespace SimplePackingDesktop.Controls
 
         public override void Deinitialize()
         {
+            // Asks a running print thread to stop and waits for it, so no label is printed after
+            // the scanner and journal writer are released.
+            if (m_state == CurrentState.Printing)
+            {
+                m_state = CurrentState.Stopping;
+                UpdateLabels();
+            }
+            // The thread may wait in a dialog, or in Invoke for this UI thread: messages are
+            // pumped while waiting, so that Invoke can return.
+            while (m_printingThread != null && !m_printingThread.Join(10))
+                Application.DoEvents();
             m_registrator = null;
             m_resolver = null;
             if (m_journalWriter != null) {m_journalWriter.Dispose();}
@@ -92,16 +103,6 @@ namespace SimplePackingDesktop.Controls
                 scanner.Dispose();
                 Logger.Trace("Scanner stop");
             }
-            // Asks a running print thread to stop and waits for it, so no label is printed after
-            // the scanner and journal writer are released.
-            if (m_state == CurrentState.Printing)
-            {
-                m_state = CurrentState.Stopping;
-                UpdateLabels();
-            }
-            // If the thread is blocked in a dialog or in Invoke to the UI thread, this Join waits
-            // until that returns.
-            m_printingThread?.Join();
         }
 
         #region [Сканер]
@@ -280,6 +281,9 @@ namespace SimplePackingDesktop.Controls
                 Logger.Error(@"Не могу проверить лицензию!", ex);
             }
 
+            // Decided anew each time, so a licensed project after a demo one is not left in demo
+            // mode.
+            m_isDemoMode = false;
             if (!isLicenseValid)
             {
                 if (MessageBox.Show(this, @"Лицензия не найдена! Продолжить в демо-режиме?", @"Маркировка",
@@ -289,10 +293,10 @@ namespace SimplePackingDesktop.Controls
                 }
 
                 m_isDemoMode = true;
-
-                tbProjectName.ForeColor = m_isDemoMode ? Color.Red : Color.Green;
-                lblDemo.Visible = m_isDemoMode;
             }
+
+            tbProjectName.ForeColor = m_isDemoMode ? Color.Red : Color.Green;
+            lblDemo.Visible = m_isDemoMode;
 
             try
             {

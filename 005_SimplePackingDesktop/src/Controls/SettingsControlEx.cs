@@ -163,18 +163,18 @@ namespace SimplePackingDesktop.Controls
         }
 
         /// <summary>
-        /// The operation log (MagazinFileName) is deleted only when there is no state.xml or the
-        /// operator answers Yes. Answering No returns before the delete.
+        /// The chosen file is taken only when ChecksWhenLoadingTheProjectClass passes and, if there
+        /// is a state.xml, the operator answers Yes. Then the operation log (MagazinFileName) is
+        /// deleted and the path stored; otherwise nothing changes.
         /// </summary>
         private void bttnSelectProjectFile_Click(object sender, EventArgs e)
         {
             openFileDialog.Filter = "SimplePacking project (*.spb)|*.spb;";
             if (openFileDialog.ShowDialog() == DialogResult.OK)
             {
-                if (ChecksWhenLoadingTheProjectClass.Check())
+                if (!ChecksWhenLoadingTheProjectClass.Check())
                 {
-                    tbProjectFilePath.Text = openFileDialog.FileName;
-                    Settings.Instance.CurrentProject = openFileDialog.FileName;
+                    return;
                 }
                 if (File.Exists(Path.Combine(Utils.SPDDir, "state.xml")) &&
                     MessageBox.Show(this, "Предыдущие состояния переменных и счетчиков будут потеряны! Продолжить?", "Настройки",
@@ -186,6 +186,7 @@ namespace SimplePackingDesktop.Controls
                 {
                     File.Delete(Settings.Instance.MagazinFileName);
                 }
+                tbProjectFilePath.Text = openFileDialog.FileName;
                 Settings.Instance.CurrentProject = openFileDialog.FileName;
             }
         }

@@ -86,10 +86,11 @@ namespace SimplePackingDesktop.Controls
             ScaleWeightReceiver.WeightChanged -= ScaleWeightReceiver_WeightChanged;
             // The handler is removed first so no further weights reach the label or the weight
             // processor. Stopping the receiver is only queued on the UI thread, so it runs after
-            // this method returns.
+            // this method returns. Its scale id is dropped, so the next NextInit starts it again.
             this.BeginInvoke(new Action(() =>
             {
                 ScaleWeightReceiver.Stop();
+                ScaleWeightReceiver.ScaleId = null;
             }));
 
             // The Print handler is removed before the processor reference is dropped, so a late
@@ -150,6 +151,9 @@ namespace SimplePackingDesktop.Controls
             {
                 Logger.Error("Не могу проверить лицензию!", ex);
             }
+            // Decided anew each time, so a licensed project after a demo one is not left in demo
+            // mode.
+            m_isDemoMode = false;
             if (!isLicenseExists)
             {
                 if (MessageBox.Show(this, "Лицензия не найдена! Продолжить в демо-режиме?"
@@ -158,9 +162,9 @@ namespace SimplePackingDesktop.Controls
                 // Demo mode is decided before the project loads because NextInit passes it to the
                 // Printer as isDemoMode.
                 m_isDemoMode = true;
-                tbProjectName.ForeColor = (m_isDemoMode ? Color.Red : Color.Green);
-                lblDemo.Visible = m_isDemoMode;
             }
+            tbProjectName.ForeColor = (m_isDemoMode ? Color.Red : Color.Green);
+            lblDemo.Visible = m_isDemoMode;
 
             try
             {
@@ -271,6 +275,7 @@ namespace SimplePackingDesktop.Controls
             {
                 Logger.Warning($"Weight processor has resistered weight {e.Weight.Weight}, " +
                     $"but the weight has been skipped because previous printing is not finished");
+                return;
             }
 
             // A null weight is registered as 0. The range check then decides whether it is
@@ -556,7 +561,7 @@ namespace SimplePackingDesktop.Controls
                     if (portionWeight < (decimal)varValue)
                         throw new ConstraintException(
                             $"Вес {portionWeight:N3} меньше чем\r\n" +
-                            $"минимально допустимый {minWeightVariable:N3}"
+                            $"минимально допустимый {minWeightVariable.Value:N3}"
                         );
                 }
 
@@ -569,7 +574,7 @@ namespace SimplePackingDesktop.Controls
                     if (portionWeight > (decimal)varValue)
                         throw new ConstraintException(
                             $"Вес {portionWeight:N3} больше чем\r\n" +
-                            $"максимально допустимый {maxWeightVariable:N3}"
+                            $"максимально допустимый {maxWeightVariable.Value:N3}"
                         );
                 }
 
@@ -638,10 +643,14 @@ namespace SimplePackingDesktop.Controls
             }
             #endregion
 
-            // The handler is attached before ScaleId and ScalePort are set.
+            // The handler is attached before ScaleId and ScalePort are set. They are set through
+            // the UI thread's queue, after a stop that Deinitialize has queued.
             ScaleWeightReceiver.WeightChanged += ScaleWeightReceiver_WeightChanged;
-            ScaleWeightReceiver.ScaleId = Settings.Instance.ScaleId;
-            ScaleWeightReceiver.ScalePort = Settings.Instance.ScalePort;
+            this.BeginInvoke(new Action(() =>
+            {
+                ScaleWeightReceiver.ScaleId = Settings.Instance.ScaleId;
+                ScaleWeightReceiver.ScalePort = Settings.Instance.ScalePort;
+            }));
             // Manual variables are requested at startup in container, box, portion order, matching
             // the nesting of the labels.
             UpdateContainterVariables();

@@ -29,7 +29,7 @@ namespace SimplePackingDesktop.Fonts {
 					}
 				}
 				rawFont = rawFont.Trim();
-				var fontFamily = m_fontCollection.Families.FirstOrDefault(x => x.Name == font);
+				var fontFamily = m_fontCollection.Families.FirstOrDefault(x => x.Name == rawFont);
 				if (fontFamily != null)
 					return new Font(fontFamily, emSize, style);
 				// Falls back to a font of that name known to the system.
