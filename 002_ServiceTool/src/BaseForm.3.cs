@@ -287,7 +287,7 @@ namespace ServiceTool
                                 Properties.Settings.Default.SimConfig_GDTserverAddress = "https://server-b.cloud.example/api/v3/modems";
                             if (MessageBox.Show("Server address OK?" + Environment.NewLine + Properties.Settings.Default.SimConfig_GDTserverAddress, "Check address", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.No)
                             {
-                                string serverAddress = Microsoft.VisualBasic.Interaction.InputBox("BRIDAVAN server address", "https://server-b.cloud.example/api/v3/modems");
+                                string serverAddress = Microsoft.VisualBasic.Interaction.InputBox("BRIDAVAN server address", "", "https://server-b.cloud.example/api/v3/modems");
                                 if (string.IsNullOrEmpty(serverAddress))
                                 {
                                     pbInterchange.Visible = false;
@@ -485,13 +485,13 @@ namespace ServiceTool
                                 }
                                 if (MessageBox.Show("Server settings OK?" + Environment.NewLine + "BRIDAVAN server address = " + Properties.Settings.Default.SimConfig_GDTserverAddress, "Check settings", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.No)
                                 {
-                                    string serverAddress = Microsoft.VisualBasic.Interaction.InputBox("BRIDAVAN server address", "https://server-b.cloud.example/api/v3/modems");
+                                    string serverAddress = Microsoft.VisualBasic.Interaction.InputBox("BRIDAVAN server address", "", "https://server-b.cloud.example/api/v3/modems");
                                     Properties.Settings.Default.SimConfig_GDTserverAddress = serverAddress;
                                     Properties.Settings.Default.Save();
                                 }
                                 // The back office is told the modem now accepts the default key by
                                 // a PUT of acceptsdefaultkey = 1 to the modem's settings.
-                                if (new BRIDAVANServer.BRIDAVANServerAPI().PUT(Properties.Settings.Default.SimConfig_GDTserverAddress + "/" + _modemInfo.SerialNumber + "/settings", "acceptsdefaultkey", "1", token))
+                                if (new BRIDAVANServer.BRIDAVANServerAPI().PUT(Properties.Settings.Default.SimConfig_GDTserverAddress + "/" + _modemInfo.SerialNumber.Replace(" ", "") + "/settings", "acceptsdefaultkey", "1", token))
                                 {
                                     MessageBox.Show("Both the modem and BackOffice key are resetted succesfully", "Reset BO", MessageBoxButtons.OK, MessageBoxIcon.Information);
                                 }
@@ -535,9 +535,11 @@ namespace ServiceTool
                     }
                     else
                     {
+                        // Another host uses the QR base saved last time, once the user confirms it.
+                        QRSERVERADDRESS = Properties.Settings.Default.QR_ServerAddress;
                         if (MessageBox.Show("Server settings OK?" + Environment.NewLine + "BRIDAVAN server address = " + Properties.Settings.Default.QR_ServerAddress, "Check settings", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.No)
                         {
-                            QRSERVERADDRESS = Microsoft.VisualBasic.Interaction.InputBox("BRIDAVAN server address", "http://server-a.cloud.example/gdtis/?s=");
+                            QRSERVERADDRESS = Microsoft.VisualBasic.Interaction.InputBox("BRIDAVAN server address", "", "http://server-a.cloud.example/gdtis/?s=");
                             Properties.Settings.Default.QR_ServerAddress = QRSERVERADDRESS;
                             Properties.Settings.Default.Save();
                         }
@@ -583,7 +585,7 @@ namespace ServiceTool
                             }
                             for (int i = 1; i <= 4; i++)
                             {
-                                AddLoggerMessageToQueue(2, new Ralrarex().command(Ralrarex.GetCommands.RALRAREX_GetHeader));
+                                AddLoggerMessageToQueue(i, new Ralrarex().command(Ralrarex.GetCommands.RALRAREX_GetHeader));
                                 AddMessageToQueue((uint)Settings.NavAddr.CommStatus);
                             }
                             break;
@@ -665,16 +667,16 @@ namespace ServiceTool
                 }
                 else if (sender == this.btConnectionSettingsDefault)
                 {
-                    // Each call builds a frame for updateTables: two zero bytes, the 16-bit ID in
-                    // BitConverter order (low byte first on .NET Framework for Windows), then the
-                    // ASCII text. The second argument is that frame's length. For ID 0x0034 the
-                    // frame starts 00 00 34 00. These calls only fill the on-screen tables;
-                    // nothing goes into the modem queue here.
-                    updateTables(new support().combineByteArrays(BitConverter.GetBytes((short)0), BitConverter.GetBytes((ushort)0x0034), Encoding.ASCII.GetBytes("m2m.m2mconnected.nl")), (uint)new support().combineByteArrays(BitConverter.GetBytes((short)0), BitConverter.GetBytes((ushort)0x0034), Encoding.ASCII.GetBytes("m2m.m2mconnected.nl")).Length);
-                    updateTables(new support().combineByteArrays(BitConverter.GetBytes((short)0), BitConverter.GetBytes((ushort)0x0035), Encoding.ASCII.GetBytes("")), (uint)new support().combineByteArrays(BitConverter.GetBytes((short)0), BitConverter.GetBytes((ushort)0x0035), Encoding.ASCII.GetBytes("")).Length);
-                    updateTables(new support().combineByteArrays(BitConverter.GetBytes((short)0), BitConverter.GetBytes((ushort)0x0036), Encoding.ASCII.GetBytes("")), (uint)new support().combineByteArrays(BitConverter.GetBytes((short)0), BitConverter.GetBytes((ushort)0x0036), Encoding.ASCII.GetBytes("")).Length);
-                    updateTables(new support().combineByteArrays(BitConverter.GetBytes((short)0), BitConverter.GetBytes((ushort)0x0037), Encoding.ASCII.GetBytes("")), (uint)new support().combineByteArrays(BitConverter.GetBytes((short)0), BitConverter.GetBytes((ushort)0x0037), Encoding.ASCII.GetBytes("")).Length);
-                    updateTables(new support().combineByteArrays(BitConverter.GetBytes((short)0), BitConverter.GetBytes((ushort)0x0040), Encoding.ASCII.GetBytes("devices.sensorhub.example")), (uint)new support().combineByteArrays(BitConverter.GetBytes((short)0), BitConverter.GetBytes((ushort)0x0040), Encoding.ASCII.GetBytes("devices.sensorhub.example")).Length); byte[] MainPortIP = new byte[] { 0x00, 0x00, 0x41, 0xEA, 0xE0 }; // 0.0.0.0:16874; ip:port
+                    // Each call builds a frame for updateTables as the modem's read reply: status
+                    // byte 0, the 16-bit ID high byte first, then the ASCII text. The second
+                    // argument is that frame's length. For ID 0x0034 the frame starts 00 00 34.
+                    // These calls only fill the on-screen tables; nothing goes into the modem
+                    // queue here.
+                    updateTables(new support().combineByteArrays(new byte[1], new byte[] { 0x00, 0x34 }, Encoding.ASCII.GetBytes("m2m.m2mconnected.nl")), (uint)new support().combineByteArrays(new byte[1], new byte[] { 0x00, 0x34 }, Encoding.ASCII.GetBytes("m2m.m2mconnected.nl")).Length);
+                    updateTables(new support().combineByteArrays(new byte[1], new byte[] { 0x00, 0x35 }, Encoding.ASCII.GetBytes("")), (uint)new support().combineByteArrays(new byte[1], new byte[] { 0x00, 0x35 }, Encoding.ASCII.GetBytes("")).Length);
+                    updateTables(new support().combineByteArrays(new byte[1], new byte[] { 0x00, 0x36 }, Encoding.ASCII.GetBytes("")), (uint)new support().combineByteArrays(new byte[1], new byte[] { 0x00, 0x36 }, Encoding.ASCII.GetBytes("")).Length);
+                    updateTables(new support().combineByteArrays(new byte[1], new byte[] { 0x00, 0x37 }, Encoding.ASCII.GetBytes("")), (uint)new support().combineByteArrays(new byte[1], new byte[] { 0x00, 0x37 }, Encoding.ASCII.GetBytes("")).Length);
+                    updateTables(new support().combineByteArrays(new byte[1], new byte[] { 0x00, 0x40 }, Encoding.ASCII.GetBytes("devices.sensorhub.example")), (uint)new support().combineByteArrays(new byte[1], new byte[] { 0x00, 0x40 }, Encoding.ASCII.GetBytes("devices.sensorhub.example")).Length); byte[] MainPortIP = new byte[] { 0x00, 0x00, 0x41, 0x41, 0xEA }; // 0.0.0.0:16874; ip:port
                     updateTables(MainPortIP, (uint)MainPortIP.Length);
                 }
                 else if (sender == this.btnReadLogMessages)         // READ MODEMLOG

@@ -273,11 +273,11 @@ namespace ServiceTool
             {
                 // Hides all six logger entries.
                 gui.setVisible(Logger_info[i], false);
-                gui.setText(txtLoggerSerial, "");
-                gui.setText(txtLoggerLocation, "");
-                gui.setText(txtLoggerStatus, "");
-                gui.setText(txtLoggerSampleRate, "");
-                gui.setText(txtLoggerBattery, "");
+                gui.setText(txtLoggerSerial[i], "");
+                gui.setText(txtLoggerLocation[i], "");
+                gui.setText(txtLoggerStatus[i], "");
+                gui.setText(txtLoggerSampleRate[i], "");
+                gui.setText(txtLoggerBattery[i], "");
             }
             // Requires displays 1 and 3 to have a non-null SettingsTable; otherwise this throws.
             foreach (var item in dspDisplays[1].SettingsTable)

@@ -1467,8 +1467,6 @@ namespace ServiceTool
                         this.cbCurrentConfig.Left = this.btnCbLoggerAllOff.Right + 130 + 110;
                         this.cbCurrentConfig.DropDownStyle = ComboBoxStyle.DropDownList;
 
-                        this.cbCurrentConfig.SelectedIndexChanged += new EventHandler(this.onSelectedIndexChanged_event);
-
                         if (System.IO.File.Exists(Properties.Settings.Default.ConfigFileLocation))
                         {
                             cbCurrentConfig.Items.Add("please make your choice");
@@ -1476,6 +1474,7 @@ namespace ServiceTool
                             cbCurrentConfig.Items.AddRange(tempxml.getConfigObject());
                             cbCurrentConfig.SelectedIndex = 0;
                         }
+                        this.cbCurrentConfig.SelectedIndexChanged += new EventHandler(this.onSelectedIndexChanged_event);
 
                         dspDisplays[i].SubPanel.Controls.Add(this.cbCurrentConfig);
 

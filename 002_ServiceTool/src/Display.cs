@@ -279,64 +279,64 @@ namespace ServiceTool
                 Signaling.Name = "Signalering";
                 Signaling.DataPropertyName = "Signalering";
                 AlarmSettingsView.Columns.Add(Signaling);
-                AlarmSettingsView.Columns[4].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
-                AlarmSettingsView.Columns[4].ReadOnly = false;
+                AlarmSettingsView.Columns[5].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
+                AlarmSettingsView.Columns[5].ReadOnly = false;
 
                 BaroComp.HeaderText = "Compensation";
                 BaroComp.Name = "BaroCompensatie";
                 BaroComp.DataPropertyName = "BaroCompensatie";
                 AlarmSettingsView.Columns.Add(BaroComp);
-                AlarmSettingsView.Columns[5].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
-                AlarmSettingsView.Columns[5].ReadOnly = false;
+                AlarmSettingsView.Columns[6].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
+                AlarmSettingsView.Columns[6].ReadOnly = false;
 
                 ReadType.HeaderText = "ReadType";
                 ReadType.Name = "LeesType";
                 ReadType.DataPropertyName = "LeesType";
                 AlarmSettingsView.Columns.Add(ReadType);
-                AlarmSettingsView.Columns[6].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
-                AlarmSettingsView.Columns[6].ReadOnly = false;
+                AlarmSettingsView.Columns[7].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
+                AlarmSettingsView.Columns[7].ReadOnly = false;
 
                 ReadChar.HeaderText = "Char";
                 ReadChar.Name = "Char";
                 ReadChar.DataPropertyName = "LeesChar";
                 AlarmSettingsView.Columns.Add(ReadChar);
-                AlarmSettingsView.Columns[7].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
-                AlarmSettingsView.Columns[7].ReadOnly = false;
+                AlarmSettingsView.Columns[8].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
+                AlarmSettingsView.Columns[8].ReadOnly = false;
 
                 ReadLength.HeaderText = "Length";
                 ReadLength.Name = "Lengte";
                 ReadLength.DataPropertyName = "LeesLengte";
                 AlarmSettingsView.Columns.Add(ReadLength);
-                AlarmSettingsView.Columns[8].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
-                AlarmSettingsView.Columns[8].ReadOnly = false;
+                AlarmSettingsView.Columns[9].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
+                AlarmSettingsView.Columns[9].ReadOnly = false;
 
                 ReadStart.HeaderText = "Start";
                 ReadStart.Name = "Start";
                 ReadStart.DataPropertyName = "Start";
                 AlarmSettingsView.Columns.Add(ReadStart);
-                AlarmSettingsView.Columns[9].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
-                AlarmSettingsView.Columns[9].ReadOnly = false;
+                AlarmSettingsView.Columns[10].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
+                AlarmSettingsView.Columns[10].ReadOnly = false;
 
                 ReadIntr.HeaderText = "Interval";
                 ReadIntr.Name = "Interval";
                 ReadIntr.DataPropertyName = "Interval";
                 AlarmSettingsView.Columns.Add(ReadIntr);
-                AlarmSettingsView.Columns[10].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
-                AlarmSettingsView.Columns[10].ReadOnly = false;
+                AlarmSettingsView.Columns[11].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
+                AlarmSettingsView.Columns[11].ReadOnly = false;
 
                 Limit.HeaderText = "Limit";
                 Limit.Name = "Limiet";
                 Limit.DataPropertyName = "Limiet";
                 AlarmSettingsView.Columns.Add(Limit);
-                AlarmSettingsView.Columns[11].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
-                AlarmSettingsView.Columns[11].ReadOnly = false;
+                AlarmSettingsView.Columns[12].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
+                AlarmSettingsView.Columns[12].ReadOnly = false;
 
                 Hysterese.HeaderText = "Hysteresis";
                 Hysterese.Name = "Hysterese";
                 Hysterese.DataPropertyName = "Hysterese";
                 AlarmSettingsView.Columns.Add(Hysterese);
-                AlarmSettingsView.Columns[12].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
-                AlarmSettingsView.Columns[12].ReadOnly = false;
+                AlarmSettingsView.Columns[13].AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
+                AlarmSettingsView.Columns[13].ReadOnly = false;
 
                 AlarmSettingsView.DataSource = alarmTable;
                 AlarmSettingsView.RowHeadersVisible = false;

@@ -80,7 +80,7 @@ namespace ServiceTool
             adres = 0;
 
             // A 0xFD byte anywhere in the block stops reading.
-            if (Array.IndexOf(data, 0xFD) >= 0)
+            if (Array.IndexOf(data, (byte)0xFD) >= 0)
             {
                 result = false;
                 System.Windows.Forms.MessageBox.Show("End marker found!", "",

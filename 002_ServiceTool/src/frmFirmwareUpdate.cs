@@ -88,7 +88,7 @@ namespace ServiceTool
                 Multiselect = false,
                 CheckPathExists = true,
                 CheckFileExists = true,
-                Filter = "binary|*.bin*;.elf"
+                Filter = "binary|*.bin*;*.elf"
             };
             if (openFileDlg.ShowDialog() == DialogResult.OK)
             {

@@ -165,12 +165,14 @@ namespace ServiceTool
                     {
                         pbBOcheck.Image = ServiceTool.Properties.Resources.ic_fail;
                     }
+                    testRun = false;
                     MessageBox.Show("Test failed", "Test fail", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     Close();
                 }
 
                 if (message_log.Equals("Test successfully completed"))
                 {
+                    testRun = false;
                     MessageBox.Show("Test successfully completed", "Test done", MessageBoxButtons.OK, MessageBoxIcon.Information);
                     Close();
                 }

@@ -268,6 +268,7 @@ namespace ServiceTool.ATControl
 
         public void getImei()
         {
+            abort = false;
             Task task = new Task(() => thread_getImei(), TaskCreationOptions.LongRunning);
             task.Start();
         }
@@ -524,7 +525,6 @@ namespace ServiceTool.ATControl
             }
             Console.WriteLine("IMEI = " + imei);
 
-            imei = string.Empty;
             string identification = send_AT(get_bytes("ATI"), "ATI", true, false);
             Console.WriteLine("Identification = " + identification);
             string cmd = "AT+CREG?";
@@ -654,27 +654,33 @@ namespace ServiceTool.ATControl
                             {
                                 if (val > 31)
                                 {
+                                    // 99: no value to report; the next query asks again, and
+                                    // without a value the run ends as failed.
                                     Console.WriteLine("Signal strength Not known or not detectable");
+                                    continue;
                                 }
                                 else if (val == 31)
                                 {
                                     Console.WriteLine("Signal strength -51dBm");
+                                    val = 51;
                                 }
                                 else if (val == 1)
                                 {
                                     Console.WriteLine("Signal strength -111dBm");
+                                    val = 111;
                                 }
                                 else if (val == 0)
                                 {
                                     Console.WriteLine("Signal strength -113dBm or less");
+                                    val = 113;
                                 }
                                 else
                                 {
                                     // For 2 to 30 this turns the CSQ value into the dBm magnitude
                                     // 113 - 2 * val: val 2 gives 109 (-109 dBm) and val 30 gives
                                     // 53 (-53 dBm). val keeps that magnitude afterwards, so the
-                                    // report below carries it. For 0, 1 and anything above 30 the
-                                    // report carries the raw CSQ number.
+                                    // report below carries it, as it does the magnitudes set for
+                                    // 0, 1 and 31 above.
                                     val -= 2;
                                     val = 28 - val;
                                     val *= 2;

@@ -206,6 +206,8 @@ namespace ServiceTool.FileHandling
                 for (int i = 0; i < res.Length; i++) {
                     res[i] = Path.GetFileName(files[i]);
                 }
+                // By name, so oldest first: the order of GetFiles is not fixed (NTFS happens to sort).
+                Array.Sort(res);
             }
             return res;
         }

@@ -933,7 +933,7 @@ namespace ServiceTool.ProductionTestNS
                                                 productionTestEnd(17, ProductionTestResult.fail, "IMEI excist", "IMEI " + modem_info.IMEI_number + " allready excist");
                                             }
                                         }
-                                        productionTestNext(18, ProductionTestResult.success, "-" + RSSI + " dBm", "Signal strength: " + RSSI + " dBm", true);
+                                        productionTestNext(18, ProductionTestResult.success, RSSI + " dBm", "Signal strength: " + RSSI + " dBm", true);
                                         int number = -999;
                                         // A non-numeric RSSI fails the run, and so does a number
                                         // below minSignStrength (-99 from start, -150 from
