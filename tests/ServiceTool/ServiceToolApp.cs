@@ -54,6 +54,10 @@ namespace Tests
             File.WriteAllText(Path.Combine(s_bin, "xdg-open"), "#!/bin/sh\nprintf '%s\\n' \"$@\" >> \"$(dirname \"$0\")/opened\"\n");
             Process.Start("chmod", "+x " + Path.Combine(s_bin, "xdg-open")).WaitForExit();
             Environment.SetEnvironmentVariable("PATH", s_bin + ":" + Environment.GetEnvironmentVariable("PATH"));
+            // xunit runs a shadow copy of ServiceTool.exe; Mono looks for the wininet stand-in beside that copy.
+            var exe = Path.GetDirectoryName(typeof(BaseForm).Assembly.Location);
+            if (Path.GetFullPath(exe) != Path.GetFullPath(AppDomain.CurrentDomain.BaseDirectory).TrimEnd('/'))
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "libwininet.so"), Path.Combine(exe, "libwininet.so"), true);
         }
 
         /// <summary>What the program opened through the shell (xdg-open's arguments), in order.</summary>
