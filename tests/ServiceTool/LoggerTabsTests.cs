@@ -61,17 +61,19 @@ namespace Tests
         {
             app.SignIn(type);
             ServiceToolApp.WaitFor(() => app.Sent.Any(f => f.Type == (uint)FRAMETYPES.WRITE_SETTINGS && f.Id == 0xEFF4), "the sign-in's reads", 10);
-            ServiceToolApp.WaitFor(() => app.Ui(f => f.TxMessageQueue.Count == 0 && ServiceToolApp.Field<Button>(f, "btnReadTime").Enabled), "the sign-in's end", 30);
+            // Its IMEI job ends by switching the module off, then enables every button, btnReadConfig3 last.
+            ServiceToolApp.WaitFor(() => app.Sent.Any(f => f.Type == (uint)FRAMETYPES.WRITE_SETTINGS && f.Id == 0xC000 && f.Payload[2] == 0), "the IMEI job", 30);
+            ServiceToolApp.WaitFor(() => app.Ui(f => f.TxMessageQueue.Count == 0 && ServiceToolApp.Field<Button>(f, "btnReadConfig3").Enabled), "the sign-in's end", 10);
         }
 
         static void Idle(ServiceToolApp app, int seconds = 10) => ServiceToolApp.WaitFor(() => app.Ui(f => f.TxMessageQueue.Count) == 0, "the tool's queue to empty", seconds);
 
         /// <summary>Shows the tab and presses the button on it.</summary>
-        static void Press(ServiceToolApp app, DisplayIndexes tab, string button, int index = -1) => app.Ui(f =>
+        static void Press(ServiceToolApp app, DisplayIndexes tab, string button, int index = -1) => app.Press(f =>
         {
             ServiceToolApp.Field<TabControl>(f, "tabControlDisplay").SelectedTab = ServiceToolApp.Field<Display[]>(f, "dspDisplays")[(int)tab];
             Application.DoEvents();
-            (index < 0 ? ServiceToolApp.Field<Button>(f, button) : ServiceToolApp.Field<Button[]>(f, button)[index]).PerformClick();
+            return index < 0 ? ServiceToolApp.Field<Button>(f, button) : ServiceToolApp.Field<Button[]>(f, button)[index];
         });
 
         /// <summary>Keeps the UI thread running (and the windows that open answered) until done holds.</summary>

@@ -68,8 +68,8 @@ namespace Tests
 
         /// <summary>
         /// Starts the tool on a modem line, pointed at the server with the stored login alice; the modem
-        /// signs in. Returns once the tool has read it (the last is the debug-mode write) and its buttons
-        /// are enabled.
+        /// signs in. Returns once the tool has read it (the last is the debug-mode write), has read the
+        /// IMEI (it ends by switching the module off) and its buttons are enabled.
         /// </summary>
         static ServiceToolApp Start(ServerStandIn server, string password, Dictionary<int, byte[]> modem)
         {
@@ -79,7 +79,10 @@ namespace Tests
                 app.Answer = Modem(app, modem);
                 app.SignIn(3);
                 ServiceToolApp.WaitFor(() => Has(modem, 0xEFF4) && app.Form.TxMessageQueue.Count == 0, "the settings read", 20);
-                ServiceToolApp.WaitFor(() => app.Ui(f => Button(f, "btModemInterchange").Enabled), "the buttons enabled");
+                ServiceToolApp.WaitFor(() => { lock (modem) return modem.TryGetValue(0xC000, out var power) && power[0] == 0; }, "the IMEI read", 20);
+                // Sign-in and the connection status enable and disable the buttons from two threads at once;
+                // the IMEI job's end enables them all, btnReadConfig3 last.
+                ServiceToolApp.WaitFor(() => app.Ui(f => Button(f, "btnReadConfig3").Enabled), "the buttons enabled");
                 return app;
             }
             catch
@@ -171,7 +174,7 @@ namespace Tests
             using (var server = new ServerStandIn("alice:secret", Defect))
             using (var app = Start(server, password, modem))
             {
-                app.Ui(f => { ShowTab(f, DisplayIndexes.Dashboard); Button(f, "btModemInterchange").PerformClick(); }, Agree(shown, defect));
+                app.Press(f => { ShowTab(f, DisplayIndexes.Dashboard); return Button(f, "btModemInterchange"); }, Agree(shown, defect));
                 Assert.StartsWith(result, shown.Last());
                 var done = result.StartsWith("Reclassify");
                 // Without a token nothing is asked; else the defect serial, then the server base to confirm.
@@ -203,7 +206,7 @@ namespace Tests
             using (var server = known ? new ServerStandIn("alice:secret", Serial) : new ServerStandIn("alice:secret"))
             using (var app = Start(server, password, modem))
             {
-                app.Ui(f => { ShowTab(f, DisplayIndexes.ModemStatus); Button(f, "btnDefaultEncryptionKey").PerformClick(); }, Agree(shown));
+                app.Press(f => { ShowTab(f, DisplayIndexes.ModemStatus); return Button(f, "btnDefaultEncryptionKey"); }, Agree(shown));
                 Assert.StartsWith(result, shown.Last());
                 // The modem's key is written first, whatever the server says.
                 ServiceToolApp.WaitFor(() => Has(modem, 0x60), "the key written");
@@ -270,7 +273,7 @@ namespace Tests
                         foreach (var row in Displays(f)[(int)DisplayIndexes.ConnectionSettings].SettingsTable.Where(r => settings.ContainsKey(r.ID)))
                             row.Value = settings[row.ID];
                     });
-                    app.Ui(f => Button(f, "btTestSettingsConnection").PerformClick(), Agree(shown));
+                    app.Press(f => Button(f, "btTestSettingsConnection"), Agree(shown));
                     var done = result.StartsWith("Test successfully");
                     if (!done)
                         AgreeLater(shown, "Test is stopped!");

@@ -42,6 +42,8 @@ namespace Tests
 
         static ServiceToolApp()
         {
+            // The process's registry is 005's temporary one, set before its first use (the GPS map reads it).
+            Directory.CreateDirectory(SpdApp.RegistryDir);
             // 005's tests may have set it already, to a temporary folder of theirs: keep that one.
             DataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
             if (string.IsNullOrEmpty(DataHome) || !DataHome.StartsWith(Path.GetTempPath()))
@@ -130,8 +132,11 @@ namespace Tests
                 throw new InvalidOperationException("BaseForm did not open (see ToolLogFiles/CommonLog.log): " + m_error);
             try
             {
+                // Mono makes a control's window on the thread that first shows it and sends its Invoke calls
+                // there; the tool shows panels from its sign-in task, so every window is made here first.
+                Ui(f => { foreach (var c in Controls(f)) c.Handle.ToString(); });
                 if (line != null)
-                    WaitFor(() => Ui(f => f.txtComStatus.Text) == line.Port, "the port open", 10);
+                    WaitFor(() => Ui(f => f.txtComStatus.Text == line.Port && f.txtComStatus.ForeColor.ToArgb() == System.Drawing.Color.Green.ToArgb()), "the port shown open", 10);
                 else
                     WaitFor(() => !Ui(f => Field<BackgroundWorker>(f, "bgWorker").IsBusy), "the connection worker idle");
             }
@@ -177,6 +182,17 @@ namespace Tests
             if (error != null)
                 ExceptionDispatchInfo.Capture(error).Throw();
             return result;
+        }
+
+        /// <summary>
+        /// Presses a button once it is enabled, as a user would, answering windows as <see cref="Ui"/> does. At
+        /// sign-in the tool enables and disables its buttons from two threads at once; its IMEI job enables them all
+        /// again at its end. button may show the button's tab first.
+        /// </summary>
+        public void Press(Func<BaseForm, Button> button, Action<Form> answer = null)
+        {
+            WaitFor(() => Ui(f => button(f).Enabled), "the button enabled", 20);
+            Ui(f => button(f).PerformClick(), answer);
         }
 
         /// <summary>Clicks a menu item or status label of BaseForm by its field name.</summary>

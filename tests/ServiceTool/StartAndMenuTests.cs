@@ -54,8 +54,8 @@ namespace Tests
                     ServiceToolApp.Field<ComboBox>(dialog, "cmbBaud").SelectedIndex = 7;
                     ServiceToolApp.Field<Button>(dialog, "btAccept").PerformClick();
                 });
-                ServiceToolApp.WaitFor(() => app.Ui(f => f.txtComStatus.Text) == line.Port, "the port open", 10);
-                Assert.Equal(Color.Green.ToArgb(), app.Ui(f => f.txtComStatus.ForeColor.ToArgb()));
+                // The port's name is shown first, then its colour turns green.
+                ServiceToolApp.WaitFor(() => app.Ui(f => f.txtComStatus.Text == line.Port && f.txtComStatus.ForeColor.ToArgb() == Color.Green.ToArgb()), "the port shown open", 10);
                 Assert.Equal(line.Port, ServiceTool.Properties.Settings.Default.ComPort);
                 Assert.Equal(7, ServiceTool.Properties.Settings.Default.ServiceSpeed);
 
