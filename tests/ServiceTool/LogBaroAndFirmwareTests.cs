@@ -63,11 +63,7 @@ namespace Tests
                 return new[] { app.ModemFrame(Read, 0, head.Concat(v).ToArray()) };
             };
             app.SignIn(type);
-            // The sign-in's reads end with a write of 0xEFF4 = 1; the IMEI job with the module switched off, then
-            // every button is enabled, btnReadConfig3 last.
-            ServiceToolApp.WaitFor(() => app.Sent.Any(f => f.Type == Write && f.Id == 0xEFF4 && f.Payload[2] == 1), "the sign-in reads", 15);
-            ServiceToolApp.WaitFor(() => app.Sent.Any(f => f.Type == Write && f.Id == 0xC000 && f.Payload[2] == 0), "the IMEI job", 15);
-            ServiceToolApp.WaitFor(() => app.Ui(f => f.TxMessageQueue.Count == 0 && Field<Button>(f, "btnReadConfig3").Enabled), "the tool idle", 15);
+            app.WaitForSignIn(15);
         }
 
         /// <summary>A status log record: length, magic 0xF4BE, seconds, retries, type, data, CRC (main board: CRC-CCITT ^ 0xDEAD).</summary>

@@ -60,10 +60,7 @@ namespace Tests
         static void SignIn(ServiceToolApp app, byte type)
         {
             app.SignIn(type);
-            ServiceToolApp.WaitFor(() => app.Sent.Any(f => f.Type == (uint)FRAMETYPES.WRITE_SETTINGS && f.Id == 0xEFF4), "the sign-in's reads", 10);
-            // Its IMEI job ends by switching the module off, then enables every button, btnReadConfig3 last.
-            ServiceToolApp.WaitFor(() => app.Sent.Any(f => f.Type == (uint)FRAMETYPES.WRITE_SETTINGS && f.Id == 0xC000 && f.Payload[2] == 0), "the IMEI job", 30);
-            ServiceToolApp.WaitFor(() => app.Ui(f => f.TxMessageQueue.Count == 0 && ServiceToolApp.Field<Button>(f, "btnReadConfig3").Enabled), "the sign-in's end", 10);
+            app.WaitForSignIn(30);
         }
 
         static void Idle(ServiceToolApp app, int seconds = 10) => ServiceToolApp.WaitFor(() => app.Ui(f => f.TxMessageQueue.Count) == 0, "the tool's queue to empty", seconds);

@@ -78,11 +78,7 @@ namespace Tests
             {
                 app.Answer = Modem(app, modem);
                 app.SignIn(3);
-                ServiceToolApp.WaitFor(() => Has(modem, 0xEFF4) && app.Form.TxMessageQueue.Count == 0, "the settings read", 20);
-                ServiceToolApp.WaitFor(() => { lock (modem) return modem.TryGetValue(0xC000, out var power) && power[0] == 0; }, "the IMEI read", 20);
-                // Sign-in and the connection status enable and disable the buttons from two threads at once;
-                // the IMEI job's end enables them all, btnReadConfig3 last.
-                ServiceToolApp.WaitFor(() => app.Ui(f => Button(f, "btnReadConfig3").Enabled), "the buttons enabled");
+                app.WaitForSignIn(20);
                 return app;
             }
             catch

@@ -278,6 +278,19 @@ namespace Tests
         /// <summary>The modem signs in (type 1 GDTM, 2 GDTS, 3 Prime).</summary>
         public void SignIn(byte modemType) => Feed(ModemFrame((uint)FRAMETYPES.SIGNIN, 0, 0, 0, 0, 0, 0, modemType));
 
+        /// <summary>
+        /// Waits for the end of a sign-in without the SIM check: its reads end with the debug-mode write (0xEFF4),
+        /// its IMEI job with the module switched off (0xC000 = 0); then the queue empties and the job enables every
+        /// button, btnReadConfig3 last (the sign-in enables and disables them from two threads at once).
+        /// </summary>
+        public void WaitForSignIn(int seconds)
+        {
+            const uint write = (uint)FRAMETYPES.WRITE_SETTINGS;
+            WaitFor(() => Sent.Any(f => f.Type == write && f.Id == 0xEFF4), "the sign-in's reads", seconds);
+            WaitFor(() => Sent.Any(f => f.Type == write && f.Id == 0xC000 && f.Payload[2] == 0), "the IMEI job", seconds);
+            WaitFor(() => Ui(f => f.TxMessageQueue.Count == 0 && Field<Button>(f, "btnReadConfig3").Enabled), "the buttons enabled", seconds);
+        }
+
         void Answering(byte[] frame)
         {
             var answer = Answer;
