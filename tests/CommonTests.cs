@@ -225,8 +225,8 @@ namespace Tests
         [InlineData("ZeroWeightRequired", new[] { 0.5, 0.7 })]
         // Armed again by a reading below 0.3.
         [InlineData("LessThanMinimum", new[] { 0.5, 0.7, 0.7, 0.7 })]
-        // One print per new revision, whatever the weight or stability.
-        [InlineData("RevisionBased", new[] { 0.0, 2.0, 4.0 })]
+        // One print per new revision, whatever the weight or stability; none before the first weighing.
+        [InlineData("RevisionBased", new[] { 1.0, 3.0, 5.0 })]
         public void Weight_processor_prints_on_its_rule(string kind, double[] printed)
         {
             IWeightProcessor processor;
@@ -238,7 +238,7 @@ namespace Tests
                 case "LessThanMinimum": processor = new LessThanMinimumWeightProcessor(0.3m); break;
                 default:
                     processor = new RevisionBasedWeightProcessor();
-                    readings = new[] { 1UL, 1UL, 2UL, 2UL, 3UL }.Select((rev, i) => new WeightInfo(i, StableState.Unstable) { Revision = rev }).ToArray();
+                    readings = new[] { 0UL, 1UL, 1UL, 2UL, 2UL, 3UL }.Select((rev, i) => new WeightInfo(i, StableState.Unstable) { Revision = rev }).ToArray();
                     break;
             }
             var fired = new List<decimal>();

@@ -132,6 +132,13 @@ namespace Tests
                     Assert.Equal(first.Revision, WaitFor(scale, i => i?.StableState == StableState.Unstable).Revision);
                     device.Rules = stable;
                     Assert.Equal(first.Revision + 1, WaitFor(scale, i => i?.StableState == StableState.Stable).Revision);
+
+                    // A stable 0 kg once the load is off is no new weighing; the load put back is.
+                    device.Rules = "F855CE0100230114=F855CE0900240000000001010000977A";
+                    var off = WaitFor(scale, i => i?.Weight == 0);
+                    Assert.Equal((0m, first.Revision + 1), (off.Weight, off.Revision));
+                    device.Rules = stable;
+                    Assert.Equal(first.Revision + 2, WaitFor(scale, i => i?.Weight > 0).Revision);
                 }
                 finally
                 {

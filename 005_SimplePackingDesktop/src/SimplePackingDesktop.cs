@@ -276,6 +276,7 @@ namespace SimplePackingDesktop
 
         private void MainForm_Load(object sender, EventArgs e)
         {
+            ChangeLanguage();
 
             // проверка обновлений
             if(Settings.Instance.CheckUpdates)

@@ -22,8 +22,9 @@ public class SettingsAndGroupTests
 
     const string GroupXml = @"<Project Name=""Партия"">
   <Settings Width=""40"" Height=""20"" BoxEnabled=""true"" OperatorEnabled=""true"" />
-  <Table Name=""Products""><Column Name=""Id"" Type=""Int32"" /><Column Name=""Name"" /><Column Name=""Identifier"" /><Column Name=""IdProductType"" Type=""Int32"" />
-    <Row Id=""1"" Name=""Сыр"" Identifier=""4600000000017"" IdProductType=""1"" /><Row Id=""2"" Name=""Масло"" Identifier=""4600000000024"" IdProductType=""1"" /></Table>
+  <Table Name=""Products""><Column Name=""Id"" Type=""Int32"" /><Column Name=""Name"" /><Column Name=""Identifier"" /><Column Name=""IdProductType"" Type=""Int32"" /><Column Name=""IdContainerPortion"" Type=""Int32"" />
+    <Row Id=""1"" Name=""Сыр"" Identifier=""4600000000017"" IdProductType=""1"" IdContainerPortion=""1"" /><Row Id=""2"" Name=""Масло"" Identifier=""4600000000024"" IdProductType=""1"" IdContainerPortion=""2"" /></Table>
+  <Table Name=""Containers""><Column Name=""Id"" Type=""Int32"" /><Column Name=""Name"" /><Row Id=""1"" Name=""Плёнка"" /><Row Id=""2"" Name=""Короб"" /></Table>
   <Table Name=""Operators""><Column Name=""Id"" Type=""Int32"" /><Column Name=""Name"" /><Column Name=""Identifier"" />
     <Row Id=""1"" Name=""Иванов"" Identifier=""OP1"" /><Row Id=""2"" Name=""Петров"" Identifier=""OP2"" /></Table>
   <Table Name=""ProductTypes""><Column Name=""Id"" Type=""Int32"" /><Row Id=""1"" /></Table>
@@ -35,7 +36,7 @@ public class SettingsAndGroupTests
     {
         var folder = Path.Combine(SpdApp.DataHome, "updates");
         Directory.CreateDirectory(folder);
-        File.WriteAllText(Path.Combine(folder, "0_1.0.0.msi"), "installer 1.0.0");
+        File.WriteAllText(Path.Combine(folder, "0_1.1.0.msi"), "installer 1.1.0");
         // msiexec does not exist here: a stand-in on PATH records how the program starts it.
         var installerArgs = Path.Combine(folder, "msiexec.args");
         File.WriteAllText(Path.Combine(folder, "msiexec"), $"#!/bin/sh\necho \"$@\" > '{installerArgs}'\n");
@@ -86,7 +87,7 @@ public class SettingsAndGroupTests
                 SerialLine.WaitFor(() => File.Exists(installerArgs), "the installer start");
                 var installer = File.ReadAllText(installerArgs).Trim();
                 Assert.StartsWith("/i ", installer);
-                Assert.Equal("installer 1.0.0", File.ReadAllText(installer.Substring(3)));
+                Assert.Equal("installer 1.1.0", File.ReadAllText(installer.Substring(3)));
                 File.Delete(installer.Substring(3));
             }
             finally
@@ -285,6 +286,8 @@ public class SettingsAndGroupTests
                 // Two labels (+1, +1, -1), the second product and operator.
                 foreach (var button in new[] { "simpleButton4", "simpleButton4", "simpleButton5", "simpleButton2", "bttnOperatorRight" })
                     SpdApp.Click(screen, button);
+                // The portion label's tara is the chosen product's.
+                Assert.Equal("Плёнка", SpdApp.Field<Common.Resolver>(screen, "m_resolver").GetField("Tara", "Name"));
                 var play = SpdApp.Field<Button>(screen, "simpleButtonPlayPause");
                 var left = SpdApp.Field<Label>(screen, "label8");
 
@@ -357,18 +360,17 @@ public class SettingsAndGroupTests
     [Fact]
     public void LanguageButtonSwitchesTheScreensBetweenRussianAndEnglish()
     {
-        SpdApp.Set("Language", "Russian");
+        SpdApp.Set("Language", "English");
         SpdApp.WithMainForm(form =>
         {
+            // The stored language is applied at start.
             var info = SpdApp.Field<Button>(form, "sbttnInfo");
-            SpdApp.Click(form, "sbttnChangeLanguage");
-            Assert.Equal("English", SettingsFile()["Language"]);
             Assert.Equal("Information", info.Text);
             Record.Exception(() => SpdApp.Click(form, "sbttnInfo"));
             Assert.Equal("Program:", SpdApp.Field<Label>(SpdApp.Screen(form), "label1").Text);
 
             SpdApp.Click(form, "sbttnChangeLanguage");
-            Assert.Equal("Russian", SpdApp.Get("Language"));
+            Assert.Equal("Russian", SettingsFile()["Language"]);
             Assert.Equal("Информация", info.Text);
         });
     }

@@ -256,8 +256,17 @@ public class SingleModeTests
             st.Run(() =>
             {
                 st.WeightShown(1.500m);
-                st.Click("bttnPrint", "bttnPrint", "sbttnWorkTimeSettings", "bttnPrint");
+                var count = SpdApp.Field<TextBox>(st.Screen, "tbPortionCount");
+                st.Click("bttnPrint", "bttnPrint", "sbttnWorkTimeSettings");
+                Assert.Equal("0 шт.", count.Text);
+                st.Click("bttnPrint");
+                Assert.Equal("1 шт.", count.Text);
 
+                // Shown again, the mode loads the project anew, and its counters with it.
+                SpdApp.Click(st.Form, "simpleButton2");
+                st.ScaleStopped();
+                SpdApp.Click(st.Form, "simpleButton4");
+                Assert.Equal("0 шт.", count.Text);
                 Assert.Equal(new[] { "1", "2", "1" }, st.Journal.Select(r => r[5]));
             });
         }

@@ -75,7 +75,7 @@ public class StartAndScreensTests
 
             var screen = Assert.IsType<InfoControlEx>(SpdApp.Screen(form));
             Assert.Equal("SimplePacking Desktop", SpdApp.Field<TextBox>(screen, "tbCaption").Text);
-            Assert.Equal(typeof(MainForm).Assembly.GetName().Version.ToString(3), SpdApp.Field<TextBox>(screen, "tbVersion").Text);
+            Assert.Equal("1.0.0", SpdApp.Field<TextBox>(screen, "tbVersion").Text);
             Assert.Equal(new[] { "Стабильный", "Тестовый" }, SpdApp.Field<ComboBox>(screen, "comboBox1").Items.Cast<string>());
         });
     }

@@ -919,6 +919,8 @@ namespace SimplePackingDesktop.Controls
         {
             // Assumes an item is selected; clearing the selection would fail on a null cast.
             m_project.SelectedProduct = ((CommonItemComboBoxItem)cbProducts.SelectedItem).DataRow;
+            m_project.SelectedTara = m_project.SelectedPortionTara ??
+                                     m_project.DataSet.Tables["Containers"].AsEnumerable().FirstOrDefault(x => (int)x["Id"] == (int)m_project.SelectedProduct["IdContainerPortion"]);
         }
 
         private void nudValue_ValueChanged(object sender, EventArgs e)

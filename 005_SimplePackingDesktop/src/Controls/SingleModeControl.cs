@@ -193,6 +193,7 @@ namespace SimplePackingDesktop.Controls
                 #region Weight Processor
 
                 m_registrator = new Registrator(m_project);
+                UpdateLabels();
                 // For these two scale plugins the revision-based processor is always used, and the
                 // WeightProcessor setting is ignored. Every other scale, and an unparsable
                 // ScaleId, falls through to the setting.
@@ -1199,6 +1200,7 @@ namespace SimplePackingDesktop.Controls
             {
                 form.ShowDialog();
             }
+            UpdateLabels();
         }
 
         private void checkEdit1_CheckedChanged(object sender, EventArgs e)

@@ -6,7 +6,7 @@ namespace Common.WeightProcessors
 {
     /// <summary>
     /// For scales that number their weighings: prints once for every new WeightInfo.Revision,
-    /// whatever the weight.
+    /// whatever the weight. Readings before the first weighing (Revision 0) do not print.
     /// </summary>
     public class RevisionBasedWeightProcessor : IWeightProcessor
     {
@@ -19,7 +19,7 @@ namespace Common.WeightProcessors
         public void AddWeigth(WeightInfo weight)
         {
             Weight = weight;
-            if (m_lastRevision == weight.Revision) return;
+            if (weight.Revision == 0 || m_lastRevision == weight.Revision) return;
 
             m_lastRevision = weight.Revision;
             Print?.Invoke(this, new WeightProcessorPrintEventArgs(weight));

@@ -93,10 +93,10 @@ namespace RendaTec.ScalePlugins.MassaK_PTB
 
                 if (info != null)
                 {
-                    // A stable result that follows an unstable reading or shows another weight is a
-                    // new weighing. Re-reads of the same result, also across a missed reply, keep
-                    // its revision.
-                    if (info.StableState == StableState.Stable && !info.Equals(previous))
+                    // A stable result above 0 that follows an unstable reading or shows another
+                    // weight is a new weighing. Re-reads of the same result, also across a missed
+                    // reply, and a stable 0 once the load is off keep its revision.
+                    if (info.StableState == StableState.Stable && info.Weight > 0 && !info.Equals(previous))
                         m_revision++;
                     info.Revision = m_revision;
                     previous = info;
