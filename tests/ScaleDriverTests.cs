@@ -116,6 +116,7 @@ namespace Tests
         public void MassaK_PTB_RevisionChangesOnlyOnNewWeighing()
         {
             const string stable = "F855CE0100230114=F855CE090024D2040000010100001202";
+            const string empty = "F855CE0100230114=F855CE0900240000000001010000977A";
             var scale = NewDriver("MassaK_PTB");
             using (var device = new FakeDevice(stable))
             {
@@ -134,11 +135,18 @@ namespace Tests
                     Assert.Equal(first.Revision + 1, WaitFor(scale, i => i?.StableState == StableState.Stable).Revision);
 
                     // A stable 0 kg once the load is off is no new weighing; the load put back is.
-                    device.Rules = "F855CE0100230114=F855CE0900240000000001010000977A";
+                    device.Rules = empty;
                     var off = WaitFor(scale, i => i?.Weight == 0);
                     Assert.Equal((0m, first.Revision + 1), (off.Weight, off.Revision));
                     device.Rules = stable;
                     Assert.Equal(first.Revision + 2, WaitFor(scale, i => i?.Weight > 0).Revision);
+
+                    // The driver reused on a new stream, the scale empty: no weighing yet on it.
+                    using (var again = new FakeDevice(empty))
+                    {
+                        scale.SetStream(again);
+                        Assert.Equal(0ul, WaitFor(scale, i => i != null).Revision);
+                    }
                 }
                 finally
                 {

@@ -22,13 +22,14 @@ public class SettingsAndGroupTests
 
     const string GroupXml = @"<Project Name=""Партия"">
   <Settings Width=""40"" Height=""20"" BoxEnabled=""true"" OperatorEnabled=""true"" />
-  <Table Name=""Products""><Column Name=""Id"" Type=""Int32"" /><Column Name=""Name"" /><Column Name=""Identifier"" /><Column Name=""IdProductType"" Type=""Int32"" /><Column Name=""IdContainerPortion"" Type=""Int32"" />
-    <Row Id=""1"" Name=""Сыр"" Identifier=""4600000000017"" IdProductType=""1"" IdContainerPortion=""1"" /><Row Id=""2"" Name=""Масло"" Identifier=""4600000000024"" IdProductType=""1"" IdContainerPortion=""2"" /></Table>
+  <Table Name=""Products""><Column Name=""Id"" Type=""Int32"" /><Column Name=""Name"" /><Column Name=""Identifier"" /><Column Name=""IdProductType"" Type=""Int32"" /><Column Name=""IdContainerPortion"" Type=""Int32"" /><Column Name=""IdContainerBox"" Type=""Int32"" /><Column Name=""SPPortionCountField"" Type=""Int32"" />
+    <Row Id=""1"" Name=""Сыр"" Identifier=""4600000000017"" IdProductType=""1"" IdContainerPortion=""1"" IdContainerBox=""2"" SPPortionCountField=""2"" /><Row Id=""2"" Name=""Масло"" Identifier=""4600000000024"" IdProductType=""1"" IdContainerPortion=""2"" IdContainerBox=""2"" SPPortionCountField=""0"" /></Table>
   <Table Name=""Containers""><Column Name=""Id"" Type=""Int32"" /><Column Name=""Name"" /><Row Id=""1"" Name=""Плёнка"" /><Row Id=""2"" Name=""Короб"" /></Table>
   <Table Name=""Operators""><Column Name=""Id"" Type=""Int32"" /><Column Name=""Name"" /><Column Name=""Identifier"" />
     <Row Id=""1"" Name=""Иванов"" Identifier=""OP1"" /><Row Id=""2"" Name=""Петров"" Identifier=""OP2"" /></Table>
   <Table Name=""ProductTypes""><Column Name=""Id"" Type=""Int32"" /><Row Id=""1"" /></Table>
   <Label Name=""1_portion""><Rectangle X=""8"" Y=""8"" Width=""300"" Height=""140"" LineWidth=""2"" /></Label>
+  <Label Name=""1_box""><Rectangle X=""8"" Y=""8"" Width=""300"" Height=""140"" LineWidth=""4"" /></Label>
 </Project>";
 
     [Fact]
@@ -283,11 +284,9 @@ public class SettingsAndGroupTests
             printer.StartDevice("record", labels);
             var journal = OpenGroupMode(printer, null, (form, screen) =>
             {
-                // Two labels (+1, +1, -1), the second product and operator.
-                foreach (var button in new[] { "simpleButton4", "simpleButton4", "simpleButton5", "simpleButton2", "bttnOperatorRight" })
+                // Three labels (+1, +1, +1, -1), the second product (its box holds two) and operator.
+                foreach (var button in new[] { "simpleButton4", "simpleButton4", "simpleButton4", "simpleButton5", "simpleButton2", "bttnOperatorRight" })
                     SpdApp.Click(screen, button);
-                // The portion label's tara is the chosen product's.
-                Assert.Equal("Плёнка", SpdApp.Field<Common.Resolver>(screen, "m_resolver").GetField("Tara", "Name"));
                 var play = SpdApp.Field<Button>(screen, "simpleButtonPlayPause");
                 var left = SpdApp.Field<Label>(screen, "label8");
 
@@ -301,7 +300,9 @@ public class SettingsAndGroupTests
                 Until(() => !Worker(screen).IsAlive, "the end of the batch");
                 Assert.Equal("НАЧАТЬ ПЕЧАТЬ", play.Text);
                 Assert.Equal("0", left.Text);
-                SerialLine.WaitFor(() => Printed(labels) == 2, "two labels");
+                SerialLine.WaitFor(() => Printed(labels) == 4, "three portion labels and the box's");
+                // The portion after the box's close carries the product's portion tara again.
+                Assert.Equal("Плёнка", SpdApp.Field<Common.Resolver>(screen, "m_resolver").GetField("Tara", "Name"));
 
                 // Shift settings: "Новая смена" sets the counters to 0, and the batch starts anew.
                 Answering(dialog =>
@@ -316,10 +317,10 @@ public class SettingsAndGroupTests
                     return true;
                 }, () => SpdApp.Click(screen, "sbttnWorkTimeSettings"));
                 Assert.Equal(0m, SpdApp.Field<Common.Registrator>(screen, "m_registrator").PortionCount);
-                Assert.Equal("2", left.Text);
+                Assert.Equal("3", left.Text);
             });
 
-            Assert.Equal(new[] { "Printed;Сыр;Петров", "Printed;Сыр;Петров" }, journal.Select(r => string.Join(";", r.Split(';').Skip(1).Take(3))));
+            Assert.Equal(new[] { "Printed;Сыр;Петров", "Printed;Сыр;Петров", "BoxPrinted;Сыр;Петров", "Printed;Сыр;Петров" }, journal.Select(r => string.Join(";", r.Split(';').Skip(1).Take(3))));
         }
     }
 
@@ -385,6 +386,7 @@ public class SettingsAndGroupTests
         SpdApp.Set("PrinterId", "TSC:" + printer.Port);
         SpdApp.Set("AskNumberOfCopies", false);
         SpdApp.Set("SaveCounters", false);
+        SpdApp.Set("FastBoxClosing", true);
         SpdApp.Set("IsUseScanner", scanner != null);
         if (scanner != null)
             Registry.SetValue(ScannerKey, "CurrentBSScannerSerialPort", scanner.Port);

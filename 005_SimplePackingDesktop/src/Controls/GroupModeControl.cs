@@ -528,6 +528,10 @@ namespace SimplePackingDesktop.Controls
                 try
                 {
                     m_resolver.SetWeight(decimal.Zero);
+                    // A box or pallet close sets its own container, so the portion tara is set
+                    // before each portion label, as Single mode does.
+                    m_project.SelectedTara = m_project.SelectedPortionTara ??
+                                             m_project.DataSet.Tables["Containers"].AsEnumerable().FirstOrDefault(x => (int)x["Id"] == (int)m_project.SelectedProduct["IdContainerPortion"]);
                     // Registration comes before printing so the item exists to be cancelled if
                     // Print throws; a failure in any later step also cancels it, even after the
                     // label was printed.
@@ -919,8 +923,6 @@ namespace SimplePackingDesktop.Controls
         {
             // Assumes an item is selected; clearing the selection would fail on a null cast.
             m_project.SelectedProduct = ((CommonItemComboBoxItem)cbProducts.SelectedItem).DataRow;
-            m_project.SelectedTara = m_project.SelectedPortionTara ??
-                                     m_project.DataSet.Tables["Containers"].AsEnumerable().FirstOrDefault(x => (int)x["Id"] == (int)m_project.SelectedProduct["IdContainerPortion"]);
         }
 
         private void nudValue_ValueChanged(object sender, EventArgs e)

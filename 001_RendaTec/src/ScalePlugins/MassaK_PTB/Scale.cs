@@ -53,9 +53,12 @@ namespace RendaTec.ScalePlugins.MassaK_PTB
                 }
             }
 
+            // A new stream starts the weighing count anew, so readings before its first weighing
+            // carry Revision 0.
             lock (m_sync)
             {
                 m_weightInfo = null;
+                m_revision = 0;
             }
 
             if (stream != null)
