@@ -181,11 +181,9 @@ namespace Tests
 
                 // Show Log Dir: the folder goes to the shell. Mono 6.8 here starts nothing for a folder and throws "Cannot find
                 // the specified file", which the handler logs.
-                var errorLog = Path.Combine(ServiceToolApp.Files, "ToolLogFiles", "ErrorLog.log");
-                var errors = File.Exists(errorLog) ? File.ReadAllText(errorLog).Length : 0;
-                Press(app, DisplayIndexes.LogMessages, "btnGotoLogLocation");
+                var output = ServiceToolApp.ConsoleOf(() => Press(app, DisplayIndexes.LogMessages, "btnGotoLogLocation"));
                 ServiceToolApp.WaitFor(() => ServiceToolApp.Opened.Contains(ServiceToolApp.Files + "/ModemLogs/")
-                    || File.Exists(errorLog) && File.ReadAllText(errorLog).Substring(errors).Contains("Exception: Cannot find the specified file"), "the folder opened");
+                    || output.Contains("Exception: Cannot find the specified file"), "the folder opened");
                 // Without the folder it says so.
                 Directory.Delete(LogDir, true);
                 string box = null;

@@ -234,6 +234,20 @@ namespace Tests
             }
         }
 
+        /// <summary>
+        /// What is written to the console while action runs; the tool's logs echo each entry there. Waits read this,
+        /// not a log file: under Mono an append fails ("Sharing violation") while the file is open for reading.
+        /// </summary>
+        public static string ConsoleOf(Action action)
+        {
+            var console = Console.Out;
+            var output = new StringWriter();
+            Console.SetOut(TextWriter.Synchronized(output));
+            try { action(); }
+            finally { Console.SetOut(console); }
+            return output.ToString();
+        }
+
         /// <summary>The tool's data frames so far (resends included), parsed.</summary>
         public ToolFrame[] Sent { get { lock (m_sent) return m_sent.Select(f => new ToolFrame(f)).ToArray(); } }
 

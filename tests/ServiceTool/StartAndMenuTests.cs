@@ -150,14 +150,13 @@ namespace Tests
                 }
 
                 var manual = Path.Combine(ServiceToolApp.Files, "Usermanual_BRIDAVAN_ServiceTool.pdf");
-                var errors = File.ReadAllText(errorLog).Length;
-                app.Click("helpToolStripMenuItem");
+                var output = ServiceToolApp.ConsoleOf(() => app.Click("helpToolStripMenuItem"));
                 Assert.Equal(ServiceTool.Properties.Resources.Usermanual_BRIDAVAN_Service_Tool, File.ReadAllBytes(manual));
                 // Process.Start(manual): Mono hands a document to xdg-open on PATH (the stand-in records it). The Debian
                 // Mono 6.8 here looks xdg-open up but starts nothing, and reports the existing, not executable file as
                 // "Access denied" (a missing one would be "Cannot find the specified file"); the handler logs it.
                 ServiceToolApp.WaitFor(() => ServiceToolApp.Opened.Contains(manual)
-                    || File.ReadAllText(errorLog).Substring(errors).Contains("Exception: Access denied"), "the manual opened");
+                    || output.Contains("Exception: Access denied"), "the manual opened");
 
                 string about = null;
                 app.Click("aboutToolStripMenuItem", w => { about = w.Text + " / " + ServiceToolApp.Controls(w).OfType<Label>().Single().Text; w.Close(); });

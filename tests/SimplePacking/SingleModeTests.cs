@@ -182,12 +182,16 @@ public class SingleModeTests
             SpdApp.Set("WeightProcessor", Enum.Parse(SpdApp.Get("WeightProcessor").GetType(), mode));
             st.Run(() =>
             {
-                Until(() => st.Journal.Length == 1, "the first registration");
+                // The counter is shown after the journal record is written; the journal is read once, at the end.
+                var count = SpdApp.Field<TextBox>(st.Screen, "tbPortionCount");
+                Until(() => count.Text == "1 шт.", "the first registration");
                 st.WeightShown(0.050m);
                 st.WeightShown(1.234m);
-                Until(() => st.Journal.Length == registrations, registrations + " registrations", 2);
+                Until(() => count.Text == registrations + " шт.", registrations + " registrations", 2);
 
-                Assert.All(st.Journal, r => Assert.Equal(new[] { "Registrated", "Масло сливочное", "Иванов И. И.", "1.234" }, r.Skip(1).Take(4)));
+                var journal = st.Journal;
+                Assert.Equal(registrations, journal.Length);
+                Assert.All(journal, r => Assert.Equal(new[] { "Registrated", "Масло сливочное", "Иванов И. И.", "1.234" }, r.Skip(1).Take(4)));
                 st.Labels(registrations);
             });
         }
