@@ -95,6 +95,9 @@ public class SingleModeTests
 
         public Label Weight => SpdApp.Field<Label>(Screen, "lblWeight");
 
+        /// <summary>The portion counter, shown after each registration's journal record is written.</summary>
+        public TextBox Count => SpdApp.Field<TextBox>(Screen, "tbPortionCount");
+
         public void Click(params string[] buttons) { foreach (var b in buttons) SpdApp.Click(Screen, b); }
 
         public void WeightShown(decimal weight) => Until(() => Weight.Text == weight.ToString(), "weight " + weight);
@@ -182,12 +185,11 @@ public class SingleModeTests
             SpdApp.Set("WeightProcessor", Enum.Parse(SpdApp.Get("WeightProcessor").GetType(), mode));
             st.Run(() =>
             {
-                // The counter is shown after the journal record is written; the journal is read once, at the end.
-                var count = SpdApp.Field<TextBox>(st.Screen, "tbPortionCount");
-                Until(() => count.Text == "1 шт.", "the first registration");
+                // The journal is read once, at the end.
+                Until(() => st.Count.Text == "1 шт.", "the first registration");
                 st.WeightShown(0.050m);
                 st.WeightShown(1.234m);
-                Until(() => count.Text == registrations + " шт.", registrations + " registrations", 2);
+                Until(() => st.Count.Text == registrations + " шт.", registrations + " registrations", 2);
 
                 var journal = st.Journal;
                 Assert.Equal(registrations, journal.Length);
@@ -220,7 +222,7 @@ public class SingleModeTests
                     y => Enumerable.Range(20, 420).All(x => image.GetPixel(x, y).ToArgb() == Color.Black.ToArgb()));
 
                 st.Click("bttnCancel");
-                Assert.Equal("1 шт.", SpdApp.Field<TextBox>(st.Screen, "tbPortionCount").Text);
+                Assert.Equal("1 шт.", st.Count.Text);
                 Assert.Equal(new[] { "Registrated", "Registrated", "Repeated", "Canceled" }, st.Statuses);
                 Assert.Equal("Отменить порцию №2\r\nв ящике №1?", st.Messages.Last());
             });
@@ -260,17 +262,16 @@ public class SingleModeTests
             st.Run(() =>
             {
                 st.WeightShown(1.500m);
-                var count = SpdApp.Field<TextBox>(st.Screen, "tbPortionCount");
                 st.Click("bttnPrint", "bttnPrint", "sbttnWorkTimeSettings");
-                Assert.Equal("0 шт.", count.Text);
+                Assert.Equal("0 шт.", st.Count.Text);
                 st.Click("bttnPrint");
-                Assert.Equal("1 шт.", count.Text);
+                Assert.Equal("1 шт.", st.Count.Text);
 
                 // Shown again, the mode loads the project anew, and its counters with it.
                 SpdApp.Click(st.Form, "simpleButton2");
                 st.ScaleStopped();
                 SpdApp.Click(st.Form, "simpleButton4");
-                Assert.Equal("0 шт.", count.Text);
+                Assert.Equal("0 шт.", st.Count.Text);
                 Assert.Equal(new[] { "1", "2", "1" }, st.Journal.Select(r => r[5]));
             });
         }
