@@ -129,7 +129,8 @@ namespace Tests
                 SignIn(app, 1);
 
                 Press(app, DisplayIndexes.LoggerStatus, "btnReadSettingsLogger");
-                Idle(app);
+                // 28 logger requests and 28 status reads, one after another: about 9.3 s here.
+                Idle(app, 30);
                 var asked = app.Sent.Where(f => f.Type == (uint)FRAMETYPES.DATA).Select(f => f.Port + ":" + Cmd(f)).ToArray();
                 var expected = Enumerable.Range(1, 6).SelectMany(p => new[] { "F", "L", "#", "S" }.Select(c => p + ":" + c))
                     .Concat(Enumerable.Range(1, 4).Select(p => p + ":\u0083R")).ToArray();
