@@ -185,14 +185,17 @@ namespace Tests
         }
 
         /// <summary>
-        /// Closes the line first, so that the driver's thread ends on it and SetStream(null) finds no
-        /// thread to abort (Mono 6.8 now and then dies raising the ThreadAbortException).
+        /// Raises the driver's own stop flag and closes the line, so that the driver's thread ends on
+        /// its own and SetStream(null) finds no thread to abort (Mono 6.8 now and then dies raising the
+        /// ThreadAbortException). Half the drivers go on reading a closed line until the flag is set.
         /// </summary>
         private static void Stop(IScale scale, Stream line)
         {
+            var fields = scale.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            foreach (var terminating in fields.Where(f => f.Name.EndsWith("terminating")))
+                terminating.SetValue(scale, true);
             line.Dispose();
-            var thread = scale.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                .Where(f => f.FieldType == typeof(Thread)).Select(f => (Thread)f.GetValue(scale)).FirstOrDefault();
+            var thread = fields.Where(f => f.FieldType == typeof(Thread)).Select(f => (Thread)f.GetValue(scale)).FirstOrDefault();
             WaitUntil(() => thread == null || !thread.IsAlive, 2000);
             scale.SetStream(null);
         }
