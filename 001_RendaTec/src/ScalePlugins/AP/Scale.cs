@@ -68,7 +68,13 @@ namespace RendaTec.ScalePlugins.AP
                     int hasRead = 0;
                     while (hasRead < buf.Length)
                     {
-                        hasRead += this.m_source.BaseStream.Read(buf, hasRead, buf.Length - hasRead);
+                        int n = this.m_source.BaseStream.Read(buf, hasRead, buf.Length - hasRead);
+                        if (n == 0)
+                        {
+                            throw new EndOfStreamException();
+                        }
+
+                        hasRead += n;
                     }
 
                     req = Encoding.ASCII.GetString(buf);
@@ -144,9 +150,8 @@ namespace RendaTec.ScalePlugins.AP
                     }
 
                     res.Weight = weight;
-                    // Any reading equal to the previous one is forced to Stable, even when the
-                    // scale reported Overload.
-                    if (res.Weight == this.prevWeight && res.StableState != StableState.Stable)
+                    // An unstable reading equal to the previous one is forced to Stable.
+                    if (res.Weight == this.prevWeight && res.StableState == StableState.Unstable)
                     {
                         res.StableState = StableState.Stable;
                     }
@@ -173,9 +178,8 @@ namespace RendaTec.ScalePlugins.AP
                                 this.m_weightInfo = null;
                             }
 
-                            // An unknown unit ends the poll thread for good. Polling only starts
-                            // again after a new SetStream call.
-                            return;
+                            // An unknown unit clears the reading and polling goes on.
+                            continue;
                     }
 
                     lock (this.m_sync)
