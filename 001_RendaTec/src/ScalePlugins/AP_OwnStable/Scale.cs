@@ -69,9 +69,14 @@ namespace RendaTec.ScalePlugins.AP_OwnStable
                     int hasRead = 0;
                     while (hasRead < buf.Length)
                     {
-                        // Read returns 0 at the end of the stream, and this loop would then spin
-                        // without ever finishing.
-                        hasRead += this.m_source.BaseStream.Read(buf, hasRead, buf.Length - hasRead);
+                        // Read returns 0 at the end of the stream, which is reported as an error.
+                        int n = this.m_source.BaseStream.Read(buf, hasRead, buf.Length - hasRead);
+                        if (n == 0)
+                        {
+                            throw new EndOfStreamException();
+                        }
+
+                        hasRead += n;
                     }
 
                     req = Encoding.ASCII.GetString(buf);
@@ -175,9 +180,8 @@ namespace RendaTec.ScalePlugins.AP_OwnStable
                                 prevWeight = null;
                             }
 
-                            // An unknown unit ends the thread entirely rather than skipping this
-                            // reply.
-                            return;
+                            // An unknown unit skips this reply.
+                            continue;
                     }
 
                     // A scale-reported "Stable" is kept only if the same weight (within 1e-7) was
