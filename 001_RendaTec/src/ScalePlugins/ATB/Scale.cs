@@ -38,13 +38,32 @@ namespace RendaTec.ScalePlugins.ATB
 
                 try
                 {
-                    // A short read is not detected, so bytes missing from this frame keep their
-                    // old values.
-                    this.m_source.Read(buf, 0, 5);
+                    // Keep reading until the whole frame has arrived.
+                    int read = 0;
+                    while (read < 5)
+                    {
+                        int n = this.m_source.Read(buf, read, 5 - read);
+                        if (n <= 0)
+                        {
+                            throw new EndOfStreamException();
+                        }
+
+                        read += n;
+                    }
                 }
                 catch (TimeoutException)
                 {
                     Logger.Error("A/TB. Timeout");
+                    lock (this.m_sync)
+                    {
+                        this.m_weightInfo = null;
+                    }
+
+                    continue;
+                }
+                catch (Exception exc)
+                {
+                    Logger.Error(exc.Message);
                     lock (this.m_sync)
                     {
                         this.m_weightInfo = null;
