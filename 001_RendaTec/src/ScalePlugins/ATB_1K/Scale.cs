@@ -41,13 +41,33 @@ namespace RendaTec.ScalePlugins.ATB_1K
 
                 try
                 {
-                    // Read may return fewer than 5 bytes. The count is not checked, so the rest of
-                    // buf keeps the previous frame's bytes.
-                    this.m_source.Read(buf, 0, 5);
+                    // Read may return fewer than 5 bytes, so reads repeat until the frame is
+                    // complete. The end of the stream is reported as an error.
+                    int count = 0;
+                    while (count < 5)
+                    {
+                        int n = this.m_source.Read(buf, count, 5 - count);
+                        if (n == 0)
+                        {
+                            throw new EndOfStreamException();
+                        }
+
+                        count += n;
+                    }
                 }
                 catch (TimeoutException)
                 {
                     Logger.Error("A/TB_1K. Timeout");
+                    lock (this.m_sync)
+                    {
+                        this.m_weightInfo = null;
+                    }
+
+                    continue;
+                }
+                catch (Exception exc)
+                {
+                    Logger.Error(exc.Message);
                     lock (this.m_sync)
                     {
                         this.m_weightInfo = null;
