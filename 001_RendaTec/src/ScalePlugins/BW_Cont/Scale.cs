@@ -82,6 +82,11 @@ namespace RendaTec.ScalePlugins.BW_Cont
                 // Null means the end of the stream was reached, so the thread stops.
                 if (buf == null)
                 {
+                    lock (this.m_sync)
+                    {
+                        this.m_weightInfo = null;
+                    }
+
                     return;
                 }
 
