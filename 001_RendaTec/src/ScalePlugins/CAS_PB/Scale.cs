@@ -192,6 +192,16 @@ namespace RendaTec.ScalePlugins.CAS_PB
                     break;
                 }
 
+                if (result == null)
+                {
+                    lock (m_sync)
+                    {
+                        m_weightInfo = null;
+                    }
+                    Logger.Error("End of stream from scale");
+                    break;
+                }
+
                 WeightInfo info = new WeightInfo();
 
                 if (result.Length == 9)
