@@ -65,10 +65,13 @@ namespace RendaTec.ScalePlugins.CI
 					break;
                 }
 
-                // A null line means the stream ended; the thread ends without clearing the
-                // reading.
+                // A null line means the stream ended; the thread clears the reading and ends.
                 if (result == null)
                 {
+                    lock (m_sync)
+                    {
+                        m_weightInfo = null;
+                    }
                     return;
                 }
 
