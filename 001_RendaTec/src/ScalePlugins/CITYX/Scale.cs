@@ -117,6 +117,16 @@ namespace RendaTec.ScalePlugins.CITYX
 					break;
 				}
 
+				if (receivedData == null)
+				{
+					lock (_sync)
+					{
+						_weightInfo = null;
+					}
+					Logger.Error("End of stream");
+					break;
+				}
+
 				var wData = new WeightInfo();
 				{
 					decimal w;
