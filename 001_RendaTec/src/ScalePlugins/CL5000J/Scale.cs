@@ -129,7 +129,7 @@ namespace RendaTec.ScalePlugins.CL5000J
         {
             BSLogs.Logger.Trace(String.Format("{0} plugin. Thread started", GetFriendlyName()));
 
-            // One instance is reused for every reading and is handed to m_weightInfo itself;
+            // A new instance is filled for every reading and is handed to m_weightInfo itself;
             // GetWeightInfo returns clones, so callers never see it change.
             WeightInfo weightInfo = new WeightInfo();
             
@@ -169,7 +169,14 @@ namespace RendaTec.ScalePlugins.CL5000J
 
                 try
                 {
-                    while (m_source.ReadByte() != 0x57);
+                    int headerByte;
+                    while ((headerByte = m_source.ReadByte()) != 0x57)
+                    {
+                        if (headerByte == -1)
+                        {
+                            throw new EndOfStreamException();
+                        }
+                    }
                     if (m_source.ReadByte() != 0x4e)
                     {
                         throw new FormatException("bad request");
@@ -182,7 +189,12 @@ namespace RendaTec.ScalePlugins.CL5000J
 
                     while (readBytes != data.Length)
                     {
-                        readBytes += m_source.Read(data, readBytes, data.Length - readBytes);
+                        int count = m_source.Read(data, readBytes, data.Length - readBytes);
+                        if (count == 0)
+                        {
+                            throw new EndOfStreamException();
+                        }
+                        readBytes += count;
                     }
 
                     byte[] weightData = new byte[2];
@@ -191,6 +203,7 @@ namespace RendaTec.ScalePlugins.CL5000J
                     // Offsets are into the 40 bytes after the header: 9 stability, 10 gross/net,
                     // 12 unit, 13 decimal places, 20..23 weight as a little-endian integer on this
                     // platform.
+                    weightInfo = new WeightInfo();
                     weightInfo.StableState = data[9] == 0 ? StableState.Stable : StableState.Unstable;
                     weightInfo.WeightType = data[10] == 0 ? WeightType.Gross : WeightType.Net;
                     weightInfo.WeightUnit = data[12] == 0 ? WeightUnit.kg : WeightUnit.Unknown;
