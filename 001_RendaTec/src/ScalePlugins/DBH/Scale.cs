@@ -75,7 +75,12 @@ namespace RendaTec.ScalePlugins.DBH
                     // fixed offsets below line up.
                     while (readBytes < buff.Length)
                     {
-                        readBytes += m_source.BaseStream.Read(buff, readBytes, buff.Length - readBytes);
+                        int n = m_source.BaseStream.Read(buff, readBytes, buff.Length - readBytes);
+                        if (n == 0)
+                        {
+                            throw new EndOfStreamException();
+                        }
+                        readBytes += n;
                     }
 
                     result = Encoding.ASCII.GetString(buff);
