@@ -150,7 +150,16 @@ namespace RendaTec.ScalePlugins.Demcom
                 try
                 {
                     // Lower-casing here lets GetWeightUnit match only lower-case unit names.
-                    response = m_source.ReadLine().ToLower();
+                    string line = m_source.ReadLine();
+                    if (line == null)
+                    {
+                        lock (m_sync)
+                        {
+                            m_weightInfo = null;
+                        }
+                        break;
+                    }
+                    response = line.ToLower();
 
                     // Two fields means the sign is glued to the weight, as in "-1.25 kg"; three
                     // means it stands alone, as in "- 1.25 kg".
@@ -172,6 +181,14 @@ namespace RendaTec.ScalePlugins.Demcom
                     // dropped, even if it is a digit.
                     var weightStr = parts.Length == 2 ? parts[0].Substring(1) : parts[1];
                     var weight = GetWeightValue(weightStr);
+                    if (weight == decimal.MinValue)
+                    {
+                        lock (m_sync)
+                        {
+                            m_weightInfo = null;
+                        }
+                        continue;
+                    }
                     var signChar = parts.Length == 2 ? parts[0][0].ToString() : parts[0];
                     if (signChar == "-")
                         info.Weight = weight * -1.0m;
