@@ -28,11 +28,14 @@ namespace RendaTec.ScalePlugins.MAS
 
 		public WeightInfo GetWeightInfo()
 		{
-			if (_weightInfo != null)
+			lock (_sync)
 			{
-				return (WeightInfo) _weightInfo.Clone();
+				if (_weightInfo != null)
+				{
+					return (WeightInfo) _weightInfo.Clone();
+				}
+				return null;
 			}
-			return null;
 		}
 
 		public void SetStream(Stream stream)
@@ -130,7 +133,13 @@ namespace RendaTec.ScalePlugins.MAS
 
 				// lost connection
 				if (receivedData == null)
+				{
+					lock (_sync)
+					{
+						_weightInfo = null;
+					}
 					return;
+				}
 
 				info = new WeightInfo();
 
