@@ -85,6 +85,8 @@ namespace RendaTec.ScalePlugins.Mera_Auto
 				try
 				{
 					str = m_source.ReadLine();
+					if (str == null)
+						throw new EndOfStreamException();
 				}
 				catch (TimeoutException exp)
 				{
