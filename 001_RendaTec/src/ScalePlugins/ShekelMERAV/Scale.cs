@@ -64,7 +64,16 @@ namespace RendaTec.ScalePlugins.ShekelMERAV
                 }
 
                 // At least 3 characters are needed: a prefix, a sign character and a number. A
-                // null line from end of stream throws here and ends the thread.
+                // null line from end of stream ends the thread.
+                if (rawWeight == null)
+                {
+                    lock (m_sync)
+                    {
+                        m_weightInfo = null;
+                    }
+                    Logger.Error("End of stream");
+                    break;
+                }
                 if (rawWeight.Length < 3)
                 {
                     lock (m_sync)
