@@ -137,10 +137,10 @@ namespace RendaTec
                 catch (Exception ex)
                 {
                     playuntilFail--;
-                    // Unsubscribe and drop the failed instance so the next try starts clean. Its
-                    // thread never started, but the port may still be open, since Dispose is not
-                    // called here.
+                    // Unsubscribe, dispose and drop the failed instance so the next try starts clean.
+                    // Its thread never started; Dispose releases the port if it was opened.
                     m_scaleControl.WeightChanged -= ScaleControlOnWeightChanged;
+                    m_scaleControl.Dispose();
                     m_scaleControl = null;
                     Logger.Trace($"Can't start scale {ScaleId} on {ScalePort}. {Logger.FormatException(ex)}, tries left {playuntilFail}");
 
