@@ -137,8 +137,8 @@ namespace ServiceTool.BRIDAVANServer
                         // {{"a","1"},{"b","2"}} gives {"a" : "1","b" : "2"}.
                         if (!string.IsNullOrEmpty(variables[i, 0]) && !string.IsNullOrEmpty(variables[i, 1]))
                         {
+                            if (post_data != "{") post_data += ",";
                             post_data = post_data + "\"" + variables[i, 0] + "\" : \"" + variables[i, 1] + "\"";
-                            if (i + 1 < variables.GetLength(0)) post_data += ",";
                         }
                     }
                     post_data += "}";
