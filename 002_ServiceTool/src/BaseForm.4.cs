@@ -568,8 +568,14 @@ namespace ServiceTool
             }
             catch (Exception e)
             {
-                // Failures here are written only to the console, and the user sees nothing.
+                // Failures here are written to the console and shown to the user, and the
+                // progress bar and config buttons are restored.
                 Console.WriteLine(string.Format("Exception: {0}\r\nStack: {1}", e.Message, e.StackTrace));
+                gui.setVisible(pbTestLTE, false);
+                gui.enable(btnReadConfig1, true);
+                gui.enable(btnReadConfig2, true);
+                gui.enable(btnReadConfig3, true);
+                MessageBox.Show(e.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
         private void getLogFile()
@@ -657,9 +663,9 @@ namespace ServiceTool
             {
                 e.Graphics.Clear(Color.White);
                 GC.Collect();
-                // Paint blocks the UI thread here until the preview generator reports done.
-                while (!print.done())
-                    ;
+                // Paint draws nothing more until the preview generator reports done.
+                if (!print.done())
+                    return;
                 e.Graphics.DrawImage(print.getPreview(cbBoxSticker.Checked, cbPcbSticker.Checked, cbProductSticker.Checked, cbPulseSticker.Checked), new PointF(5, 5));
             }
         }
@@ -694,7 +700,7 @@ namespace ServiceTool
             if (_print)
             {
                 // Any earlier preview object is disposed before a new print job is built.
-                if (print != null) print.Dispose();
+                if (print != null) { print.Dispose(); print = null; }
 
                 stickerPrinter printer = new stickerPrinter(_serialNumber, _artNumber, _artName, _modemInfo.Type);
 
