@@ -359,10 +359,11 @@ namespace ServiceTool
 
         public void StartConnectionThread()
         {
-            // The handler is added only when the worker is idle, and StopConnectionThread removes
-            // it, so DoWork keeps a single subscription.
+            // The handler is removed before it is added, so DoWork keeps a single subscription
+            // also when the worker ended by itself.
             if (!bgWorker.IsBusy)
             {
+                bgWorker.DoWork -= new System.ComponentModel.DoWorkEventHandler(this.bgWorker_DoWork);
                 bgWorker.DoWork += new System.ComponentModel.DoWorkEventHandler(this.bgWorker_DoWork);
                 bgWorker.RunWorkerAsync();
             }
