@@ -150,9 +150,9 @@ namespace ServiceTool
                             }
                             else if (findParam.MaxLength <= 4)
                             {
-                                // Always reads four bytes, with the zero padding filling in beyond
-                                // the payload.
-                                int_value = BitConverter.ToInt32(paramData.Take<byte>(4).Reverse<byte>().ToArray(), 0);
+                                // Reads MaxLength bytes, with zeros filling in the high bytes up
+                                // to four.
+                                int_value = BitConverter.ToInt32(paramData.Take<byte>(findParam.MaxLength).Reverse<byte>().Concat(new byte[4]).ToArray(), 0);
                                 findParam.Value = int_value.ToString();
                             }
                             else if (findParam.MaxLength <= 8)
@@ -184,7 +184,7 @@ namespace ServiceTool
                             }
                             else if (findParam.MaxLength <= 4)
                             {
-                                uint_value = BitConverter.ToUInt32(paramData.Take<byte>(4).Reverse<byte>().ToArray(), 0);
+                                uint_value = BitConverter.ToUInt32(paramData.Take<byte>(findParam.MaxLength).Reverse<byte>().Concat(new byte[4]).ToArray(), 0);
                                 findParam.Value = uint_value.ToString();
                             }
                             else if (findParam.MaxLength <= 8)
