@@ -108,13 +108,15 @@ namespace ServiceTool.FileHandling
             DateTime datetime = DataHeader.DataDateTime;
 
             // Seconds between samples. The first letter of SamplePeriod is the unit and the rest
-            // is the count. T divides by 10 with integer division, so T5 gives 0. S30 gives 30, M5
+            // is the count. T counts tenths of a second, so T5 gives 0.5. S30 gives 30, M5
             // gives 300, H1 gives 3600. An unknown letter or a failed parse leaves 0, so every
             // line gets the same timestamp.
             int timeabove = 0;
+            double timeaboveFraction = 0;
             if (InstrumentHeader.SamplePeriod.StartsWith("T"))
             {
                 int.TryParse(InstrumentHeader.SamplePeriod.Substring(1), out timeabove);
+                timeaboveFraction = (timeabove % 10) / 10.0;
                 timeabove = timeabove / 10;
             }
             else if (InstrumentHeader.SamplePeriod.StartsWith("S")) int.TryParse(InstrumentHeader.SamplePeriod.Substring(1), out timeabove);
@@ -139,12 +141,12 @@ namespace ServiceTool.FileHandling
             {
                 
                 // Reference level and range are fixed-width: the first 10 characters hold the
-                // number and the remainder the unit. Shorter strings throw. '.' is swapped for ','
-                // before parsing with the current culture.
-                tempStr = DataHeader.Channels[ntemp].ReferenceLevel.Substring(0, 10).Replace('.',',');
-                double.TryParse(tempStr, out ReferenceOffset[ntemp]);
-                tempStr = DataHeader.Channels[ntemp].Range.Substring(0, 10).Replace('.', ',');
-                double.TryParse(tempStr, out ReferenceRange[ntemp]);
+                // number and the remainder the unit. Shorter strings throw. ',' is swapped for '.'
+                // before parsing with the invariant culture.
+                tempStr = DataHeader.Channels[ntemp].ReferenceLevel.Substring(0, 10).Replace(',','.');
+                double.TryParse(tempStr, NumberStyles.Float, CultureInfo.InvariantCulture, out ReferenceOffset[ntemp]);
+                tempStr = DataHeader.Channels[ntemp].Range.Substring(0, 10).Replace(',', '.');
+                double.TryParse(tempStr, NumberStyles.Float, CultureInfo.InvariantCulture, out ReferenceRange[ntemp]);
             }
             bool LocalTimeFormat = false;
 
@@ -190,7 +192,7 @@ namespace ServiceTool.FileHandling
                 // s.
                 if (slowdown > 1000) { slowdown = 0; System.Threading.Thread.Sleep(10); }
                 slowdown++;
-                datetime = datetime.AddSeconds(timeabove);
+                datetime = datetime.AddSeconds(timeabove + timeaboveFraction);
 
                 strData += Environment.NewLine;
             }
