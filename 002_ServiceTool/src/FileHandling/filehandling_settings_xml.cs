@@ -51,10 +51,10 @@ namespace ServiceTool.FileHandling
             if (result == DialogResult.OK && saveFileDialog.FileName != "")
             {
                 DataSet writer = new DataSet("ServiceToolSettings");
-                // A DataTable can belong to only one DataSet, so Tables.Add throws
-                // ArgumentException when the table is already in one, such as a table returned by
+                // A DataTable can belong to only one DataSet, so a copy is added because the table
+                // may already be in one, such as a table returned by
                 // OpenFile.
-                writer.Tables.Add(table);
+                writer.Tables.Add(table.Copy());
                 writer.WriteXml(saveFileDialog.FileName);
             }
         }
