@@ -40,6 +40,7 @@ namespace ServiceTool.GPS_Calculations
                 // GGA fields: 2/3 latitude and N/S, 4/5 longitude and E/W, 6 fix quality.
                 if (data[0].Contains("GGA"))
                 {
+                    valid = false;
                     latitude = Convert.ToDouble(data[2], CultureInfo.InvariantCulture);
                     latitude /= 100;
                     // Converts ddmm.mmmm to decimal degrees: 5159.3295 / 100 = 51.593295, then 51
