@@ -368,15 +368,15 @@ namespace ServiceTool.GUI_interactions
                 {
                     form.Invoke(new MethodInvoker(delegate ()
                     {
-                        if (sender is ToolStripProgressBar) returnvalue = ((ToolStripProgressBar)sender).Maximum;
-                        else if (sender is ProgressBar) returnvalue = ((ProgressBar)sender).Maximum;
+                        if (sender is ToolStripProgressBar) returnvalue = ((ToolStripProgressBar)sender).Value;
+                        else if (sender is ProgressBar) returnvalue = ((ProgressBar)sender).Value;
                         else if (sender is NumericUpDown) returnvalue = (int)((NumericUpDown)sender).Value;
                     }));
                 }
                 else
                 {
-                    if (sender is ToolStripProgressBar) returnvalue = ((ToolStripProgressBar)sender).Maximum;
-                    else if (sender is ProgressBar) returnvalue = ((ProgressBar)sender).Maximum;
+                    if (sender is ToolStripProgressBar) returnvalue = ((ToolStripProgressBar)sender).Value;
+                    else if (sender is ProgressBar) returnvalue = ((ProgressBar)sender).Value;
                     else if (sender is NumericUpDown) returnvalue = (int)((NumericUpDown)sender).Value;
                 }
             }
