@@ -51,11 +51,13 @@ namespace ServiceTool.Generate_barcode
                 }
                 catch (ZintNetDLLException ex)
                 {
-                    // Creation errors only build a message and the drawing below still runs.
-                    // Drawing errors, by contrast, are shown to the user.
+                    // Creation errors are shown to the user and no bitmap is built.
+                    // Drawing errors are shown to the user as well.
                     string executeException = ex.Message;
                     if (ex.InnerException != null)
                         executeException += ex.InnerException.Message;
+                    MessageBox.Show(executeException, "Error creating QR code", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    return;
                 }
             }
             else return;
