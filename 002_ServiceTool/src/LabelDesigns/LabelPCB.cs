@@ -85,7 +85,8 @@ namespace ServiceTool.LabelDesigns
 
 
                 graph.DrawImage(serialno, new Rectangle(0, (int)Y, width_sno, height_sno));
-                graph.DrawImage(urlqr, new Rectangle(2000, 0, width_url, height_url));
+                if (urlqr != null)
+                    graph.DrawImage(urlqr, new Rectangle(2000, 0, width_url, height_url));
             }
 
             // A separate Graphics keeps the rotation off the draws above.
