@@ -17,6 +17,7 @@ namespace ServiceTool.LabelDesigns
         private string _serialNumber = "";
         private Bitmap result = new Bitmap(1, 1);
         private bool generated = false;
+        private Exception error = null;
 
         public LabelProductGDTm(string artNumber, string SerialNumber)
         {
@@ -24,7 +25,8 @@ namespace ServiceTool.LabelDesigns
             _serialNumber = SerialNumber;
             generated = false;
 
-            Task.Factory.StartNew(() => generate_thread(), TaskCreationOptions.LongRunning);
+            Task.Factory.StartNew(() => generate_thread(), TaskCreationOptions.LongRunning)
+                .ContinueWith(t => { error = t.Exception; generated = true; }, TaskContinuationOptions.OnlyOnFaulted);
         }
         public void Dispose()
         {
@@ -45,6 +47,8 @@ namespace ServiceTool.LabelDesigns
         }
         public Bitmap getBitmap()
         {
+            if (error != null)
+                throw new InvalidOperationException("Label generation failed.", error);
             return result;
         }
         private void generate_thread()
