@@ -101,6 +101,7 @@ namespace ServiceTool.ModemLog
             // One 1 MiB buffer per read. A block that would not fit stops the read instead of
             // being copied.
             logdata.data = new byte[0x100000];
+            logdata.statuslogIndex = 0;
 
             callback = callbackFunction;
 
@@ -246,7 +247,7 @@ namespace ServiceTool.ModemLog
                         start = logdata.statuslogStartBlockOffset;
                         bytes_to_copy = 0x400 - start;
                     }
-                    else if ((msgParameter == param_id.StatuslogStart + logdata.statuslogEndBlock) && ((logdata.statuslogNrOfBlocksExpected == 1) || (logdata.statuslogNrOfBlocksReceived > 1)))
+                    else if ((logdata.statuslogEndBlockOffset > 0) && (msgParameter == param_id.StatuslogStart + logdata.statuslogEndBlock - 1) && ((logdata.statuslogNrOfBlocksExpected == 1) || (logdata.statuslogNrOfBlocksReceived > 1)))
                     {
                         bytes_to_copy = logdata.statuslogEndBlockOffset - start;
                     }
@@ -360,7 +361,7 @@ namespace ServiceTool.ModemLog
 
                     // Waits for the whole record. After reception has stopped, an incomplete tail
                     // is skipped by jumping to the end.
-                    if (start + count + records <= logdata.statuslogIndex)
+                    if (start + records <= logdata.statuslogIndex)
                     {
                         // A length outside 13..256, or a wrong magic, is taken as misalignment;
                         // the decoder moves 2 bytes on and tries again.
