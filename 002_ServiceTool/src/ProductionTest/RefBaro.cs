@@ -73,10 +73,16 @@ namespace ServiceTool.ProductionTest
                 // A read that takes longer than 5 s ends in the catch block, which sets the value
                 // to "error".
                 spBaro.ReadTimeout = 5000;
-                spBaro.Open();
-                spBaro.WriteLine("U,12;G;R;" + Environment.NewLine);
-                baroValue = spBaro.ReadLine();
-                spBaro.Close();
+                try
+                {
+                    spBaro.Open();
+                    spBaro.WriteLine("U,12;G;R;" + Environment.NewLine);
+                    baroValue = spBaro.ReadLine();
+                }
+                finally
+                {
+                    spBaro.Close();
+                }
 
                 baroValue = RemoveCharacters(baroValue);
                 Console.WriteLine("baro value = "+baroValue);
