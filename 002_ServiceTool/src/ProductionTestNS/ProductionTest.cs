@@ -465,7 +465,7 @@ namespace ServiceTool.ProductionTestNS
                                     {
                                         string fw_version;
                                         fw_version = (string)uart_msg.data;
-                                        fw_version.Replace(" ", "");
+                                        fw_version = fw_version.Replace(" ", "");
                                         // The reported version is compared with the version
                                         // frmProdTest_Server derives from the selected firmware
                                         // file.
@@ -535,7 +535,7 @@ namespace ServiceTool.ProductionTestNS
                                     {
                                         string fw_version;
                                         fw_version = (string)uart_msg.data;
-                                        fw_version.Replace(" ", "");
+                                        fw_version = fw_version.Replace(" ", "");
                                         if (fw_version.Equals(new frmProdTest_Server().getFirmwareVersion(Properties.Settings.Default.firmwareExtension)))
                                         {
                                             productionTestNext(1, ProductionTestResult.success, fw_version, "Extension board firmware version: <" + fw_version + "> OK", true);
@@ -1685,7 +1685,7 @@ namespace ServiceTool.ProductionTestNS
                 }
                 else
                 {
-                    productionTestEnd(26, ProductionTestResult.success, "Stickers NOT OK", "Stickers checked: NOT OK");
+                    productionTestEnd(26, ProductionTestResult.fail, "Stickers NOT OK", "Stickers checked: NOT OK");
                 }
             }
         }
