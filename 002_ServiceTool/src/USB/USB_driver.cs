@@ -187,9 +187,16 @@ namespace ServiceTool.USB
                 do
                 {
                     Thread.Sleep(5); // wait while the serialbuffer gets filled
-                    int n = sp.Read(localBuffer, 0, BytesWaiting = sp.BytesToRead);
+                    BytesWaiting = sp.BytesToRead;
+                    int n = sp.Read(localBuffer, 0, Math.Min(BytesWaiting, Math.Min(localBuffer.Length, serialBuffer.Length - p)));
                     Buffer.BlockCopy(localBuffer, 0, serialBuffer, p, n);
                     p += n; // total number of data received
+                    if (p == serialBuffer.Length)
+                    { // buffer full: pass this block on and continue with a new one
+                        DataReady(serialBuffer, p);
+                        serialBuffer = new byte[4096];
+                        p = 0;
+                    }
                 }
                 while (sp.BytesToRead > 0);
 
