@@ -70,6 +70,9 @@ namespace ServiceTool
                 if (MessageBox.Show("Abort update?", "Are you sure?", MessageBoxButtons.YesNo) == DialogResult.Yes)
                 {
                     stopUpdate();
+                }
+                else
+                {
                     e.Cancel = true;
                 }
             }
