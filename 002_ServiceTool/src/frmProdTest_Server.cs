@@ -151,9 +151,9 @@ namespace ServiceTool
 
 
             this.cbTestGPS.Checked = Settings.Default.CheckGPSProductiontest;
-            this.txtGPSlat.Text = Settings.Default.GPSrefLat.ToString();
-            this.txtGPSlon.Text = Settings.Default.GPSrefLon.ToString();
-            this.txtGPSdeviation.Text = Settings.Default.GPSmaxDeviation.ToString();
+            this.txtGPSlat.Text = Settings.Default.GPSrefLat.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            this.txtGPSlon.Text = Settings.Default.GPSrefLon.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            this.txtGPSdeviation.Text = Settings.Default.GPSmaxDeviation.ToString(System.Globalization.CultureInfo.InvariantCulture);
 
             this.cbTestSimPin.Checked = Settings.Default.DontCheckSimAtStartup;
 
@@ -235,10 +235,10 @@ namespace ServiceTool
         {
             double num = -1.0;
 
-            // AllowDecimalPoint alone accepts only digits and one '.'. A sign, comma, space or
+            // Only digits, one '.' and a leading sign are accepted. A comma, space or
             // empty text makes TryParse fail and zero the out value, so the result is then 0, not
             // -1. "52.37" gives 52.37, "52,37" gives 0.
-            if (double.TryParse(txt, System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.CultureInfo.InvariantCulture, out num))
+            if (double.TryParse(txt, System.Globalization.NumberStyles.AllowDecimalPoint | System.Globalization.NumberStyles.AllowLeadingSign, System.Globalization.CultureInfo.InvariantCulture, out num))
                 num = double.Parse(txt, System.Globalization.CultureInfo.InvariantCulture);
 
             return num;
@@ -326,9 +326,9 @@ namespace ServiceTool
             this.txtBoAddressSticker.Text = Settings.Default.printingBOaddress;
 
             this.cbTestGPS.Checked = Settings.Default.CheckGPSProductiontest;
-            this.txtGPSlat.Text = Settings.Default.GPSrefLat.ToString();
-            this.txtGPSlon.Text = Settings.Default.GPSrefLon.ToString();
-            this.txtGPSdeviation.Text = Settings.Default.GPSmaxDeviation.ToString();
+            this.txtGPSlat.Text = Settings.Default.GPSrefLat.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            this.txtGPSlon.Text = Settings.Default.GPSrefLon.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            this.txtGPSdeviation.Text = Settings.Default.GPSmaxDeviation.ToString(System.Globalization.CultureInfo.InvariantCulture);
 
             this.cbTestSimPin.Checked = Settings.Default.DontCheckSimAtStartup;
             this.txtFirmwareMain.Text = Settings.Default.firmwareMain;
@@ -583,7 +583,7 @@ namespace ServiceTool
             this.txtApnAddress.ReadOnly = true;
             this.txtApnAddress.Size = new Size(214, 20);
             this.txtApnAddress.TabIndex = 4;
-            this.txtApnAddress.KeyPress += new KeyPressEventHandler(this.onSettingsChanged);
+            this.txtApnAddress.KeyUp += new KeyEventHandler(this.onSettingsChanged);
             // 
             // txtApnUsername
             // 
@@ -592,7 +592,7 @@ namespace ServiceTool
             this.txtApnUsername.ReadOnly = true;
             this.txtApnUsername.Size = new Size(214, 20);
             this.txtApnUsername.TabIndex = 5;
-            this.txtApnUsername.KeyPress += new KeyPressEventHandler(this.onSettingsChanged);
+            this.txtApnUsername.KeyUp += new KeyEventHandler(this.onSettingsChanged);
             // 
             // txtApnPassword
             // 
@@ -601,7 +601,7 @@ namespace ServiceTool
             this.txtApnPassword.ReadOnly = true;
             this.txtApnPassword.Size = new Size(214, 20);
             this.txtApnPassword.TabIndex = 7;
-            this.txtApnPassword.KeyPress += new KeyPressEventHandler(this.onSettingsChanged);
+            this.txtApnPassword.KeyUp += new KeyEventHandler(this.onSettingsChanged);
             // 
             // label3
             // 
@@ -619,7 +619,7 @@ namespace ServiceTool
             this.txtSimPincode.ReadOnly = true;
             this.txtSimPincode.Size = new Size(214, 20);
             this.txtSimPincode.TabIndex = 9;
-            this.txtSimPincode.KeyPress += new KeyPressEventHandler(this.onSettingsChanged);
+            this.txtSimPincode.KeyUp += new KeyEventHandler(this.onSettingsChanged);
             // 
             // label4
             // 
@@ -637,7 +637,7 @@ namespace ServiceTool
             this.txtBackofficeAddress.ReadOnly = true;
             this.txtBackofficeAddress.Size = new Size(214, 20);
             this.txtBackofficeAddress.TabIndex = 11;
-            this.txtBackofficeAddress.KeyPress += new KeyPressEventHandler(this.onSettingsChanged);
+            this.txtBackofficeAddress.KeyUp += new KeyEventHandler(this.onSettingsChanged);
             // 
             // label5
             // 
@@ -655,7 +655,7 @@ namespace ServiceTool
             this.txtBackofficePort.ReadOnly = true;
             this.txtBackofficePort.Size = new Size(214, 20);
             this.txtBackofficePort.TabIndex = 13;
-            this.txtBackofficePort.KeyPress += new KeyPressEventHandler(this.onSettingsChanged);
+            this.txtBackofficePort.KeyUp += new KeyEventHandler(this.onSettingsChanged);
             // 
             // label6
             // 
@@ -673,7 +673,7 @@ namespace ServiceTool
             this.txtBridavanUrl.ReadOnly = true;
             this.txtBridavanUrl.Size = new Size(214, 20);
             this.txtBridavanUrl.TabIndex = 15;
-            this.txtBridavanUrl.KeyPress += new KeyPressEventHandler(this.onSettingsChanged);
+            this.txtBridavanUrl.KeyUp += new KeyEventHandler(this.onSettingsChanged);
             // 
             // label7
             // 
@@ -715,7 +715,7 @@ namespace ServiceTool
             this.txtBoAddressSticker.ReadOnly = true;
             this.txtBoAddressSticker.Size = new Size(214, 20);
             this.txtBoAddressSticker.TabIndex = 23;
-            this.txtBoAddressSticker.KeyPress += new KeyPressEventHandler(this.onSettingsChanged);
+            this.txtBoAddressSticker.KeyUp += new KeyEventHandler(this.onSettingsChanged);
             // 
             // label10
             // 
@@ -733,7 +733,7 @@ namespace ServiceTool
             this.txtBridavanTimeout.ReadOnly = true;
             this.txtBridavanTimeout.Size = new Size(214, 20);
             this.txtBridavanTimeout.TabIndex = 25;
-            this.txtBridavanTimeout.KeyPress += new KeyPressEventHandler(this.onSettingsChanged);
+            this.txtBridavanTimeout.KeyUp += new KeyEventHandler(this.onSettingsChanged);
             // 
             // label11
             // 
@@ -760,7 +760,7 @@ namespace ServiceTool
             this.txtLogLocation.Name = "txtLogLocation";
             this.txtLogLocation.Size = new Size(214, 20);
             this.txtLogLocation.TabIndex = 27;
-            this.txtLogLocation.KeyPress += new KeyPressEventHandler(this.onSettingsChanged);
+            this.txtLogLocation.KeyUp += new KeyEventHandler(this.onSettingsChanged);
             // 
             // cbSelectedPrinter
             // 
@@ -801,7 +801,7 @@ namespace ServiceTool
             this.txtGPSlat.ReadOnly = true;
             this.txtGPSlat.Size = new Size(214, 20);
             this.txtGPSlat.TabIndex = 32;
-            this.txtGPSlat.KeyPress += new KeyPressEventHandler(this.onSettingsChanged);
+            this.txtGPSlat.KeyUp += new KeyEventHandler(this.onSettingsChanged);
             // 
             // label13
             // 
@@ -819,7 +819,7 @@ namespace ServiceTool
             this.txtGPSlon.ReadOnly = true;
             this.txtGPSlon.Size = new Size(214, 20);
             this.txtGPSlon.TabIndex = 34;
-            this.txtGPSlon.KeyPress += new KeyPressEventHandler(this.onSettingsChanged);
+            this.txtGPSlon.KeyUp += new KeyEventHandler(this.onSettingsChanged);
             // 
             // label14
             // 
@@ -837,7 +837,7 @@ namespace ServiceTool
             this.txtGPSdeviation.ReadOnly = true;
             this.txtGPSdeviation.Size = new Size(214, 20);
             this.txtGPSdeviation.TabIndex = 36;
-            this.txtGPSdeviation.KeyPress += new KeyPressEventHandler(this.onSettingsChanged);
+            this.txtGPSdeviation.KeyUp += new KeyEventHandler(this.onSettingsChanged);
             // 
             // label15
             // 
@@ -866,7 +866,7 @@ namespace ServiceTool
             this.txtFirmwareMain.Name = "txtFirmwareMain";
             this.txtFirmwareMain.Size = new Size(150, 20);
             this.txtFirmwareMain.TabIndex = 39;
-            this.txtFirmwareMain.KeyPress += new KeyPressEventHandler(this.onSettingsChanged);
+            this.txtFirmwareMain.KeyUp += new KeyEventHandler(this.onSettingsChanged);
             // 
             // btFirmwareMain
             // 
@@ -884,7 +884,7 @@ namespace ServiceTool
             this.txtFirmwareExtension.Name = "txtFirmwareExtension";
             this.txtFirmwareExtension.Size = new Size(150, 20);
             this.txtFirmwareExtension.TabIndex = 41;
-            this.txtFirmwareExtension.KeyPress += new KeyPressEventHandler(this.onSettingsChanged);
+            this.txtFirmwareExtension.KeyUp += new KeyEventHandler(this.onSettingsChanged);
             // 
             // btFirmwareExtension
             // 
