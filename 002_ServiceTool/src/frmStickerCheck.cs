@@ -160,7 +160,7 @@ namespace ServiceTool
                 cbPrinter.Items.AddRange(new printer().getPrinters().Cast<object>().ToArray());
                 // Count is always at least 1 because of the placeholder. Assigning the index
                 // raises cbPrinter_SelectedIndexChanged, which saves the setting again.
-                if (cbPrinter.Items.Count > 0) cbPrinter.SelectedIndex = Settings.Default.printingSelectedPrinterIndex;
+                if (cbPrinter.Items.Count > 0) cbPrinter.SelectedIndex = Settings.Default.printingSelectedPrinterIndex < cbPrinter.Items.Count ? Settings.Default.printingSelectedPrinterIndex : 0;
                 btOK.Visible = false;
                 btFailedRescan.Visible = true;
                 btFailedPrint.Visible = true;
