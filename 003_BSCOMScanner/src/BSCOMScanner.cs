@@ -10,6 +10,7 @@ namespace BSCOMScanner
     {
         private SerialPort m_serialPort;
         private bool m_disposed;
+        private readonly object m_sync = new object();
 
         /// <summary>
         /// reading barcode delegate
@@ -52,7 +53,12 @@ namespace BSCOMScanner
             // blocks the port's event thread.
             Thread.Sleep(500);
             var data = new byte[((SerialPort)sender).ReadBufferSize];
-            int count = ((SerialPort)sender).Read(data, 0, data.Length);
+            int count;
+            lock (m_sync)
+            {
+                if (!((SerialPort)sender).IsOpen) return;
+                count = ((SerialPort)sender).Read(data, 0, data.Length);
+            }
             // Only the text before the first CR or LF is passed on, so data that starts with a
             // line break gives an empty string.
             string result = Encoding.ASCII.GetString(data, 0, count).Split('\r', '\n')[0];
@@ -81,9 +87,13 @@ namespace BSCOMScanner
             {
                 if (m_serialPort != null)
                 {
-                    // Unhooked before closing, so no read runs against a closed port.
+                    // Unhooked before closing; a handler already running reads under the same lock
+                    // and skips the read once the port is closed.
                     m_serialPort.DataReceived -= SerialPort_DataReceived;
-                    m_serialPort.Close();
+                    lock (m_sync)
+                    {
+                        m_serialPort.Close();
+                    }
                     m_serialPort.Dispose();
                 }
             }
