@@ -40,9 +40,9 @@ namespace Tests
         {
             var nl = System.Environment.NewLine;
             var bytes = new EasyPlugTranslator().TranslateImage(Grid(), 203);
-            var expected = Ascii("#!A1#!DC" + nl + "#ERN/1//0" + nl + "#T00.00 #J00.00 #YIB2/2/")
+            var expected = Ascii("#!A1#!DC" + nl + "#ERN/1//0" + nl + "#T00.00 #J00.00 #YIB2/2/#Z" + nl)
                 .Concat(new byte[] { 0x80, 0x00, 0x00, 0x40 })
-                .Concat(Ascii("#Z" + nl + "#Q1#G" + nl + "#!P1" + nl)).ToArray();
+                .Concat(Ascii("#Q1#G" + nl + "#!P1" + nl)).ToArray();
             Assert.Equal(expected, bytes);
         }
     }

@@ -61,6 +61,7 @@ namespace LanteTec
                     sw.Flush();
 
                     sw.WriteLine("#Z");
+                    sw.Flush();
                     ms.Write(bitmap, 0, bitmap.Length);
                     ms.Flush();
 
