@@ -48,10 +48,10 @@ namespace SimplePackingDesktop.Data {
 				long current = 0;
 				zipFile.ExtractProgress += delegate(object sender, ExtractProgressEventArgs e) {
 					e.Cancel = m_abort;
-					current += e.BytesTransferred;
+					var transferred = current + e.BytesTransferred;
 					// Multiplying before dividing keeps integer precision: 50 of 200 bytes gives
 					// 5000 / 200 = 25.
-					var p = (current * 100) / total;
+					var p = (transferred * 100) / total;
 					OnProgress("Распаковка данных...", (int)p);
 				};
 
@@ -59,6 +59,7 @@ namespace SimplePackingDesktop.Data {
 					using (var fs = File.Create(GetEntryPath(dir, x.FileName))) {
 						x.Extract(fs);
 					}
+					current += x.UncompressedSize;
 				}
 			}
 
