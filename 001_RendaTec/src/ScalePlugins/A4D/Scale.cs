@@ -51,7 +51,12 @@ namespace RendaTec.ScalePlugins.A4D
                     int nRead = 0;
                     while (nRead != 2)
                     {
-                        nRead += m_source.Read(bufRes, nRead, 2 - nRead);
+                        int n = m_source.Read(bufRes, nRead, 2 - nRead);
+                        if (n == 0)
+                        {
+                            throw new EndOfStreamException();
+                        }
+                        nRead += n;
                     }
                     // The two bytes are read little-endian as a signed 16-bit count, so the top bit of
                     // the second byte already gives the sign.
@@ -88,7 +93,12 @@ namespace RendaTec.ScalePlugins.A4D
                     int nRead = 0;
                     while (nRead != 2)
                     {
-                        nRead += m_source.Read(bufStat, nRead, 2 - nRead);
+                        int n = m_source.Read(bufStat, nRead, 2 - nRead);
+                        if (n == 0)
+                        {
+                            throw new EndOfStreamException();
+                        }
+                        nRead += n;
                     }
                     weightRes.StableState = GetBiteValue(bufStat, 7) ? StableState.Stable : StableState.Unstable;
                     if (GetBiteValue(bufStat, 6))

@@ -57,6 +57,11 @@ namespace RendaTec.ScalePlugins.BW
                 // Null means the end of the stream, so the thread stops.
                 if (buf == null)
                 {
+                    lock (this.m_sync)
+                    {
+                        this.m_weightInfo = null;
+                    }
+
                     return;
                 }
 

@@ -95,6 +95,10 @@ namespace RendaTec.ScalePlugins.Citizen
 
                 if (result == null)
                 {
+                    lock (m_sync)
+                    {
+                        m_weightInfo = null;
+                    }
                     return;
                 }
 

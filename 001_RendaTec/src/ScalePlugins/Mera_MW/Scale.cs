@@ -86,7 +86,10 @@ namespace RendaTec.ScalePlugins.Mera_MW
 					{
 						// Partial reads accumulate into data. A timeout is swallowed without
 						// resetting index, so a frame split across timeouts still completes.
-						index += m_source.BaseStream.Read(data, index, data.Length - index);
+						int n = m_source.BaseStream.Read(data, index, data.Length - index);
+						if (n == 0)
+							throw new EndOfStreamException();
+						index += n;
 						if (index == 23)
 						{
 							// A wrong terminator discards all 23 bytes (index is reset in the

@@ -91,6 +91,8 @@ namespace RendaTec.ScalePlugins.ModBusDynamic
 						// all 45 bytes are in. A short reply ends in a 200 ms timeout, which
 						// clears the reading.
 						tmp = m_source.BaseStream.Read(data, chks, data.Length - chks);
+						if (tmp == 0)
+							throw new EndOfStreamException();
 						chks += tmp;
 					} while (chks != data.Length);
 

@@ -131,7 +131,14 @@ namespace RendaTec.ScalePlugins.RWP
 					break;
 				}
 				// lost connection
-				if (receivedData == null) return;
+				if (receivedData == null)
+				{
+					lock (_sync)
+					{
+						_weightInfo = null;
+					}
+					return;
+				}
 
 				// Any line not exactly 20 characters long is rejected, so the fixed offsets below
 				// always fall inside the string.

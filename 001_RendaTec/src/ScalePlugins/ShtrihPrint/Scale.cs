@@ -37,8 +37,8 @@ namespace RendaTec.ScalePlugins.ShtrihPrint
         }
 
         /// <summary>
-        /// Keeps reading until the buffer is full. A zero-byte read at end of stream would make
-        /// this loop forever.
+        /// Keeps reading until the buffer is full. A zero-byte read at end of stream is reported as
+        /// an error.
         /// </summary>
         private void ReadBuffer(System.IO.Stream stream, byte[] buffer)
         {
@@ -46,6 +46,8 @@ namespace RendaTec.ScalePlugins.ShtrihPrint
             while (length != buffer.Length)
             {
                 var n = stream.Read(buffer, length, buffer.Length - length);
+                if (n == 0)
+                    throw new System.IO.EndOfStreamException();
                 length += n;
             }
         }

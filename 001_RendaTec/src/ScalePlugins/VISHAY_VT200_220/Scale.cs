@@ -106,6 +106,16 @@ namespace RendaTec.ScalePlugins.VISHAY_VT200_220
                     break;
                 }
 
+                // A null line means the stream ended; the thread clears the reading and ends.
+                if (rawWeight == null)
+                {
+                    lock (m_sync)
+                    {
+                        m_weightInfo = null;
+                    }
+                    break;
+                }
+
                 try
                 {
                     if (String.IsNullOrEmpty(rawWeight))
