@@ -112,6 +112,53 @@ namespace Tests
         [InlineData("ShtrihPrint", "05=15;02053A303033303C=0602083A0010D204000000F4", "1.234 kg Stable Unknown", "05=15;02053A303033303C=0602083B0010D204000000F4")]
         public void OwnBinary(string driver, string device, string expected, string badDevice) => Decode(driver, device, expected, badDevice);
 
+        // The device's end of the line ends: the reading is cleared and the driver's thread ends.
+        [Theory]
+        [InlineData("CI", "00='US,NT,01    1.500 kg\r\n")]
+        [InlineData("CITYX", "*='-1.250\r\n")]
+        [InlineData("CAS_PB", "*=' 1.234 kg\r\n")]
+        public void EndOfStreamClearsTheReadingAndEndsTheThread(string driver, string device)
+        {
+            var scale = NewDriver(driver);
+            using (var line = new FakeDevice(device))
+            {
+                scale.SetStream(line);
+                try
+                {
+                    Assert.NotNull(WaitFor(scale, i => i != null));
+                    var thread = (Thread)scale.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                        .First(f => f.FieldType == typeof(Thread)).GetValue(scale);
+                    line.End();
+                    Assert.Null(WaitFor(scale, i => i == null));
+                    Assert.True(WaitUntil(() => !thread.IsAlive, 2000));
+                }
+                finally
+                {
+                    Stop(scale, line);
+                }
+            }
+        }
+
+        [Fact]
+        public void ApPollsOnAfterAReplyWithAnUnknownUnit()
+        {
+            var scale = NewDriver("AP");
+            using (var line = new FakeDevice("05=06;11='xxS+ 1.234zzxxx"))
+            {
+                scale.SetStream(line);
+                try
+                {
+                    Assert.True(WaitUntil(() => line.Replies >= 4, 5000));
+                    line.Rules = "05=06;11='xxS+ 1.234kgxxx";
+                    Assert.Equal(1.234m, WaitFor(scale, i => i != null)?.Weight);
+                }
+                finally
+                {
+                    Stop(scale, line);
+                }
+            }
+        }
+
         [Fact]
         public void MassaK_PTB_RevisionChangesOnlyOnNewWeighing()
         {
@@ -236,6 +283,7 @@ namespace Tests
             private readonly List<byte> m_written = new List<byte>();
             private Dictionary<string, byte[]> m_rules;
             private bool m_closed;
+            private bool m_ended;
 
             public FakeDevice(string rules)
             {
@@ -296,6 +344,8 @@ namespace Tests
                     {
                         if (m_closed)
                             throw new ObjectDisposedException(nameof(FakeDevice));
+                        if (m_ended)
+                            return 0;
                         var left = deadline - Environment.TickCount;
                         if (m_rules.TryGetValue("*", out var unasked))
                         {
@@ -313,6 +363,17 @@ namespace Tests
                     for (var i = 0; i < n; i++)
                         buffer[offset + i] = m_input.Dequeue();
                     return n;
+                }
+            }
+
+            /// <summary>The end of the stream: no more replies, and a read returns 0.</summary>
+            public void End()
+            {
+                lock (m_sync)
+                {
+                    m_ended = true;
+                    m_rules = new Dictionary<string, byte[]>();
+                    Monitor.PulseAll(m_sync);
                 }
             }
 
