@@ -13,8 +13,8 @@ using StSettings = ServiceTool.Properties.Settings;
 namespace Tests
 {
     /// <summary>
-    /// Connection settings (§1.5 C1–C3) and alarm configuration (§1.8 A1, A2) against a modem that keeps
-    /// what is written, and the production configuration at the start (slip L1).
+    /// Connection settings and alarm configuration against a modem that keeps what is written, and the
+    /// production configuration at the start.
     /// </summary>
     [Collection("ServiceTool")]
     public class ConnectionSettingsAndAlarmTests

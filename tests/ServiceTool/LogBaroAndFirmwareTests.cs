@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>ServiceTool's Log messages and Baro log tabs (§1.6, §1.7) and the firmware update form (F4).</summary>
+    /// <summary>ServiceTool's Log messages and Baro log tabs and the firmware update form.</summary>
     [Collection("ServiceTool")]
     public class LogBaroAndFirmwareTests
     {

@@ -12,7 +12,7 @@ namespace Tests
 {
     /// <summary>
     /// The Logger status tab (read the loggers' settings, read a logger's data into a .MON or CSV file)
-    /// and the Logger test tab (the comm loop, the RX gain) of ServiceTool (§1.4, §1.9).
+    /// and the Logger test tab (the comm loop, the RX gain) of ServiceTool.
     /// </summary>
     [Collection("ServiceTool")]
     public class LoggerTabsTests

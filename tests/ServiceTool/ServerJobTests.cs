@@ -16,9 +16,8 @@ using StSettings = ServiceTool.Properties.Settings;
 namespace Tests
 {
     /// <summary>
-    /// ServiceTool's jobs that reach the token and modem API servers (§1, §2.6), on the server stand-in:
-    /// the login form's Test (U2/F2), the modem interchange (D7), the default encryption key (M6) and the
-    /// connection test (C4/F5). The start-up login check and the login form's OK are in StartAndMenuTests.
+    /// ServiceTool's jobs that reach the token and modem API servers, on the server stand-in: the login
+    /// form's Test, the modem interchange, the default encryption key and the connection test. The start-up login check and the login form's OK are in StartAndMenuTests.
     /// </summary>
     [Collection("ServiceTool")]
     public class ServerJobTests

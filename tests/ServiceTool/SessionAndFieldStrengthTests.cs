@@ -15,9 +15,8 @@ using StSettings = ServiceTool.Properties.Settings;
 namespace Tests
 {
     /// <summary>
-    /// ServiceTool's modem session (§1.0): connect (S6), transmit worker (S7), sign-in and the settings it
-    /// reads (S8), SIM PIN/PUK (S9), "serial already exists" (S10), status flag (S11); and the Dashboard's
-    /// field strength (D1) through the AT tunnel.
+    /// ServiceTool's modem session: connect, transmit worker, sign-in and the settings it reads, SIM PIN/PUK,
+    /// "serial already exists", status flag; and the Dashboard's field strength through the AT tunnel.
     /// </summary>
     [Collection("ServiceTool")]
     public class SessionAndFieldStrengthTests
@@ -412,7 +411,7 @@ namespace Tests
                 modem.Commands();   // the sign-in's IMEI read
                 Assert.Equal(new[] { "module on", "registering..", "registered..", "-79dBm" }, FieldStrength(app, modem));
                 Assert.Equal(new[] { "AT+GSN", "ATI", "AT+CEREG?", "AT+CEREG?", "AT+CSQ" }, modem.Commands());   // a BG9x module: CEREG
-                Assert.Equal(Imei, app.Form.at.imei);   // kept (L3)
+                Assert.Equal(Imei, app.Form.at.imei);   // kept after the read
             }
         }
 

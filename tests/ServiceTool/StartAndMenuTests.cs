@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>ServiceTool's start, its modem line, the status strip and the File and Window menus (§1.0, §1.1).</summary>
+    /// <summary>ServiceTool's start, its modem line, the status strip and the File and Window menus.</summary>
     [Collection("ServiceTool")]
     public class StartAndMenuTests
     {
