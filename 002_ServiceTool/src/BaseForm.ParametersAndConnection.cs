@@ -169,7 +169,7 @@ namespace ServiceTool
                             break;
                         case ColumnTypes.Enum:
                             txdata = new byte[1];
-                            uint iii = 0;
+                            uint valueIndex = 0;
                             // Sends the position of Value in Values, e.g. Values {"Off","On"} with
                             // "On" gives 1. A value not in the list gives the list count.
                             foreach (string kv in disp_line.Values)
@@ -178,9 +178,9 @@ namespace ServiceTool
                                 {
                                     break;
                                 }
-                                iii++;
+                                valueIndex++;
                             }
-                            txdata[0] = (byte)iii;
+                            txdata[0] = (byte)valueIndex;
                             break;
                         case ColumnTypes.Integer:
                             txdata = new byte[disp_line.MaxLength];

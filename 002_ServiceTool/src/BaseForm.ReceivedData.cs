@@ -115,10 +115,10 @@ namespace ServiceTool
 
                                 if (data[0] == 0)
                                 {
-                                    string result = "";
-                                    string temperature = "";
-                                    double resulta = 0;
-                                    double resultT = 0;
+                                    string temperatureText = "";
+                                    string pressureText = "";
+                                    double temperatureValue = 0;
+                                    double pressureValue = 0;
 
                                     // This is the payload length after the status and ID bytes. A
                                     // bare three-byte reply gives 0, so the ASCII decodes below
@@ -253,36 +253,33 @@ namespace ServiceTool
                                         case (uint)Parameters.AirPressure:
                                             // The first four payload bytes are a big-endian signed
                                             // count of hundredths shown in °C, so 2150 becomes
-                                            // "21.50". Despite its name, `result` holds this °C
-                                            // text, and `resulta` its numeric value.
+                                            // "21.50".
                                             Int32 temp = BitConverter.ToInt32(data.Skip(3).Take(4).Reverse().ToArray(), 0);
-                                            resulta = (double)(temp / 100.0);
-                                            result = resulta.ToString("F2");
+                                            temperatureValue = (double)(temp / 100.0);
+                                            temperatureText = temperatureValue.ToString("F2");
 
                                             // The second four bytes are also hundredths, then
                                             // divided by 0.980665 and shown in cmH2O. For example,
                                             // 98067 gives 980.67 / 0.980665, which prints as
-                                            // "1000.0". `temperature` holds this text and
-                                            // `resultT` the number.
+                                            // "1000.0".
                                             temp = BitConverter.ToInt32(data.Skip(7).Take(4).Reverse().ToArray(), 0);
-                                            resultT = (double)(temp / 100.0);
-                                            resultT = (double)(resultT / 0.980665);
-                                            temperature = resultT.ToString("F1");
+                                            pressureValue = (double)(temp / 100.0);
+                                            pressureValue = (double)(pressureValue / 0.980665);
+                                            pressureText = pressureValue.ToString("F1");
 
-                                            // The row variable names are crossed against their
-                                            // contents. The AirPressure row receives the cmH2O
-                                            // text, and the Temperature row receives the °C text.
+                                            // The AirPressure row receives the cmH2O text, and the
+                                            // Temperature row receives the °C text.
                                             // Single() throws if either row is missing or appears
                                             // twice in the Sensors table.
-                                            SettingsTableRow temperatureSettingsRow = dspDisplays[(int)DisplayIndexes.ModemStatus].SettingsTable
+                                            SettingsTableRow airPressureSettingsRow = dspDisplays[(int)DisplayIndexes.ModemStatus].SettingsTable
                                            .Where(t => t.ID == Parameters.AirPressure).Single();
 
-                                            SettingsTableRow airPressureSettingsRow = dspDisplays[(int)DisplayIndexes.ModemStatus].SettingsTable
+                                            SettingsTableRow temperatureSettingsRow = dspDisplays[(int)DisplayIndexes.ModemStatus].SettingsTable
                                             .Where(t => t.ID == Parameters.Temperature).Single();
-                                            airPressureSettingsRow.Value = result;
-                                            temperatureSettingsRow.Value = temperature;
-                                            gui.setText(txtTemperature, result + "°C");
-                                            gui.setText(txtPressure, temperature + " cmH2O");
+                                            temperatureSettingsRow.Value = temperatureText;
+                                            airPressureSettingsRow.Value = pressureText;
+                                            gui.setText(txtTemperature, temperatureText + "°C");
+                                            gui.setText(txtPressure, pressureText + " cmH2O");
 
                                             refreshDisplay((int)DisplayIndexes.ModemStatus);
                                             break;
@@ -446,7 +443,7 @@ namespace ServiceTool
                                                 // The array order is display text, then the cmH2O
                                                 // value, then the °C value. Receivers index into it
                                                 // by position.
-                                                ptest.ProductionTestMessage(new object[] { result + " °C; " + temperature + " cmH2O", resultT, resulta }, paramID);
+                                                ptest.ProductionTestMessage(new object[] { temperatureText + " °C; " + pressureText + " cmH2O", pressureValue, temperatureValue }, paramID);
                                                 break;
                                             case (uint)Parameters.SerialNumber:
                                             case 4:
@@ -489,7 +486,7 @@ namespace ServiceTool
                                                     break;
                                                 case (uint)Parameters.AirPressure:
 
-                                                    this.frmTestConnection.ptest.ProductionTestMessage(new object[] { result + " °C; " + temperature + " cmH2O", resultT, resulta }, paramID);
+                                                    this.frmTestConnection.ptest.ProductionTestMessage(new object[] { temperatureText + " °C; " + pressureText + " cmH2O", pressureValue, temperatureValue }, paramID);
                                                     break;
                                                 case (uint)Parameters.SerialNumber:
                                                 case 4:

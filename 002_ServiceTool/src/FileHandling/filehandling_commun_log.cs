@@ -16,7 +16,7 @@ namespace ServiceTool.FileHandling
         /// Serializes appends from threads that share this instance. The lock is per instance, so
         /// separate instances do not exclude each other.
         /// </summary>
-        private readonly object balanceLock = new object();
+        private readonly object fileLock = new object();
 
         /// <summary>
         /// Appends the text plus a newline and creates the folder on first use. Errors reach only
@@ -29,7 +29,7 @@ namespace ServiceTool.FileHandling
                 string cur_filename = "CommunicationLog.log";
                 string file_path_name = (Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData)) + "/Quametec_Soil_and_Water/CommunicationLog/" + cur_filename;
                 if (!Directory.Exists((Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData)) + "/Quametec_Soil_and_Water/CommunicationLog/")) Directory.CreateDirectory((Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData)) + "/Quametec_Soil_and_Water/CommunicationLog/");
-                lock (balanceLock)
+                lock (fileLock)
                 {
                     System.IO.File.AppendAllText(file_path_name, text + Environment.NewLine);
                 }

@@ -169,21 +169,21 @@ namespace ServiceTool.FileHandling
                 // 30000, then scaled by range and shifted by offset. Example: bytes 16 and 2 give
                 // 16 + 500 = 516, and 516 / 30000 = 0.0172. With range 100 and offset 0 that is
                 // 1.72, printed as 1.7.
-                double rrr = ReferenceRange[0] * ((uint)(data[i] + (data[i + 1] * 256 - data[i + 1] * 6)) / 30000.0) + ReferenceOffset[0];
+                double channelValue = ReferenceRange[0] * ((uint)(data[i] + (data[i + 1] * 256 - data[i + 1] * 6)) / 30000.0) + ReferenceOffset[0];
                 // Right-aligned in 11 characters with one decimal. ',' is turned back into '.', so
                 // the output uses '.' under any culture.
-                strData += String.Format("{0,11:0.0}", rrr).Replace(',', '.');
+                strData += String.Format("{0,11:0.0}", channelValue).Replace(',', '.');
                 i += 2;
                 if (NumberOfChannels > 1)
                 {
-                    rrr = ReferenceRange[1] * ((uint)(data[i] + (data[i + 1] * 256 - data[i + 1] * 6)) / 30000.0) + ReferenceOffset[1];
-                    strData += String.Format("{0,11:0.0}", rrr).Replace(',', '.');
+                    channelValue = ReferenceRange[1] * ((uint)(data[i] + (data[i + 1] * 256 - data[i + 1] * 6)) / 30000.0) + ReferenceOffset[1];
+                    strData += String.Format("{0,11:0.0}", channelValue).Replace(',', '.');
                     i += 2;
 
                     if (NumberOfChannels > 2)
                     {
-                        rrr = ReferenceRange[2] * ((uint)(data[i] + (data[i + 1] * 256 - data[i + 1] * 6)) / 30000.0) + ReferenceOffset[2];
-                        strData += String.Format("{0,11:0.0}", rrr).Replace(',', '.');
+                        channelValue = ReferenceRange[2] * ((uint)(data[i] + (data[i + 1] * 256 - data[i + 1] * 6)) / 30000.0) + ReferenceOffset[2];
+                        strData += String.Format("{0,11:0.0}", channelValue).Replace(',', '.');
                         i += 2;
                     }
                 }

@@ -354,18 +354,18 @@ namespace ServiceTool.ModemLog
 
                     byte[] recordheader = logdata.data.Skip(start).Take(count).ToArray();
 
-                    int records = ((recordheader[0] << 8) + recordheader[1]);
+                    int recordLength = ((recordheader[0] << 8) + recordheader[1]);
 
                     if (selected_board == STATUSLOG_BOARD.EXTENSIONBOARD)
-                        records += 13;
+                        recordLength += 13;
 
                     // Waits for the whole record. After reception has stopped, an incomplete tail
                     // is skipped by jumping to the end.
-                    if (start + records <= logdata.statuslogIndex)
+                    if (start + recordLength <= logdata.statuslogIndex)
                     {
                         // A length outside 13..256, or a wrong magic, is taken as misalignment;
                         // the decoder moves 2 bytes on and tries again.
-                        if ((records >= 13) && (records <= 256))
+                        if ((recordLength >= 13) && (recordLength <= 256))
                         {
                             uint magic = ((uint)recordheader[2] << 8) + recordheader[3];
                             if (magic == 0XF4BE)
@@ -373,9 +373,9 @@ namespace ServiceTool.ModemLog
                                 // The CRC is stored big-endian in the last 2 bytes. It is
                                 // CRC-CCITT with a zero initial value over everything before it,
                                 // then XORed with 0xDEAD.
-                                ushort received_crc = BitConverter.ToUInt16(logdata.data.Skip(start + records - 2).Take(2).Reverse().ToArray(), 0);
+                                ushort received_crc = BitConverter.ToUInt16(logdata.data.Skip(start + recordLength - 2).Take(2).Reverse().ToArray(), 0);
                                 ServiceTool.MIVOTO.CRC_CITT crc = new ServiceTool.MIVOTO.CRC_CITT(ServiceTool.MIVOTO.InitialCrcValue.Zeros);
-                                ushort calculated_crc = crc.ComputeChecksum(logdata.data.Skip(start).Take(records - 2).ToArray(), 0, records - 2);
+                                ushort calculated_crc = crc.ComputeChecksum(logdata.data.Skip(start).Take(recordLength - 2).ToArray(), 0, recordLength - 2);
                                 int t1 = (calculated_crc ^ 0xDEAD);
                                 calculated_crc ^= 0xDEAD;
 
@@ -388,7 +388,7 @@ namespace ServiceTool.ModemLog
                                     int retryCount = recordheader[8];
                                     int recordType = (recordheader[9] << 8) + recordheader[10];
 
-                                    byte[] tempDataBytes = logdata.data.Skip(start + count).Take(records - 13).ToArray();
+                                    byte[] tempDataBytes = logdata.data.Skip(start + count).Take(recordLength - 13).ToArray();
 
                                     if (selected_board == STATUSLOG_BOARD.MAINBOARD)
                                         message = getMessageMain(recordType, tempDataBytes);
@@ -407,7 +407,7 @@ namespace ServiceTool.ModemLog
                                     start += 2;
                                 }
 
-                                start += records;
+                                start += recordLength;
                             }
                             else
                             {

@@ -31,7 +31,7 @@ namespace RendaTec.ScalePlugins.AP
             byte[] buf = new byte[15];
             while (!this.m_terminating)
             {
-                string req = string.Empty;
+                string reply = string.Empty;
 
                 StringBuilder debugCmd = new StringBuilder();
                 try
@@ -77,7 +77,7 @@ namespace RendaTec.ScalePlugins.AP
                         hasRead += n;
                     }
 
-                    req = Encoding.ASCII.GetString(buf);
+                    reply = Encoding.ASCII.GetString(buf);
                 }
                 catch (TimeoutException)
                 {
@@ -106,9 +106,9 @@ namespace RendaTec.ScalePlugins.AP
                 }
 
                 WeightInfo res = new WeightInfo();
-                // req[2] is the state flag, req[3] the sign, req[4..9] the weight and req[10..11]
-                // the unit.
-                switch (req[2])
+                // reply[2] is the state flag, reply[3] the sign, reply[4..9] the weight and
+                // reply[10..11] the unit.
+                switch (reply[2])
                 {
                     case 'O':
                     case 'L':
@@ -131,7 +131,7 @@ namespace RendaTec.ScalePlugins.AP
 
                 res.WeightType = WeightType.Unknown;
                 
-                string weightInfo = req.Substring(4, 6).Replace(" ", string.Empty);
+                string weightInfo = reply.Substring(4, 6).Replace(" ", string.Empty);
                 NumberFormatInfo numInfo = new NumberFormatInfo();
                 numInfo.NumberDecimalSeparator = ".";
                 decimal weight;
@@ -144,7 +144,7 @@ namespace RendaTec.ScalePlugins.AP
                 }
                 else
                 {
-                    if (req[3] == '-')
+                    if (reply[3] == '-')
                     {
                         weight *= -1;
                     }
@@ -157,7 +157,7 @@ namespace RendaTec.ScalePlugins.AP
                     }
 
                     this.prevWeight = res.Weight;
-                    switch (req.Substring(10, 2).Trim().ToLower())
+                    switch (reply.Substring(10, 2).Trim().ToLower())
                     {
                         case "g":
                         case "gr":

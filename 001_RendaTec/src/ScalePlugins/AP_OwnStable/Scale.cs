@@ -31,7 +31,7 @@ namespace RendaTec.ScalePlugins.AP_OwnStable
             int weightWasNotChangedTime = 3;
             while (!this.m_terminating)
             {
-                string req = string.Empty;
+                string reply = string.Empty;
 
                 StringBuilder debugCmd = new StringBuilder();
 
@@ -79,7 +79,7 @@ namespace RendaTec.ScalePlugins.AP_OwnStable
                         hasRead += n;
                     }
 
-                    req = Encoding.ASCII.GetString(buf);
+                    reply = Encoding.ASCII.GetString(buf);
                 }
                 catch (TimeoutException)
                 {
@@ -112,9 +112,9 @@ namespace RendaTec.ScalePlugins.AP_OwnStable
                 }
 
                 WeightInfo res = new WeightInfo();
-                // req[2] is the state flag, where 'O' or 'L' means overload. req[3] is the sign,
-                // req[4..9] the digits and req[10..11] the unit.
-                switch (req[2])
+                // reply[2] is the state flag, where 'O' or 'L' means overload. reply[3] is the sign,
+                // reply[4..9] the digits and reply[10..11] the unit.
+                switch (reply[2])
                 {
                     case 'O':
                     case 'L':
@@ -138,7 +138,7 @@ namespace RendaTec.ScalePlugins.AP_OwnStable
 
                 res.WeightType = WeightType.Unknown;
 
-                string weightInfo = req.Substring(4, 6).Replace(" ", string.Empty);
+                string weightInfo = reply.Substring(4, 6).Replace(" ", string.Empty);
                 NumberFormatInfo numInfo = new NumberFormatInfo();
                 numInfo.NumberDecimalSeparator = ".";
                 decimal weight;
@@ -152,13 +152,13 @@ namespace RendaTec.ScalePlugins.AP_OwnStable
                 }
                 else
                 {
-                    if (req[3] == '-')
+                    if (reply[3] == '-')
                     {
                         weight *= -1;
                     }
 
                     res.Weight = weight;
-                    switch (req.Substring(10, 2).Trim().ToLower())
+                    switch (reply.Substring(10, 2).Trim().ToLower())
                     {
                         case "g":
                         case "gr":

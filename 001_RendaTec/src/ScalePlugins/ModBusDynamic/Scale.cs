@@ -78,8 +78,8 @@ namespace RendaTec.ScalePlugins.ModBusDynamic
 			var newArray = new byte[2];
 			while (!m_terminating)
 			{
-				var chks = 0;
-				int chk, tmp;
+				var bytesRead = 0;
+				int rawWeight, tmp;
 				try
 				{
 					m_source.BaseStream.Write(cmd, 0, cmd.Length);
@@ -90,20 +90,20 @@ namespace RendaTec.ScalePlugins.ModBusDynamic
 						// Read may return fewer bytes than asked. The loop accumulates them until
 						// all 45 bytes are in. A short reply ends in a 200 ms timeout, which
 						// clears the reading.
-						tmp = m_source.BaseStream.Read(data, chks, data.Length - chks);
+						tmp = m_source.BaseStream.Read(data, bytesRead, data.Length - bytesRead);
 						if (tmp == 0)
 							throw new EndOfStreamException();
-						chks += tmp;
-					} while (chks != data.Length);
+						bytesRead += tmp;
+					} while (bytesRead != data.Length);
 
 					// Bytes 19 (high) and 20 (low) are swapped into little-endian order for
 					// BitConverter. For example, 0x01 and 0x2C give 300, and 300 * 0.001 gives
 					// 0.300 kg. A high byte of 0xFF yields 0.
 					newArray[0] = data[20];
 					newArray[1] = data[19];
-					chk = data[19] == 0xFF ? 0 : BitConverter.ToUInt16(newArray, 0);
+					rawWeight = data[19] == 0xFF ? 0 : BitConverter.ToUInt16(newArray, 0);
 					var info = new WeightInfo();
-					info.Weight = (decimal) (chk*0.001);
+					info.Weight = (decimal) (rawWeight*0.001);
 					info.WeightUnit = WeightUnit.kg;
 					// Always reported as Stable. The weight type is left at its default.
 					info.StableState = StableState.Stable;
