@@ -854,7 +854,6 @@ namespace ServiceTool
                     {
                         // AllowHexSpecifier accepts bare hex digits only. "B400" parses, but
                         // "0xB400" fails and the button then does nothing.
-                        bool bl = uint.TryParse(strValueCommand, NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out u); 
                         if (uint.TryParse(strValueCommand, NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out u))    // TRY PARSE STRING TO UINT (hex)
                         {
                             if (strValue.Trim() != "")
@@ -867,7 +866,7 @@ namespace ServiceTool
                                     byte.TryParse(dataStrings[ii], NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out commandBytes[ii]);
                                 }
                             }
-                            HandmatigeParameterID = (uint)u;
+                            HandmatigeParameterID = u;
                             //*** ADD MESSAGE TO QUEUE
                             GetParameterByID(u, eightbit);
                         }
@@ -901,7 +900,6 @@ namespace ServiceTool
                     }
                     if (cmdSet && valSet)   // IF BOTH OBJECTS HAVE BEEN MODIFIED BY THE USER -----------------
                     {
-                        bool bl = uint.TryParse(strValueCommand, NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out u);
                         if (uint.TryParse(strValueCommand, NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out u))    // TRY PARSE STRING TO UINT (hex)
                         {
                             // An empty value box leaves commandBytes null, and null is what
@@ -916,7 +914,7 @@ namespace ServiceTool
                                     byte.TryParse(dataStrings[ii], NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out commandBytes[ii]);
                                 }
                             }
-                            HandmatigeParameterID = (uint)u;
+                            HandmatigeParameterID = u;
                             //*** ADD MESSAGE TO QUEUE
                             SendParameterByID(u, commandBytes, group);
                         }

@@ -255,7 +255,7 @@ namespace ServiceTool
                                             // count of hundredths shown in °C, so 2150 becomes
                                             // "21.50".
                                             Int32 temp = BitConverter.ToInt32(data.Skip(3).Take(4).Reverse().ToArray(), 0);
-                                            temperatureValue = (double)(temp / 100.0);
+                                            temperatureValue = temp / 100.0;
                                             temperatureText = temperatureValue.ToString("F2");
 
                                             // The second four bytes are also hundredths, then
@@ -263,8 +263,8 @@ namespace ServiceTool
                                             // 98067 gives 980.67 / 0.980665, which prints as
                                             // "1000.0".
                                             temp = BitConverter.ToInt32(data.Skip(7).Take(4).Reverse().ToArray(), 0);
-                                            pressureValue = (double)(temp / 100.0);
-                                            pressureValue = (double)(pressureValue / 0.980665);
+                                            pressureValue = temp / 100.0;
+                                            pressureValue = pressureValue / 0.980665;
                                             pressureText = pressureValue.ToString("F1");
 
                                             // The AirPressure row receives the cmH2O text, and the
@@ -290,23 +290,23 @@ namespace ServiceTool
                                             // flag from an earlier status survives. For example,
                                             // 0x00000005 checks only cbBaroError and cbSimError.
                                             UInt32 modem_status = BitConverter.ToUInt32(data.Skip(3).Take(4).Reverse().ToArray(), 0);
-                                            if (((uint)modem_status & (uint)(1 << 0)) == (uint)(1 << 0)) gui.setChecked(cbBaroError, true); else gui.setChecked(cbBaroError, false);
-                                            if (((uint)modem_status >> 1 & (uint)(1 << 0)) == (uint)(1 << 0)) gui.setChecked(cbBatteryLow, true); else gui.setChecked(cbBatteryLow, false);
-                                            if (((uint)modem_status >> 2 & (uint)(1 << 0)) == (uint)(1 << 0)) gui.setChecked(cbSimError, true); else gui.setChecked(cbSimError, false);
-                                            if (((uint)modem_status >> 3 & (uint)(1 << 0)) == (uint)(1 << 0)) gui.setChecked(cbApnUndefined, true); else gui.setChecked(cbApnUndefined, false);
-                                            if (((uint)modem_status >> 4 & (uint)(1 << 0)) == (uint)(1 << 0)) gui.setChecked(cbRssiLow, true); else gui.setChecked(cbRssiLow, false);
-                                            if (((uint)modem_status >> 5 & (uint)(1 << 0)) == (uint)(1 << 0)) gui.setChecked(cbPinError, true); else gui.setChecked(cbPinError, false);
-                                            if (((uint)modem_status >> 6 & (uint)(1 << 0)) == (uint)(1 << 0)) gui.setChecked(cbStackError, true); else gui.setChecked(cbStackError, false);
-                                            if (((uint)modem_status >> 7 & (uint)(1 << 0)) == (uint)(1 << 0)) gui.setChecked(cbExternalReset, true); else gui.setChecked(cbExternalReset, false);
-                                            if (((uint)modem_status >> 8 & (uint)(1 << 0)) == (uint)(1 << 0)) gui.setChecked(cbInternalReset, true); else gui.setChecked(cbInternalReset, false);
-                                            if (((uint)modem_status >> 9 & (uint)(1 << 0)) == (uint)(1 << 0)) gui.setChecked(cbServicebutton, true); else gui.setChecked(cbServicebutton, false);
-                                            if (((uint)modem_status >> 10 & (uint)(1 << 0)) == (uint)(1 << 0)) gui.setChecked(cbLocalService, true); else gui.setChecked(cbLocalService, false);
-                                            if (((uint)modem_status >> 11 & (uint)(1 << 0)) == (uint)(1 << 0)) gui.setChecked(cbExternalPower, true); else gui.setChecked(cbExternalPower, false);
-                                            if (((uint)modem_status >> 12 & (uint)(1 << 0)) == (uint)(1 << 0)) gui.setChecked(cbPermanentPower, true); else gui.setChecked(cbPermanentPower, false);
-                                            if (((uint)modem_status >> 13 & (uint)(1 << 0)) == (uint)(1 << 0)) gui.setChecked(cbStatusLogTrigger, true); else gui.setChecked(cbStatusLogTrigger, false);
-                                            if (((uint)modem_status >> 14 & (uint)(1 << 0)) == (uint)(1 << 0)) gui.setChecked(cbCurrentGaugeError, true); else gui.setChecked(cbCurrentGaugeError, false);
-                                            if (((uint)modem_status >> 15 & (uint)(1 << 0)) == (uint)(1 << 0)) gui.setChecked(cbAlarmCondition, true); else gui.setChecked(cbAlarmCondition, false);
-                                            if (((uint)modem_status >> 16 & (uint)(1 << 0)) == (uint)(1 << 0)) gui.setChecked(cbAlarmError, true); else gui.setChecked(cbAlarmError, false);
+                                            if ((modem_status & (uint)(1 << 0)) == (uint)(1 << 0)) gui.setChecked(cbBaroError, true); else gui.setChecked(cbBaroError, false);
+                                            if ((modem_status >> 1 & (uint)(1 << 0)) == (uint)(1 << 0)) gui.setChecked(cbBatteryLow, true); else gui.setChecked(cbBatteryLow, false);
+                                            if ((modem_status >> 2 & (uint)(1 << 0)) == (uint)(1 << 0)) gui.setChecked(cbSimError, true); else gui.setChecked(cbSimError, false);
+                                            if ((modem_status >> 3 & (uint)(1 << 0)) == (uint)(1 << 0)) gui.setChecked(cbApnUndefined, true); else gui.setChecked(cbApnUndefined, false);
+                                            if ((modem_status >> 4 & (uint)(1 << 0)) == (uint)(1 << 0)) gui.setChecked(cbRssiLow, true); else gui.setChecked(cbRssiLow, false);
+                                            if ((modem_status >> 5 & (uint)(1 << 0)) == (uint)(1 << 0)) gui.setChecked(cbPinError, true); else gui.setChecked(cbPinError, false);
+                                            if ((modem_status >> 6 & (uint)(1 << 0)) == (uint)(1 << 0)) gui.setChecked(cbStackError, true); else gui.setChecked(cbStackError, false);
+                                            if ((modem_status >> 7 & (uint)(1 << 0)) == (uint)(1 << 0)) gui.setChecked(cbExternalReset, true); else gui.setChecked(cbExternalReset, false);
+                                            if ((modem_status >> 8 & (uint)(1 << 0)) == (uint)(1 << 0)) gui.setChecked(cbInternalReset, true); else gui.setChecked(cbInternalReset, false);
+                                            if ((modem_status >> 9 & (uint)(1 << 0)) == (uint)(1 << 0)) gui.setChecked(cbServicebutton, true); else gui.setChecked(cbServicebutton, false);
+                                            if ((modem_status >> 10 & (uint)(1 << 0)) == (uint)(1 << 0)) gui.setChecked(cbLocalService, true); else gui.setChecked(cbLocalService, false);
+                                            if ((modem_status >> 11 & (uint)(1 << 0)) == (uint)(1 << 0)) gui.setChecked(cbExternalPower, true); else gui.setChecked(cbExternalPower, false);
+                                            if ((modem_status >> 12 & (uint)(1 << 0)) == (uint)(1 << 0)) gui.setChecked(cbPermanentPower, true); else gui.setChecked(cbPermanentPower, false);
+                                            if ((modem_status >> 13 & (uint)(1 << 0)) == (uint)(1 << 0)) gui.setChecked(cbStatusLogTrigger, true); else gui.setChecked(cbStatusLogTrigger, false);
+                                            if ((modem_status >> 14 & (uint)(1 << 0)) == (uint)(1 << 0)) gui.setChecked(cbCurrentGaugeError, true); else gui.setChecked(cbCurrentGaugeError, false);
+                                            if ((modem_status >> 15 & (uint)(1 << 0)) == (uint)(1 << 0)) gui.setChecked(cbAlarmCondition, true); else gui.setChecked(cbAlarmCondition, false);
+                                            if ((modem_status >> 16 & (uint)(1 << 0)) == (uint)(1 << 0)) gui.setChecked(cbAlarmError, true); else gui.setChecked(cbAlarmError, false);
                                             break;
 
                                         case (uint)Parameters.ModemSubtype:

@@ -75,8 +75,8 @@ namespace ServiceTool.LabelDesigns
             // Both barcodes are scaled to 67% of the article barcode's width, so their widths
             // always match.
             int width = Convert.ToInt32(artno_bm.Width * 0.67);
-            int s1_height = Convert.ToInt32(artno_bm.Height);
-            int s2_height = Convert.ToInt32(serialno_bm.Height);
+            int s1_height = artno_bm.Height;
+            int s2_height = serialno_bm.Height;
             int height = s1_height + s2_height;
 
             result = new Bitmap(width, height);

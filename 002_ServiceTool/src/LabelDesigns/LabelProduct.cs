@@ -62,12 +62,12 @@ namespace ServiceTool.LabelDesigns
             Font fSmall = new Font("Microsoft Sans Serif", 5f);
             string manf = DateTime.Now.ToString("yyyy-MMM", new System.Globalization.CultureInfo("en-US")).ToUpper();
 
-            int width_logo = Convert.ToInt32((ServiceTool.Properties.Resources.ResourceManager.GetObject("Logo_Header") as Bitmap).Width);
-            int height_logo = Convert.ToInt32((ServiceTool.Properties.Resources.ResourceManager.GetObject("Logo_Header") as Bitmap).Height);
+            int width_logo = (ServiceTool.Properties.Resources.ResourceManager.GetObject("Logo_Header") as Bitmap).Width;
+            int height_logo = (ServiceTool.Properties.Resources.ResourceManager.GetObject("Logo_Header") as Bitmap).Height;
             // The barcode is squeezed to 67 % of its width, so 3000 px becomes 2010. That width is
             // the whole canvas.
             int width_serial = Convert.ToInt32(serial.Width * 0.67);
-            int height_serial = Convert.ToInt32(serial.Height);
+            int height_serial = serial.Height;
 
 
             // Twice the barcode height leaves room for the logo and article rows above and the

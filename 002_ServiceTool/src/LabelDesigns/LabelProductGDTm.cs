@@ -60,20 +60,20 @@ namespace ServiceTool.LabelDesigns
             // whatever the machine culture.
             string manf = DateTime.Now.ToString("yyyy-MMM", new System.Globalization.CultureInfo("en-US")).ToUpper();
 
-            int width_ce = Convert.ToInt32((ServiceTool.Properties.Resources.ResourceManager.GetObject("ce") as Bitmap).Width);
-            int height_ce = Convert.ToInt32((ServiceTool.Properties.Resources.ResourceManager.GetObject("ce") as Bitmap).Height);
-            int width_nw = Convert.ToInt32((ServiceTool.Properties.Resources.ResourceManager.GetObject("nowaste") as Bitmap).Width);
-            int height_nw = Convert.ToInt32((ServiceTool.Properties.Resources.ResourceManager.GetObject("nowaste") as Bitmap).Height);
+            int width_ce = (ServiceTool.Properties.Resources.ResourceManager.GetObject("ce") as Bitmap).Width;
+            int height_ce = (ServiceTool.Properties.Resources.ResourceManager.GetObject("ce") as Bitmap).Height;
+            int width_nw = (ServiceTool.Properties.Resources.ResourceManager.GetObject("nowaste") as Bitmap).Width;
+            int height_nw = (ServiceTool.Properties.Resources.ResourceManager.GetObject("nowaste") as Bitmap).Height;
 
-            int width_logo = Convert.ToInt32((ServiceTool.Properties.Resources.ResourceManager.GetObject("Logo_Header_gdtm") as Bitmap).Width);
-            int height_logo = Convert.ToInt32((ServiceTool.Properties.Resources.ResourceManager.GetObject("Logo_Header_gdtm") as Bitmap).Height);
+            int width_logo = (ServiceTool.Properties.Resources.ResourceManager.GetObject("Logo_Header_gdtm") as Bitmap).Width;
+            int height_logo = (ServiceTool.Properties.Resources.ResourceManager.GetObject("Logo_Header_gdtm") as Bitmap).Height;
 
 
             int H = 1800;
 
             // The canvas width follows the Logo_Header resource, while the logo drawn is
             // Logo_Header_gdtm.
-            int W = Convert.ToInt32((ServiceTool.Properties.Resources.ResourceManager.GetObject("Logo_Header") as Bitmap).Width);
+            int W = (ServiceTool.Properties.Resources.ResourceManager.GetObject("Logo_Header") as Bitmap).Width;
 
 
             result = new Bitmap(W, H);

@@ -24,7 +24,7 @@ namespace ServiceTool.LabelDesigns
             _serialNumber = SerialNumber;
             generated = false;
 
-            Task Task1 = Task.Factory.StartNew(() => generate_thread(), TaskCreationOptions.LongRunning);
+            Task.Factory.StartNew(() => generate_thread(), TaskCreationOptions.LongRunning);
         }
         public void Dispose()
         {
@@ -56,7 +56,7 @@ namespace ServiceTool.LabelDesigns
 
             // The width follows the Logo_Header resource. If that resource is missing, the cast
             // yields null and generation fails.
-            int W = Convert.ToInt32((ServiceTool.Properties.Resources.ResourceManager.GetObject("Logo_Header") as Bitmap).Width);
+            int W = (ServiceTool.Properties.Resources.ResourceManager.GetObject("Logo_Header") as Bitmap).Width;
 
 
             result = new Bitmap(W, H);

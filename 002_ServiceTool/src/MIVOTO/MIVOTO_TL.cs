@@ -149,7 +149,7 @@ namespace ServiceTool.MIVOTO
                             }
 
                             //Fire event that data byte has been received
-                            if (AckReceived != null) AckReceived(rxData, (UInt32)rxPayloadLength + 4);
+                            if (AckReceived != null) AckReceived(rxData, rxPayloadLength + 4);
 
                             // An ack with any other sequence number leaves the wait and the retry
                             // timer running.

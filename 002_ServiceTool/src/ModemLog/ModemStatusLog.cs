@@ -376,7 +376,6 @@ namespace ServiceTool.ModemLog
                                 ushort received_crc = BitConverter.ToUInt16(logdata.data.Skip(start + recordLength - 2).Take(2).Reverse().ToArray(), 0);
                                 ServiceTool.MIVOTO.CRC_CITT crc = new ServiceTool.MIVOTO.CRC_CITT(ServiceTool.MIVOTO.InitialCrcValue.Zeros);
                                 ushort calculated_crc = crc.ComputeChecksum(logdata.data.Skip(start).Take(recordLength - 2).ToArray(), 0, recordLength - 2);
-                                int t1 = (calculated_crc ^ 0xDEAD);
                                 calculated_crc ^= 0xDEAD;
 
                                 // Extension board records are accepted whatever their CRC.
