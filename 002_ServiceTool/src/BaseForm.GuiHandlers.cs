@@ -75,7 +75,7 @@ namespace ServiceTool
                 {
                     ComboBox cb = (ComboBox)sender;
                     int index = cb.SelectedIndex;
-                    string SerialNr = cb.Text;
+                    string artNumber = cb.Text;
                     Properties.Settings.Default.printingArtNumberIndex = index;
                     // Both art-number boxes are kept on the same index. If the other box's index
                     // changes, it can raise this handler again, and that pass finds both indices
@@ -89,7 +89,7 @@ namespace ServiceTool
                         // same-length prefix of each name. For example, "123456-01" matches any
                         // name starting with "123456-". The loop does not break, so the last
                         // matching name wins.
-                        if (SerialNr.Substring(0, SerialNr.Length - 2).Equals(item.ToString().Substring(0, SerialNr.Length - 2)))
+                        if (artNumber.Substring(0, artNumber.Length - 2).Equals(item.ToString().Substring(0, artNumber.Length - 2)))
                         {
                             Properties.Settings.Default.printingArtNameIndex = x;
                             cbArtnamePrinting.Text = item.ToString();

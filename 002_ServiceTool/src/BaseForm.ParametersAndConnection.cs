@@ -27,19 +27,19 @@ namespace ServiceTool
     {
         private void GetParameterByID(uint paramID, uint frameType = 3)
         {
-            byte[] NumberOfDatabytes = new byte[2];
+            byte[] payload = new byte[2];
             uint port = 0;
             uint id = paramID;
             // Only the low 16 bits of the ID are sent, high byte first, e.g. 0xB003 gives 0xB0
             // 0x03.
-            NumberOfDatabytes[0] = ((byte)(id >> 8));
-            NumberOfDatabytes[1] = ((byte)(id & 0xFF));
+            payload[0] = ((byte)(id >> 8));
+            payload[1] = ((byte)(id & 0xFF));
 
             // Any ID above 110 selects a port, e.g. ID 112 gives port 2.
             if (id > 110)   // logger parameter?
                 port = id - 110;
 
-            EMP_ApplicationLayer.SendData(NumberOfDatabytes, 2, frameType, port);
+            EMP_ApplicationLayer.SendData(payload, 2, frameType, port);
             try
             {
                 // 57344 and 61424 are exclusive bounds and only change the log text, not what is
@@ -67,17 +67,17 @@ namespace ServiceTool
         private void SendParameterByID(uint paramID, byte[] data, uint frameType = 4)
         {
             // The payload is the two ID bytes followed by data; data must not be null here.
-            byte[] NumberOfDatabytes = new byte[2 + data.Length];
+            byte[] payload = new byte[2 + data.Length];
             uint port = 0;
             uint id = paramID;
-            NumberOfDatabytes[0] = ((byte)(id >> 8));
-            NumberOfDatabytes[1] = ((byte)(id & 0xFF));
+            payload[0] = ((byte)(id >> 8));
+            payload[1] = ((byte)(id & 0xFF));
 
-            System.Buffer.BlockCopy(data, 0, NumberOfDatabytes, 2, data.Length);
+            System.Buffer.BlockCopy(data, 0, payload, 2, data.Length);
             
             if (id > 110)   // logger parameter?
                 port = id - 110;
-            EMP_ApplicationLayer.SendData(NumberOfDatabytes, NumberOfDatabytes.Length, frameType, port);
+            EMP_ApplicationLayer.SendData(payload, payload.Length, frameType, port);
             try
             {
                 if (System.Enum.GetName(typeof(Parameters), (Parameters)id) != null)

@@ -399,14 +399,14 @@ namespace ServiceTool
 
         private void btFirmware_Click(object sender, EventArgs e)
         {
-            OpenFileDialog fdbSelectXmlLocation = new OpenFileDialog();
-            fdbSelectXmlLocation.Multiselect = false;
-            fdbSelectXmlLocation.Filter = "binary|*.bin;*.elf";
+            OpenFileDialog firmwareFileDialog = new OpenFileDialog();
+            firmwareFileDialog.Multiselect = false;
+            firmwareFileDialog.Filter = "binary|*.bin;*.elf";
 
-            if (fdbSelectXmlLocation.ShowDialog() == DialogResult.OK)
+            if (firmwareFileDialog.ShowDialog() == DialogResult.OK)
             {
-                string fullFile = fdbSelectXmlLocation.FileName;
-                string file = fdbSelectXmlLocation.SafeFileName;
+                string fullFile = firmwareFileDialog.FileName;
+                string file = firmwareFileDialog.SafeFileName;
                 // Both firmware buttons share this handler; any sender other than the main button
                 // is treated as the extension.
                 if (sender == this.btFirmwareMain)

@@ -745,7 +745,7 @@ namespace ServiceTool.ATControl
         private void thread_getModemConfig(int CREG)
         {
             string strResult = "";
-            string strSend = "";
+            string strReply = "";
 
             startTimeoutTimer();
             while (_BaseForm.TxMessageQueue.Count > 0)
@@ -770,66 +770,66 @@ namespace ServiceTool.ATControl
                 for (int x = 0; x < 5; x++)
                 {
                     Thread.Sleep(500);
-                    strSend = send_AT(null, "");
+                    strReply = send_AT(null, "");
                     // Reads that returned only the newline send_AT always appends are skipped.
-                    if (strSend.Length > 2) strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "RX: " + strSend + Environment.NewLine;
+                    if (strReply.Length > 2) strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "RX: " + strReply + Environment.NewLine;
                 }
 
                 strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "AT+QCFG = \"band\",0x8,0x8080004,0x1,1" + Environment.NewLine;
-                strSend = send_AT(System.Text.Encoding.ASCII.GetBytes("AT+QCFG=\"band\",8,8080004,8080084,1\r\n"), "AT+QCFG", true, false);
-                strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "RX: " + strSend + Environment.NewLine;
+                strReply = send_AT(System.Text.Encoding.ASCII.GetBytes("AT+QCFG=\"band\",8,8080004,8080084,1\r\n"), "AT+QCFG", true, false);
+                strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "RX: " + strReply + Environment.NewLine;
 
                 strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "AT+QCFG = \"nwscanseq\",020103,1" + Environment.NewLine;
-                strSend = send_AT(System.Text.Encoding.ASCII.GetBytes("AT+QCFG=\"nwscanseq\",020103,1\r\n"), "AT+QCFG", true, false);
-                strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "RX: " + strSend + Environment.NewLine;
+                strReply = send_AT(System.Text.Encoding.ASCII.GetBytes("AT+QCFG=\"nwscanseq\",020103,1\r\n"), "AT+QCFG", true, false);
+                strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "RX: " + strReply + Environment.NewLine;
 
                 strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "AT+QCFG = \"nwscanmode\",3,1" + Environment.NewLine;
-                strSend = send_AT(System.Text.Encoding.ASCII.GetBytes("AT+QCFG=\"nwscanmode\",3,1\r\n"), "AT+QCFG", true, false);
-                strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "RX: " + strSend + Environment.NewLine;
+                strReply = send_AT(System.Text.Encoding.ASCII.GetBytes("AT+QCFG=\"nwscanmode\",3,1\r\n"), "AT+QCFG", true, false);
+                strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "RX: " + strReply + Environment.NewLine;
 
                 strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "AT+QCFG = \"iotopmode\",0,1" + Environment.NewLine;
-                strSend = send_AT(System.Text.Encoding.ASCII.GetBytes("AT+QCFG=\"iotopmode\",0,1\r\n"), "AT+QCFG", true, false);
-                strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "RX: " + strSend + Environment.NewLine;
+                strReply = send_AT(System.Text.Encoding.ASCII.GetBytes("AT+QCFG=\"iotopmode\",0,1\r\n"), "AT+QCFG", true, false);
+                strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "RX: " + strReply + Environment.NewLine;
 
                 strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "TX: AT+GSN" + Environment.NewLine;
-                strSend = send_AT(System.Text.Encoding.ASCII.GetBytes("AT+GSN\r\n"), "AT+GSN", true, false);
-                strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "RX: " + strSend + Environment.NewLine;
+                strReply = send_AT(System.Text.Encoding.ASCII.GetBytes("AT+GSN\r\n"), "AT+GSN", true, false);
+                strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "RX: " + strReply + Environment.NewLine;
 
                 strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "TX: AT+CGMR" + Environment.NewLine;
-                strSend = send_AT(System.Text.Encoding.ASCII.GetBytes("AT+CGMR\r\n"), "AT+CGMR", true, false);
-                strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "RX: " + strSend + Environment.NewLine;
+                strReply = send_AT(System.Text.Encoding.ASCII.GetBytes("AT+CGMR\r\n"), "AT+CGMR", true, false);
+                strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "RX: " + strReply + Environment.NewLine;
 
                 strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "TX: AT+QCFG=\"band\"?" + Environment.NewLine;
-                strSend = send_AT(System.Text.Encoding.ASCII.GetBytes("AT+QCFG=\"band\"?\r\n"), "+QCFG:", false);
-                strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "RX: " + strSend + Environment.NewLine;
+                strReply = send_AT(System.Text.Encoding.ASCII.GetBytes("AT+QCFG=\"band\"?\r\n"), "+QCFG:", false);
+                strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "RX: " + strReply + Environment.NewLine;
 
                 strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "TX: AT+QCFG=\"nwscanseq\"?" + Environment.NewLine;
-                strSend = send_AT(System.Text.Encoding.ASCII.GetBytes("AT+QCFG=\"nwscanseq\"?\r\n"), "+QCFG:", false);
-                strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "RX: " + strSend + Environment.NewLine;
+                strReply = send_AT(System.Text.Encoding.ASCII.GetBytes("AT+QCFG=\"nwscanseq\"?\r\n"), "+QCFG:", false);
+                strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "RX: " + strReply + Environment.NewLine;
 
                 strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "TX: AT+QCFG=\"nwscanmode\"?" + Environment.NewLine;
-                strSend = send_AT(System.Text.Encoding.ASCII.GetBytes("AT+QCFG=\"nwscanmode\"?\r\n"), "+QCFG:", false);
-                strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "RX: " + strSend + Environment.NewLine;
+                strReply = send_AT(System.Text.Encoding.ASCII.GetBytes("AT+QCFG=\"nwscanmode\"?\r\n"), "+QCFG:", false);
+                strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "RX: " + strReply + Environment.NewLine;
 
                 strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "TX: AT+QCFG=\"iotopmode\"?" + Environment.NewLine;
-                strSend = send_AT(System.Text.Encoding.ASCII.GetBytes("AT+QCFG=\"iotopmode\"?\r\n"), "+QCFG:", false);
-                strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "RX: " + strSend + Environment.NewLine;
+                strReply = send_AT(System.Text.Encoding.ASCII.GetBytes("AT+QCFG=\"iotopmode\"?\r\n"), "+QCFG:", false);
+                strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "RX: " + strReply + Environment.NewLine;
 
                 strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "TX: AT+QCFG=\"roamservice\"?" + Environment.NewLine;
-                strSend = send_AT(System.Text.Encoding.ASCII.GetBytes("AT+QCFG=\"roamservice\"?\r\n"), "+QCFG:", false);
-                strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "RX: " + strSend + Environment.NewLine;
+                strReply = send_AT(System.Text.Encoding.ASCII.GetBytes("AT+QCFG=\"roamservice\"?\r\n"), "+QCFG:", false);
+                strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "RX: " + strReply + Environment.NewLine;
 
                 strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "TX: AT+QCFG=\"servicedomain\"?" + Environment.NewLine;
-                strSend = send_AT(System.Text.Encoding.ASCII.GetBytes("AT+QCFG=\"servicedomain\"?\r\n"), "+QCFG:", false);
-                strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "RX: " + strSend + Environment.NewLine;
+                strReply = send_AT(System.Text.Encoding.ASCII.GetBytes("AT+QCFG=\"servicedomain\"?\r\n"), "+QCFG:", false);
+                strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "RX: " + strReply + Environment.NewLine;
 
                 strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "TX: AT+CPIN?" + Environment.NewLine;
-                strSend = send_AT(System.Text.Encoding.ASCII.GetBytes("AT+CPIN?\r\n"), "+CPIN:");
-                strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "RX: " + strSend + Environment.NewLine;
+                strReply = send_AT(System.Text.Encoding.ASCII.GetBytes("AT+CPIN?\r\n"), "+CPIN:");
+                strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "RX: " + strReply + Environment.NewLine;
 
                 strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "TX: AT+CFUN?" + Environment.NewLine;
-                strSend = send_AT(System.Text.Encoding.ASCII.GetBytes("AT+CFUN?\r\n"), "+CFUN:");
-                strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "RX: " + strSend + Environment.NewLine;
+                strReply = send_AT(System.Text.Encoding.ASCII.GetBytes("AT+CFUN?\r\n"), "+CFUN:");
+                strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "RX: " + strReply + Environment.NewLine;
 
                 // timeout stays 0 unless a registration poll runs. The operator list below is
                 // parsed only when a poll ran out at 30.
@@ -840,8 +840,8 @@ namespace ServiceTool.ATControl
                     do
                     {
                         strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "TX: AT+CREG?" + Environment.NewLine;
-                        strSend = send_AT(System.Text.Encoding.ASCII.GetBytes("AT+CREG?\r\n"), "+CREG:");
-                        strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "RX: " + strSend + Environment.NewLine;
+                        strReply = send_AT(System.Text.Encoding.ASCII.GetBytes("AT+CREG?\r\n"), "+CREG:");
+                        strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "RX: " + strReply + Environment.NewLine;
                         timeout++;
                         // Up to 30 polls, 18 s apart (about 9 minutes), stop once the status is 1
                         // or 5. Spaces are removed, so "+CREG: 0,1" matches ",1". If a reply lacks
@@ -856,15 +856,15 @@ namespace ServiceTool.ATControl
                 if (CREG == 1)
                 {
                     strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "AT+QCFG=\"band\",8,8080004,8080084,1" + Environment.NewLine;
-                    strSend = send_AT(System.Text.Encoding.ASCII.GetBytes("AT+QCFG=\"band\",8,8080004,8080084,1\r\n"), "+QCFG:");
-                    strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "RX: " + strSend + Environment.NewLine;
+                    strReply = send_AT(System.Text.Encoding.ASCII.GetBytes("AT+QCFG=\"band\",8,8080004,8080084,1\r\n"), "+QCFG:");
+                    strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "RX: " + strReply + Environment.NewLine;
 
                     timeout = 0;
                     do
                     {
                         strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "TX: AT+CEREG?" + Environment.NewLine;
-                        strSend = send_AT(System.Text.Encoding.ASCII.GetBytes("AT+CEREG?\r\n"), "+CEREG:");
-                        strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "RX: " + strSend + Environment.NewLine;
+                        strReply = send_AT(System.Text.Encoding.ASCII.GetBytes("AT+CEREG?\r\n"), "+CEREG:");
+                        strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "RX: " + strReply + Environment.NewLine;
                         timeout++;
                         System.Threading.Thread.Sleep(18000);
                     }
@@ -875,14 +875,14 @@ namespace ServiceTool.ATControl
                 }
 
                 strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "TX: AT+CGREG?" + Environment.NewLine;
-                strSend = send_AT(System.Text.Encoding.ASCII.GetBytes("AT+CGREG?\r\n"), "+CGREG:");
-                strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "RX: " + strSend + Environment.NewLine;
+                strReply = send_AT(System.Text.Encoding.ASCII.GetBytes("AT+CGREG?\r\n"), "+CGREG:");
+                strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "RX: " + strReply + Environment.NewLine;
 
 
 
                 strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "TX: AT+COPS?" + Environment.NewLine;
-                strSend = send_AT(System.Text.Encoding.ASCII.GetBytes("AT+COPS?\r\n"), "+COPS:");
-                strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "RX: " + strSend + Environment.NewLine;
+                strReply = send_AT(System.Text.Encoding.ASCII.GetBytes("AT+COPS?\r\n"), "+COPS:");
+                strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "RX: " + strReply + Environment.NewLine;
 
                 if (timeout >= 30)
                 {
@@ -890,9 +890,9 @@ namespace ServiceTool.ATControl
                     // entries is folded into "(", the text is split at ')', and each piece that
                     // starts with "(" must split into exactly five fields.
                     List<operators> operator_list = new List<operators>();
-                    strSend = strSend.Replace("+COPS: ", "");
-                    strSend = strSend.Replace(",(", "(");
-                    string[] ops = strSend.Split(')');
+                    strReply = strReply.Replace("+COPS: ", "");
+                    strReply = strReply.Replace(",(", "(");
+                    string[] ops = strReply.Split(')');
                     if (ops.Length >= 0)
                     {
                         for (int i = 0; i < ops.Length; i++)
@@ -928,12 +928,12 @@ namespace ServiceTool.ATControl
                 }
 
                 strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "TX: AT+CSQ" + Environment.NewLine;
-                strSend = send_AT(System.Text.Encoding.ASCII.GetBytes("AT+CSQ\r\n"), "+CSQ:");
-                strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "RX: " + strSend + Environment.NewLine;
+                strReply = send_AT(System.Text.Encoding.ASCII.GetBytes("AT+CSQ\r\n"), "+CSQ:");
+                strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "RX: " + strReply + Environment.NewLine;
 
                 strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "TX: AT+QCSQ" + Environment.NewLine;
-                strSend = send_AT(System.Text.Encoding.ASCII.GetBytes("AT+QCSQ\r\n"), "+QCSQ:");
-                strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "RX: " + strSend + Environment.NewLine;
+                strReply = send_AT(System.Text.Encoding.ASCII.GetBytes("AT+QCSQ\r\n"), "+QCSQ:");
+                strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "RX: " + strReply + Environment.NewLine;
             }
             catch (Exception e)
             {

@@ -31,7 +31,7 @@ namespace ServiceTool.BRIDAVANServer
                 LOG.Info("AuthorisationCheck: username = " + username + " - password = ******");
                 // ServicePointManager callbacks are process-wide, so this affects every HTTPS
                 // request in the application.
-                ServicePointManager.ServerCertificateValidationCallback = new System.Net.Security.RemoteCertificateValidationCallback(AcceptAllCertifications);
+                ServicePointManager.ServerCertificateValidationCallback = new System.Net.Security.RemoteCertificateValidationCallback(AcceptValidCertificates);
                 System.Net.WebRequest tokenRequest = System.Net.WebRequest.Create(Properties.Settings.Default.TokenServerAddress);
                 tokenRequest.Method = "POST";
                 tokenRequest.Timeout = 10000;
@@ -71,7 +71,7 @@ namespace ServiceTool.BRIDAVANServer
             try
             {
                 LOG.Info("GetToken: username = " + username + " - password = ******");
-                ServicePointManager.ServerCertificateValidationCallback = new System.Net.Security.RemoteCertificateValidationCallback(AcceptAllCertifications);
+                ServicePointManager.ServerCertificateValidationCallback = new System.Net.Security.RemoteCertificateValidationCallback(AcceptValidCertificates);
                 System.Net.WebRequest tokenRequest = System.Net.WebRequest.Create(Properties.Settings.Default.TokenServerAddress);
                 tokenRequest.Method = "POST";
                 tokenRequest.Timeout = 10000;
@@ -120,7 +120,7 @@ namespace ServiceTool.BRIDAVANServer
             bool success = false;
             try
             {
-                ServicePointManager.ServerCertificateValidationCallback = new System.Net.Security.RemoteCertificateValidationCallback(AcceptAllCertifications);
+                ServicePointManager.ServerCertificateValidationCallback = new System.Net.Security.RemoteCertificateValidationCallback(AcceptValidCertificates);
                 LOG.Info("POST: " + url);
                 WebRequest request = WebRequest.Create(url);
                 request.Method = "POST";
@@ -187,7 +187,7 @@ namespace ServiceTool.BRIDAVANServer
         {
             try
             {
-                ServicePointManager.ServerCertificateValidationCallback = new System.Net.Security.RemoteCertificateValidationCallback(AcceptAllCertifications);
+                ServicePointManager.ServerCertificateValidationCallback = new System.Net.Security.RemoteCertificateValidationCallback(AcceptValidCertificates);
                 
                 WebRequest request = WebRequest.Create(url);
                 request.Method = "PUT";
@@ -314,7 +314,7 @@ namespace ServiceTool.BRIDAVANServer
         /// <summary>
         /// Returns true only when the platform found no SSL policy errors.
         /// </summary>
-        public bool AcceptAllCertifications(object sender, System.Security.Cryptography.X509Certificates.X509Certificate certification, System.Security.Cryptography.X509Certificates.X509Chain chain, System.Net.Security.SslPolicyErrors sslPolicyErrors)
+        public bool AcceptValidCertificates(object sender, System.Security.Cryptography.X509Certificates.X509Certificate certification, System.Security.Cryptography.X509Certificates.X509Chain chain, System.Net.Security.SslPolicyErrors sslPolicyErrors)
         {
             return sslPolicyErrors == System.Net.Security.SslPolicyErrors.None;
         }

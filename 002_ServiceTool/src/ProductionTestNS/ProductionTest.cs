@@ -1564,9 +1564,9 @@ namespace ServiceTool.ProductionTestNS
                                     {
                                         // After a POST the unit gets a wakeupdelay from
                                         // getRandomDelaySec, between 5 and 2699.
-                                        int delayMinutes = getRandomDelaySec();
-                                        productionTestNext(25, ProductionTestResult.waiting, "Set wakeupdelay: " + delayMinutes.ToString(), "Set wakeupdelay: " + delayMinutes.ToString(), false);
-                                        Boolean serverResult = api.PUT(server_info.GDTserverAddress + "/" + modem_info.serial_number + "/settings", "wakeupdelay", delayMinutes.ToString(), serverToken);
+                                        int wakeupDelay = getRandomDelaySec();
+                                        productionTestNext(25, ProductionTestResult.waiting, "Set wakeupdelay: " + wakeupDelay.ToString(), "Set wakeupdelay: " + wakeupDelay.ToString(), false);
+                                        Boolean serverResult = api.PUT(server_info.GDTserverAddress + "/" + modem_info.serial_number + "/settings", "wakeupdelay", wakeupDelay.ToString(), serverToken);
                                         if (serverResult == true)
                                         {
                                             productionTestNext(25, ProductionTestResult.success, "OK", "PUT OK", true);
@@ -1633,14 +1633,14 @@ namespace ServiceTool.ProductionTestNS
                                     string serialNr = modem_info.serial_number;
                                     string artNumber = Art_Number_settings.getAttributeList()[Properties.Settings.Default.printingArtNumberIndex];
                                     string artName = Art_Name_settings.getAttributeList()[Properties.Settings.Default.printingArtNameIndex];
-                                    bool area1 = true;
-                                    bool area2 = true;
-                                    bool area3 = true;
-                                    bool PMS = false;
-                                    // Subtype 2 sets the PMS flag on the sticker.
+                                    bool boxSticker = true;
+                                    bool pcbSticker = true;
+                                    bool productSticker = true;
+                                    bool pulseSticker = false;
+                                    // Subtype 2 adds the pulse sticker.
                                     if (modem_info.modem_subType == 2)
-                                        PMS = true;
-                                    _BaseForm.printSticker(serialNr, artNumber, artName, printer, area1, area2, area3, PMS);
+                                        pulseSticker = true;
+                                    _BaseForm.printSticker(serialNr, artNumber, artName, printer, boxSticker, pcbSticker, productSticker, pulseSticker);
                                     frmStickerCheck dialog = new frmStickerCheck(serialNr, artNumber, artName, modem_info.modem_type, onCheckStickers);
                                     // The dialog reports through onCheckStickers, which advances
                                     // or ends the step; waitForResponse has nothing to do.
