@@ -172,8 +172,8 @@ namespace ServiceTool.USB
 
         /// <summary>
         /// SerialPort raises this on a worker thread, so DataReady handlers run off the UI thread.
-        /// Reads repeat in 5 ms steps until the input is empty, and everything read goes out as one
-        /// block.
+        /// Reads repeat in 5 ms steps until the input is empty, and what is read goes out in blocks
+        /// of at most 4096 bytes.
         /// </summary>
         private void serialPort_DataReceived(object sender, SerialDataReceivedEventArgs e)
         {
