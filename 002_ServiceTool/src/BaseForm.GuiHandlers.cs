@@ -561,21 +561,19 @@ namespace ServiceTool
                         MessageBox.Show("Textfile saved, please send this file to support@vendor.example", "Textfile saved", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                     }
                 }
-                gui.setVisible(pbTestLTE, false);
-                gui.enable(btnReadConfig1, true);
-                gui.enable(btnReadConfig2, true);
-                gui.enable(btnReadConfig3, true);
             }
             catch (Exception e)
             {
-                // Failures here are written to the console and shown to the user, and the
-                // progress bar and config buttons are restored.
+                // Failures here are written to the console and shown to the user.
                 Console.WriteLine(string.Format("Exception: {0}\r\nStack: {1}", e.Message, e.StackTrace));
+                MessageBox.Show(e.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+            finally
+            {
                 gui.setVisible(pbTestLTE, false);
                 gui.enable(btnReadConfig1, true);
                 gui.enable(btnReadConfig2, true);
                 gui.enable(btnReadConfig3, true);
-                MessageBox.Show(e.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
         private void getLogFile()
