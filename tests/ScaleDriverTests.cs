@@ -126,8 +126,7 @@ namespace Tests
                 try
                 {
                     Assert.NotNull(WaitFor(scale, i => i != null));
-                    var thread = (Thread)scale.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                        .First(f => f.FieldType == typeof(Thread)).GetValue(scale);
+                    var thread = DriverThread(scale);
                     line.End();
                     Assert.Null(WaitFor(scale, i => i == null));
                     Assert.True(WaitUntil(() => !thread.IsAlive, 2000));
@@ -238,14 +237,20 @@ namespace Tests
         /// </summary>
         private static void Stop(IScale scale, Stream line)
         {
-            var fields = scale.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-            foreach (var terminating in fields.Where(f => f.Name.EndsWith("terminating")))
+            foreach (var terminating in Fields(scale).Where(f => f.Name.EndsWith("terminating")))
                 terminating.SetValue(scale, true);
             line.Dispose();
-            var thread = fields.Where(f => f.FieldType == typeof(Thread)).Select(f => (Thread)f.GetValue(scale)).FirstOrDefault();
+            var thread = DriverThread(scale);
             WaitUntil(() => thread == null || !thread.IsAlive, 2000);
             scale.SetStream(null);
         }
+
+        private static System.Reflection.FieldInfo[] Fields(IScale scale) =>
+            scale.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+
+        /// <summary>The driver's reading thread, or null when it has none running.</summary>
+        private static Thread DriverThread(IScale scale) =>
+            Fields(scale).Where(f => f.FieldType == typeof(Thread)).Select(f => (Thread)f.GetValue(scale)).FirstOrDefault();
 
         /// <summary>
         /// A new instance of the listed driver, so that tests running at once do not share one.
