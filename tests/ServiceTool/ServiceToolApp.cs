@@ -259,14 +259,19 @@ namespace Tests
             Transport.ReceiveData(buffer, bytes.Length);
         }
 
-        /// <summary>A frame of the modem, framed by the project's own MIVOTO layers with the modem's next sequence number.</summary>
+        /// <summary>
+        /// A frame of the modem, framed by the project's own MIVOTO layers with the modem's next sequence number.
+        /// No ack reaches this transport, so its retry timers resend earlier frames through DataSent on a
+        /// timer thread; only the frame raised on this thread is taken.
+        /// </summary>
         public byte[] ModemFrame(uint frameType, uint port, params byte[] payload)
         {
             lock (m_modem)
             {
                 byte[] frame = null;
                 var tl = m_modem.EMP_SecureLayer.EMP_TransportLayer;
-                MIVOTO_TL.DataReadyEventHandler take = (d, n) => frame = frame ?? d.Take((int)n).ToArray();
+                var caller = Thread.CurrentThread;
+                MIVOTO_TL.DataReadyEventHandler take = (d, n) => { if (Thread.CurrentThread == caller) frame = frame ?? d.Take((int)n).ToArray(); };
                 tl.DataSent += take;
                 m_modem.SendData(payload, payload.Length, frameType, port);
                 tl.DataSent -= take;
