@@ -251,12 +251,16 @@ namespace Tests
         /// <summary>The tool's data frames so far (resends included), parsed.</summary>
         public ToolFrame[] Sent { get { lock (m_sent) return m_sent.Select(f => new ToolFrame(f)).ToArray(); } }
 
-        /// <summary>Hands bytes from the modem to the tool as USB_driver does: a 4096-byte buffer and the count.</summary>
+        /// <summary>
+        /// Hands bytes from the modem to the tool as USB_driver does: a 4096-byte buffer and the count, one
+        /// delivery at a time (a test's own call waits for the answers that are being handed in).
+        /// </summary>
         public void Feed(byte[] bytes)
         {
             var buffer = new byte[4096];
             Buffer.BlockCopy(bytes, 0, buffer, 0, bytes.Length);
-            Transport.ReceiveData(buffer, bytes.Length);
+            lock (m_modem)
+                Transport.ReceiveData(buffer, bytes.Length);
         }
 
         /// <summary>
