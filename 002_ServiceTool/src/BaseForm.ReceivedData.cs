@@ -169,7 +169,7 @@ namespace ServiceTool
                                                 _modemInfo.ExtensionBoardPresent = false;
                                             }
                                             break;
-                                        case uint alarmParam when alarmParam >= (uint)Parameters.AlarmConfigBase && alarmParam <= (uint)Parameters.AlarmConfigBase + 32: //  cbExtensionBoardAlarmConfig:
+                                        case uint alarmParam when alarmParam > (uint)Parameters.AlarmConfigBase && alarmParam <= (uint)Parameters.AlarmConfigBase + 32: //  cbExtensionBoardAlarmConfig:
                                             {
                                                 // The offset from the base ID picks the table entry
                                                 // at offset minus one. Base+1 fills entry 0, and

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO.Ports;
 using System.Linq;
 using System.Text;
@@ -109,8 +110,7 @@ namespace ServiceTool
                                             AsciiToNr(t_meetInterval.Skip(9).Take(2).ToArray());
 
                     // Seconds, minutes and hours sit at 0, 3 and 6, and the date parts at 9, 12
-                    // and 15. Parse reads the date order from the current culture and throws
-                    // FormatException on unreadable text.
+                    // and 15, day first. Unreadable text throws FormatException.
                     string stringDate = AsciiToString(t_startDateTime.Skip(9).Take(2).ToArray()) + "-" +
                                         AsciiToString(t_startDateTime.Skip(12).Take(2).ToArray()) + "-" +
                                         AsciiToString(t_startDateTime.Skip(15).Take(2).ToArray()) + " " +
@@ -118,7 +118,7 @@ namespace ServiceTool
 
                                         AsciiToString(t_startDateTime.Skip(3).Take(2).ToArray()) + ":" +
                                         AsciiToString(t_startDateTime.Take(2).ToArray());
-                    StartDateTime = DateTime.Parse(stringDate);
+                    StartDateTime = DateTime.ParseExact(stringDate, "dd-MM-yy HH:mm:ss", CultureInfo.InvariantCulture);
 
                     stringDate = AsciiToString(t_stopDateTime.Skip(9).Take(2).ToArray()) + "-" +
                                  AsciiToString(t_stopDateTime.Skip(12).Take(2).ToArray()) + "-" +
@@ -127,7 +127,7 @@ namespace ServiceTool
 
                                  AsciiToString(t_stopDateTime.Skip(3).Take(2).ToArray()) + ":" +
                                  AsciiToString(t_stopDateTime.Take(2).ToArray());
-                    StopDateTime = DateTime.Parse(stringDate);
+                    StopDateTime = DateTime.ParseExact(stringDate, "dd-MM-yy HH:mm:ss", CultureInfo.InvariantCulture);
 
                     TimeSpan collectedTime = new TimeSpan(StopDateTime.Ticks - StartDateTime.Ticks);
 

@@ -156,14 +156,15 @@ namespace Tests
         public void DataOfALoggerIsReadBlockByBlockToTheEndMarkAndSavedAsMonFile()
         {
             // The logger's memory: location, serial, instrument number, two channel blocks of 84 bytes
-            // (identification, reference, range), interval, sample method, stop and start time; from
-            // byte 280 forty samples of two channels (first byte + 250 × second byte), then the end mark.
+            // (identification, reference, range), interval, sample method, stop and start time (day
+            // first); from byte 280 forty samples of two channels (first byte + 250 × second byte), then
+            // the end mark.
             var memory = new byte[512];
             void Put(int at, string text) => Bytes(text).CopyTo(memory, at);
             Put(3, "Canal 7".PadRight(20)); Put(23, "B00042".PadRight(16)); Put(39, "INSTR-B00042".PadRight(20));
             Put(59, "Pressure".PadRight(20)); Put(79, "0         cmH2O "); Put(95, "1000      cmH2O ");
             Put(143, "Temperature".PadRight(20)); Put(163, "0         degC  "); Put(179, "100       degC  ");
-            Put(227, "00 00:10:00  "); Put(240, "AVG "); Put(244, "00:30:18 02/02/24"); Put(263, "00:00:12 02/02/24");
+            Put(227, "00 00:10:00  "); Put(240, "AVG "); Put(244, "00:30:18 13/02/24"); Put(263, "00:00:12 13/02/24");
             for (int k = 0; k < 40; k++)
             {
                 int raw = 3000 + 30 * k;                       // 100.0 + k on the range 1000
@@ -190,7 +191,7 @@ namespace Tests
                         case 'r': return Answer("r10" + "0         degC  ");
                         case 'T': return Answer("T10" + "1000      cmH2O ");
                         case 't': return Answer("t10" + "100       degC  ");
-                        case 'D': return Answer("D17" + "00:00:12 02/02/24");
+                        case 'D': return Answer("D17" + "00:00:12 13/02/24");
                         case 'W': return Answer("W10" + "12.5      cm    ");
                         case 'P': return Answer("P4" + "AVG ");
                         case 'M': return Answer("M80" + "\0" + Text(memory.Skip(Convert.ToInt32(cmd.Substring(1), 16)).Take(128).ToArray()));
@@ -216,11 +217,11 @@ namespace Tests
                 foreach (var line in new[] { "FILENAME   : " + file, "  Instrument type         =TD-Diver=3", "  Status                  =Stopped =2",
                     "  Serial number           =B00042          ", "  Location                =Canal 7", "  Sample period           =M10",
                     "  Sample method           =AVG ", "  Number of channels      =2", "  Indentification         =Temperature", "  Range                   =1000      cmH2O ",
-                    "  Master level            =12.5      cm    ", "  Start date / time       =00:00:12 02/02/24", "  End   date / time       =00:30:18 02/02/24" })
+                    "  Master level            =12.5      cm    ", "  Start date / time       =00:00:12 13/02/24", "  End   date / time       =00:30:18 13/02/24" })
                     Assert.Contains(line, lines);
                 var data = lines.SkipWhile(l => l != "[Data]").ToArray();
-                Assert.Equal(new[] { "[Data]", "40", "2024/02/02 12:00:00.0        100.0       20.0", "2024/02/02 12:10:00.0        101.0       20.0" }, data.Take(4));
-                Assert.Equal(new[] { "2024/02/02 18:30:00.0        139.0       20.0", "END OF DATA FILE OF DATALOGGER FOR WINDOWS" }, data.Skip(41));
+                Assert.Equal(new[] { "[Data]", "40", "2024/02/13 12:00:00.0        100.0       20.0", "2024/02/13 12:10:00.0        101.0       20.0" }, data.Take(4));
+                Assert.Equal(new[] { "2024/02/13 18:30:00.0        139.0       20.0", "END OF DATA FILE OF DATALOGGER FOR WINDOWS" }, data.Skip(41));
             }
         }
 
@@ -228,6 +229,7 @@ namespace Tests
         public void DataOfAnSdiLoggerIsReadAsMeasurementsAndSavedAsCsv()
         {
             var file = Path.Combine(ServiceToolApp.DataHome, Guid.NewGuid().ToString("N") + ".csv");
+            int next = 0;
             using (var app = Start())
             {
                 app.Answer = Modem(app, f =>
@@ -243,8 +245,8 @@ namespace Tests
                     switch (cmd)
                     {
                         case "\u0083R": return Answer(Ralrarex('R', "0" + "013VENDOR01MODEL1123".PadRight(78) + ";02CTD sensor"));
-                        case "\u0083T": return Answer(Ralrarex('T', "1" + "90000+1.5+20.1;93600+1.6+20.2;"));
-                        case "\u0083U": return Answer(Ralrarex('U', "0" + "97200+1.7+20.3;"));
+                        case "\u0083T": return Answer(Ralrarex('T', "1" + ";"));     // a block with no row
+                        case "\u0083U": return Answer(Ralrarex('U', next++ == 0 ? "1" + "90000+1.5+20.1;93600+1.6+20.2;" : "0" + "97200+1.7+20.3;"));
                     }
                     return Answer(Ralrarex(cmd[1], "0"));    // preheat, always on
                 });
@@ -252,7 +254,7 @@ namespace Tests
 
                 Press(app, DisplayIndexes.LoggerStatus, "btnLoggerData", 0);
                 Pump(app, () => File.Exists(file), "the CSV file", w => ServiceToolApp.ChooseFile(w, file));
-                Assert.Equal(new[] { "F", "L", "S", "#", "\u0083R", "\u0083W", "\u0083Y", "\u0083T", "\u0083U" },
+                Assert.Equal(new[] { "F", "L", "S", "#", "\u0083R", "\u0083W", "\u0083Y", "\u0083T", "\u0083U", "\u0083U" },
                     app.Sent.Where(f => f.Type == (uint)FRAMETYPES.DATA).Select(f => (f.Port == 1 ? "" : f.Port + ":") + Cmd(f)));
                 Assert.Equal(new[] { "Modem Serial:;12345678        ;", "Logger port (1..6):;1;", "Logger Serial:;013VENDOR01MODEL1123;", "Logger Location:;Lake;", " ;",
                     "Timestamp;Channel 1;Channel 2;", "02-01-1970 01:00:00;+1.5;+20.1;", "02-01-1970 02:00:00;+1.6;+20.2;", "02-01-1970 03:00:00;+1.7;+20.3;" },

@@ -83,6 +83,13 @@ namespace ServiceTool.ATControl
                 startTimeoutTimer();
                 while (_BaseForm.TxMessageQueue.Count > 0)
                 {
+                    if (TimeOutCheck(5000))
+                    {
+                        WirelessModemDirectAccess(false);
+                        _BaseForm.gui.setVisible(_BaseForm.ProgressBar, false);
+                        _BaseForm.enableGui(true);
+                        return;
+                    }
                 }
                 Thread.Sleep(250);
             }
@@ -302,6 +309,13 @@ namespace ServiceTool.ATControl
                 startTimeoutTimer();
                 while (_BaseForm.TxMessageQueue.Count > 0)
                 {
+                    if (TimeOutCheck(5000))
+                    {
+                        WirelessModemDirectAccess(false);
+                        _BaseForm.gui.setVisible(_BaseForm.ProgressBar, false);
+                        _BaseForm.enableGui(true);
+                        return;
+                    }
                 }
                 Thread.Sleep(250);
             }
@@ -321,6 +335,7 @@ namespace ServiceTool.ATControl
 
         public void resetModem()
         {
+            abort = false;
             Task task = new Task(() => thread_resetModem(), TaskCreationOptions.LongRunning);
             task.Start();
         }
@@ -513,6 +528,14 @@ namespace ServiceTool.ATControl
                 startTimeoutTimer();
                 while (_BaseForm.TxMessageQueue.Count > 0)
                 {
+                    if (TimeOutCheck(5000))
+                    {
+                        _BaseForm.checkFieldStrengthMessages(signalstrength_messages.MODULE_FAIL);
+                        Console.WriteLine("Module not ready");
+                        WirelessModemDirectAccess(false);
+                        signalStrengthBusy = false;
+                        return;
+                    }
                 }
                 Thread.Sleep(250);
             }
@@ -856,7 +879,7 @@ namespace ServiceTool.ATControl
                 if (CREG == 1)
                 {
                     strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "AT+QCFG=\"band\",8,8080004,8080084,1" + Environment.NewLine;
-                    strReply = send_AT(System.Text.Encoding.ASCII.GetBytes("AT+QCFG=\"band\",8,8080004,8080084,1\r\n"), "+QCFG:");
+                    strReply = send_AT(System.Text.Encoding.ASCII.GetBytes("AT+QCFG=\"band\",8,8080004,8080084,1\r\n"), "AT+QCFG", true, false);
                     strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "RX: " + strReply + Environment.NewLine;
 
                     timeout = 0;
@@ -886,6 +909,12 @@ namespace ServiceTool.ATControl
 
                 if (timeout >= 30)
                 {
+                    // AT+COPS? above names only the current operator, so the list of operators
+                    // comes from AT+COPS=?.
+                    strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "TX: AT+COPS=?" + Environment.NewLine;
+                    strReply = send_AT(System.Text.Encoding.ASCII.GetBytes("AT+COPS=?\r\n"), "+COPS:");
+                    strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "RX: " + strReply + Environment.NewLine;
+
                     // Parses a +COPS list such as (2,"N","S","M",8),(...). The ",(" between
                     // entries is folded into "(", the text is split at ')', and each piece that
                     // starts with "(" must split into exactly five fields.
@@ -907,7 +936,7 @@ namespace ServiceTool.ATControl
                                     int.TryParse(parts[0], out op.status);
                                     op.operator_name = parts[1];
                                     op.operator_name_short = parts[2];
-                                    op.operator_numeric = parts[3];
+                                    op.operator_numeric = parts[3].Trim('"');
                                     int.TryParse(parts[4], out op.access_technology);
 
                                     operator_list.Add(op);
@@ -917,7 +946,7 @@ namespace ServiceTool.ATControl
                                     if (op.access_technology == 8)
                                     {
                                         strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "TX: AT+COPS=1,2,\"" + op.operator_numeric + "\",8" + Environment.NewLine;
-                                        string strSend2 = send_AT(System.Text.Encoding.ASCII.GetBytes("AT+COPS=1,2,\"" + op.operator_numeric + "\",8"), "+COPS=");
+                                        string strSend2 = send_AT(System.Text.Encoding.ASCII.GetBytes("AT+COPS=1,2,\"" + op.operator_numeric + "\",8\r\n"), "+COPS=");
                                         strResult += DateTime.Now.ToString("dd-MM-yy HH:mm:ss - ") + "RX: " + strSend2 + Environment.NewLine;
                                     }
                                 }

@@ -19,7 +19,7 @@ namespace ServiceTool.GPS_Calculations
         double latitude = 51.988825;
         string latitude_pole = "N";
         double longitude = 6.055468;
-        string longitude_pole = "W";
+        string longitude_pole = "E";
         bool valid = false;
 
         public void ParseLocation(string NMEA_message)
@@ -136,7 +136,7 @@ namespace ServiceTool.GPS_Calculations
                 String lon = "";
 
                 // Degrees are sent with a hemisphere letter rather than a sign, e.g.
-                // 51.988825°N+6.055468°W.
+                // 51.988825°N+6.055468°E.
                 lat = latitude.ToString(nfi) + "°" + latitude_pole;
 
                 lon = longitude.ToString(nfi) + "°" + longitude_pole;
@@ -168,8 +168,9 @@ namespace ServiceTool.GPS_Calculations
             double c = 0;
             try
             {
-                double currlat = latitude;
-                double currlon = longitude;
+                // South and west are negative, as in the reference.
+                double currlat = latitude_pole == "S" ? -latitude : latitude;
+                double currlon = longitude_pole == "W" ? -longitude : longitude;
 
                 double dLat = degreesToRadians(latRef - currlat);
                 double dLon = degreesToRadians(lonRef - currlon);

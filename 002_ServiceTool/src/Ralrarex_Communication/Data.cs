@@ -87,10 +87,10 @@ namespace ServiceTool.Ralrarex_Communication
                 char cc = (char)b;
                 if (cc == ';')
                 {
-                    list.Add(curRow);
-                    // A ';' while no row is open adds the previous row again and returns true,
-                    // ignoring the rest of the message.
+                    // A ';' while no row is open stores nothing and returns true, ignoring the
+                    // rest of the message.
                     if (msgComplete) return true;
+                    list.Add(curRow);
                     msgComplete = true;
                     curChannel = 0;
                 }
