@@ -45,7 +45,8 @@ namespace SimplePackingDesktop
 		{
 			using (MemoryStream stream = new MemoryStream(bytes))
 			{
-				Bitmap bitmap = (Bitmap)Image.FromStream(stream);
+				// A copy, since an image read from a stream needs that stream for its whole life.
+				Bitmap bitmap = new Bitmap(Image.FromStream(stream));
 				bitmap.SetResolution(printer.Dpi, printer.Dpi);
 				return bitmap;
 			}

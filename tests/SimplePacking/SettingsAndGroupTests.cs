@@ -324,6 +324,45 @@ public class SettingsAndGroupTests
         }
     }
 
+    [Fact]
+    public void GroupModeTakesEmptyLimitsAsNoneAndResumesAPauseDuringALabel()
+    {
+        // Масло has no portion limit, Сыр two copies, a box per portion and no pallet limit.
+        var xml = GroupXml.Replace(@"OperatorEnabled=""true""", @"OperatorEnabled=""true"" ContainerEnabled=""true""")
+            .Replace(@"Name=""SPPortionCountField"" Type=""Int32"" />", @"Name=""SPPortionCountField"" Type=""Int32"" /><Column Name=""SPBoxCountField"" Type=""Int32"" /><Column Name=""SPPrintCountField"" Type=""Int32"" />")
+            .Replace(@"SPPortionCountField=""2""", @"SPPortionCountField=""1"" SPPrintCountField=""2""").Replace(@" SPPortionCountField=""0""", "");
+        using (var printer = new SerialLine())
+        {
+            var labels = Path.Combine(printer.Dir, "labels.bin");
+            printer.StartDevice("record", labels);
+            var messages = new List<string>();
+            var journal = OpenGroupMode(printer, null, (form, screen) => Answering(box => AnswerWith(box, DialogResult.OK, messages), () =>
+            {
+                var play = SpdApp.Field<Button>(screen, "simpleButtonPlayPause");
+                play.PerformClick();
+                Until(() => !Worker(screen).IsAlive, "the label of Масло");
+                Assert.Equal("НАЧАТЬ ПЕЧАТЬ", play.Text);
+
+                // Сыр from the list, two labels; pause and go on while the first one's worker waits for
+                // this thread (20 s later a hung click is interrupted).
+                SpdApp.Click(screen, "simpleButton2");
+                SpdApp.Click(screen, "simpleButton4");
+                play.PerformClick();
+                SerialLine.WaitFor(() => Printed(labels) >= 3, "the first label of Сыр");
+                play.PerformClick();
+                var ui = Thread.CurrentThread;
+                using (new System.Threading.Timer(_ => ui.Interrupt(), null, 20000, Timeout.Infinite))
+                    play.PerformClick();
+                Until(() => !Worker(screen).IsAlive && play.Text == "НАЧАТЬ ПЕЧАТЬ", "the end of the batch");
+                Assert.Equal(("2", "0"), (SpdApp.Field<Label>(screen, "label7").Text, SpdApp.Field<Label>(screen, "label8").Text));
+                SerialLine.WaitFor(() => Printed(labels) == 7, "1 + 2 × (2 copies and the box's label)");
+            }), xml);
+
+            Assert.Empty(messages);
+            Assert.Equal(new[] { "Printed;Масло", "Printed;Сыр", "BoxPrinted;Сыр", "Printed;Сыр", "BoxPrinted;Сыр" }, journal.Select(r => string.Join(";", r.Split(';').Skip(1).Take(2))));
+        }
+    }
+
     [Theory]
     [InlineData(true)]
     [InlineData(false)]
@@ -377,12 +416,13 @@ public class SettingsAndGroupTests
     }
 
     /// <summary>
-    /// Group mode of the GroupXml project in demo mode, printing to the given line, with the scanner
-    /// on the other line (or off); returns the records that the operation log got meanwhile.
+    /// Group mode of the given project (GroupXml by default) in demo mode, printing to the given line,
+    /// with the scanner on the other line (or off); returns the records that the operation log got
+    /// meanwhile.
     /// </summary>
-    static string[] OpenGroupMode(SerialLine printer, SerialLine scanner, Action<MainForm, Control> use)
+    static string[] OpenGroupMode(SerialLine printer, SerialLine scanner, Action<MainForm, Control> use, string xml = GroupXml)
     {
-        SpdApp.Set("CurrentProject", SpdApp.Package(GroupXml));
+        SpdApp.Set("CurrentProject", SpdApp.Package(xml));
         SpdApp.Set("PrinterId", "TSC:" + printer.Port);
         SpdApp.Set("AskNumberOfCopies", false);
         SpdApp.Set("SaveCounters", false);

@@ -444,6 +444,10 @@ namespace SimplePackingDesktop.Controls
                     break;
                 case CurrentState.Aborting:
                 case CurrentState.Stopping:
+                    // The paused run ends after its label in progress before printing resumes, so
+                    // it does not see Printing again; its Invoke calls are served while it ends.
+                    while (m_printingThread != null && !m_printingThread.Join(10))
+                        Application.DoEvents();
                     m_state = CurrentState.Printing;
                     break;
             }
@@ -549,9 +553,8 @@ namespace SimplePackingDesktop.Controls
 
                     if (m_project.DataSet.Tables["Products"].Columns.Contains("SPPortionCountField"))
                     {
-                        // Casts straight to int, so a DBNull value in this column throws and the
-                        // run aborts through the general catch below.
-                        decimal maxPortionsCount = (int)m_project.SelectedProduct["SPPortionCountField"];
+                        // An empty cell counts as no limit.
+                        decimal maxPortionsCount = m_project.SelectedProduct["SPPortionCountField"] as int? ?? 0;
                         // Zero or a negative limit turns automatic box closing off; with a limit
                         // of 12, the box closes after the twelfth portion on this product.
                         if (maxPortionsCount > decimal.Zero && m_registrator.PortionCount >= maxPortionsCount)
@@ -650,7 +653,7 @@ namespace SimplePackingDesktop.Controls
 
             // When the closed box count reaches the product's SPBoxCountField value, the pallet
             // closes too with the same dialog choice.
-            if (m_project.ProjectSettings.ContainerEnabled && m_project.DataSet.Tables["Products"].Columns.Contains("SPBoxCountField") && m_registrator.BoxCount == (int)m_project.SelectedProduct["SPBoxCountField"])
+            if (m_project.ProjectSettings.ContainerEnabled && m_project.DataSet.Tables["Products"].Columns.Contains("SPBoxCountField") && m_registrator.BoxCount == m_project.SelectedProduct["SPBoxCountField"] as int?)
             {
                 ClosePalletCommand(skipDialog);
             }
@@ -921,8 +924,9 @@ namespace SimplePackingDesktop.Controls
 
         private void cbProducts_SelectedIndexChanged(object sender, EventArgs e)
         {
-            // Assumes an item is selected; clearing the selection would fail on a null cast.
-            m_project.SelectedProduct = ((CommonItemComboBoxItem)cbProducts.SelectedItem).DataRow;
+            // Assumes an item is selected; clearing the selection would fail on a null cast. The
+            // product is switched as a scanned one is, with its container and copy count.
+            TrySetCurrentProduct(((CommonItemComboBoxItem)cbProducts.SelectedItem).DataRow);
         }
 
         private void nudValue_ValueChanged(object sender, EventArgs e)

@@ -329,10 +329,10 @@ namespace SimplePackingDesktop.Controls
             // SPPortionCountField is never consulted, even when the weight limit is 0.
             if (m_project.DataSet.Tables["Products"].Columns.Contains("SPPortionWeightField"))
             {
-                decimal maxBoxWeight = (decimal)m_project.SelectedProduct["SPPortionWeightField"];
-                // A limit of 0 or less disables auto-closing. For example, with a 10.0 limit and
-                // portions of 3.5, the box closes after the third portion (10.5), because the
-                // check is >= rather than ==.
+                decimal maxBoxWeight = m_project.SelectedProduct["SPPortionWeightField"] as decimal? ?? 0.0m;
+                // A limit of 0 or less, or an empty cell, disables auto-closing. For example, with
+                // a 10.0 limit and portions of 3.5, the box closes after the third portion (10.5),
+                // because the check is >= rather than ==.
                 if (maxBoxWeight > 0.0m && m_registrator.BoxWeight >= maxBoxWeight)
                 {
                     Logger.Info($"calling {nameof(CloseBoxCommand)} because BoxWeight ({m_registrator.BoxWeight})"
@@ -343,9 +343,9 @@ namespace SimplePackingDesktop.Controls
             }
             else if (m_project.DataSet.Tables["Products"].Columns.Contains("SPPortionCountField"))
             {
-                // The column is read as int and compared as decimal. A count of 12 closes the box
-                // when the twelfth portion is registered.
-                decimal portionCountMax = (int)m_project.SelectedProduct["SPPortionCountField"];
+                // The column is read as int, an empty cell as 0, and compared as decimal. A count
+                // of 12 closes the box when the twelfth portion is registered.
+                decimal portionCountMax = m_project.SelectedProduct["SPPortionCountField"] as int? ?? 0;
                 if (portionCountMax > 0.0m && m_registrator.PortionCount >= portionCountMax)
                 {
                     Logger.Info($"calling {nameof(CloseBoxCommand)} because PortionsCount ({m_registrator.PortionCount})"
@@ -409,7 +409,7 @@ namespace SimplePackingDesktop.Controls
             // exactly. Once the count is past that value, this never fires again for the pallet.
             if (m_project.ProjectSettings.ContainerEnabled
                 && m_project.DataSet.Tables["Products"].Columns.Contains("SPBoxCountField")
-                && m_registrator.BoxCount == (int)m_project.SelectedProduct["SPBoxCountField"])
+                && m_registrator.BoxCount == m_project.SelectedProduct["SPBoxCountField"] as int?)
             {
                 ClosePalletCommand(skipDialog);
             }
