@@ -139,7 +139,7 @@ namespace Tests
         }
 
         [Fact]
-        public void ApPollsOnAfterAReplyWithAnUnknownUnit()
+        public void ApPollsOnAfterAReplyWithAnUnknownUnitAndClearsTheReadingWhenTheScaleFallsSilent()
         {
             var scale = NewDriver("AP");
             using (var line = new FakeDevice("05=06;11='xxS+ 1.234zzxxx"))
@@ -150,6 +150,9 @@ namespace Tests
                     Assert.True(WaitUntil(() => line.Replies >= 4, 5000));
                     line.Rules = "05=06;11='xxS+ 1.234kgxxx";
                     Assert.Equal(1.234m, WaitFor(scale, i => i != null)?.Weight);
+                    // No more answers: every read times out, and a few timeouts in a row clear the reading.
+                    line.Rules = "FF=00";
+                    Assert.Null(WaitFor(scale, i => i == null));
                 }
                 finally
                 {

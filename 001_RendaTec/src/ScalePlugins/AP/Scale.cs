@@ -26,7 +26,8 @@ namespace RendaTec.ScalePlugins.AP
 
         private void ThreadProc()
         {
-            // Consecutive timeouts are only acted on after more than 1000 of them.
+            // Consecutive timeouts are only acted on after more than three of them, about 4 s at
+            // the 1 s read timeout.
             int timeoutTryCount = 0;
             byte[] buf = new byte[15];
             while (!this.m_terminating)
@@ -78,10 +79,11 @@ namespace RendaTec.ScalePlugins.AP
                     }
 
                     reply = Encoding.ASCII.GetString(buf);
+                    timeoutTryCount = 0;
                 }
                 catch (TimeoutException)
                 {
-                    if (++timeoutTryCount > 1000)
+                    if (++timeoutTryCount > 3)
                     {
                         timeoutTryCount = 0;
                         Logger.Error(debugCmd.ToString());

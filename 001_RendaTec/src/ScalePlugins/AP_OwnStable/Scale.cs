@@ -22,7 +22,7 @@ namespace RendaTec.ScalePlugins.AP_OwnStable
         private void ThreadProc()
         {
             // Counts consecutive timeouts. The reading is cleared and the log written only after
-            // more than 1000 of them in a row.
+            // more than three of them in a row, about 4 s at the 1 s read timeout.
             int timeoutTryCount = 0;
             byte[] buf = new byte[15];
             decimal? prevWeight = null;
@@ -80,10 +80,11 @@ namespace RendaTec.ScalePlugins.AP_OwnStable
                     }
 
                     reply = Encoding.ASCII.GetString(buf);
+                    timeoutTryCount = 0;
                 }
                 catch (TimeoutException)
                 {
-                    if (++timeoutTryCount > 1000)
+                    if (++timeoutTryCount > 3)
                     {
                         timeoutTryCount = 0;
                         Logger.Error(debugCmd.ToString());
